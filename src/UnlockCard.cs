@@ -1,0 +1,74 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// Card showing a newly unlocked building with an info button.
+/// </summary>
+public class UnlockCard : MonoBehaviour
+{
+	public tk2dTextMesh titleText;
+
+	public tk2dSprite iconSprite;
+
+	public tk2dUIItem infoBtn;
+
+	private BuildingTemplate template;
+
+	private void Start()
+	{
+	}
+
+	private void OnEnable()
+	{
+		this.infoBtn.OnClick += new Action(this.OnInfoBtnClicked);
+	}
+
+	private void OnDisable()
+	{
+		this.infoBtn.OnClick -= new Action(this.OnInfoBtnClicked);
+	}
+
+	public void SetUp(BuildingTemplate template, GameObject prefab, int amount)
+	{
+		// Zero amount shows a localized title instead of "+0".
+		if (amount == 0)
+		{
+			this.titleText.text = LocalizationDB.GetStringForID(17);
+		}
+		else
+		{
+			this.titleText.text = "+" + amount;
+		}
+		this.template = template;
+		GameObject gameObject = SpriteHelper.FindSprite(prefab, "BuildingSprite");
+		if (gameObject == null)
+		{
+			Debug.LogError("There was no sprite object in a building prefab!");
+			return;
+		}
+		// Shooter buildings keep their visible frame on a nested animated sprite, so the icon is
+		// taken from that child.
+		if (template.Filter.Contains(BuildingFilter.SHOOTER_BIT))
+		{
+			gameObject = SpriteHelper.FindSprite(gameObject, "BuildingSpriteAnim");
+			tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
+			this.iconSprite.SetSprite(component.Collection, component.GetCurrentSpriteDef().name);
+		}
+		else
+		{
+			tk2dSprite component2 = gameObject.GetComponent<tk2dSprite>();
+			this.iconSprite.SetSprite(component2.Collection, component2.GetCurrentSpriteDef().name);
+		}
+	}
+
+	private void OnInfoBtnClicked()
+	{
+		GameObject gameObject = UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.InfoWindowPrefab) as GameObject;
+		gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		// World position is copied into local position after reparenting, keeping the window's
+		// prefab placement relative to the GUI root.
+		gameObject.transform.localPosition = gameObject.transform.position;
+		InfoScreen component = gameObject.GetComponent<InfoScreen>();
+		component.SetUpWindow(this.template, this.iconSprite, null);
+	}
+}
