@@ -63,7 +63,7 @@ public class AbortConfirmScreen : MonoBehaviour
 
         // While upgrading, the refund is based on the next level's cost and replaces the value
         // above.
-        if (state.Status == (byte)BuildingState.BuildingStatus.Upgrading) {
+        if (state.Status == (byte)BuildingStatus.UPGRADING) {
             BuildingTemplate upgradetemplate = TemplateDB.GetNextLevelBuildingTemplate(state.Template);
             tmp = 0.5f * upgradetemplate.BuildCost;
             refundAmount = Mathf.FloorToInt(tmp);
@@ -73,7 +73,7 @@ public class AbortConfirmScreen : MonoBehaviour
 
         String title = LocalizationDB.GetStringForID(35);
         // Only Constructing gets the first action text; every other status gets the second.
-        if (state.Status == (byte)BuildingState.BuildingStatus.Constructing) {
+        if (state.Status == (byte)BuildingStatus.CONSTRUCTION) {
             title = title.Replace("[ACTION]", LocalizationDB.GetStringForID(37));
         } else {
             title = title.Replace("[ACTION]", LocalizationDB.GetStringForID(36));
@@ -171,10 +171,10 @@ public class AbortConfirmScreen : MonoBehaviour
             StorageFullTextMesh.gameObject.SetActive(true);
         }
         switch (currencyID) {
-            case (int)Currencies.EType.COZY_POINTS:
+            case (int)GameResource.Chicken:
                 curr2Icon.gameObject.SetActive(true);
                 break;
-            case (int)Currencies.EType.GOLD:
+            case (int)GameResource.Gold:
                 curr3Icon.gameObject.SetActive(true);
                 break;
             default:

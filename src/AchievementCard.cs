@@ -74,7 +74,7 @@ public class AchievementCard : MonoBehaviour
 		progressText.text = HumanReadable.StringOfInt((int)currentValue) + "/" + HumanReadable.StringOfInt((int)maxValue);
 
 		// Once the third stage is claimed, the card switches to its completed look.
-		if (achievement.StageStates[2] != (int)Achievements.EStageState.CLAIMED) {
+		if (achievement.StageStates[2] != (int)Achievements.CLAIMEDLOOT) {
 			locaRewardText.text = LocalizationDB.GetStringForID(43);
 			// Stage is 1-based here: Stage 1 reads StageLootJewels[0].
 			amountText.text = achievement.StageLootJewels[achievement.Stage-1].ToString();

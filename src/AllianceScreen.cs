@@ -427,7 +427,7 @@ public class AllianceScreen : MonoBehaviour {
 	void OnCreateBtnClicked()
 	{
 		// No message here when gold is short. Only the name length gets an alert.
-		if (!GameState.PlayerCanAfford (ResourceType.Gold, GameConfiguration.AllianceFoundGold)) {
+		if (!GameState.PlayerCanAfford (GameResource.Gold, GameConfiguration.AllianceFoundGold)) {
 			return;
 		}
 		if (!NameIsValid()) {

@@ -102,8 +102,8 @@ public class BattleLogDetailScreen : MonoBehaviour
 
 	private void OnReplayButtonClicked()
 	{
-        // Replay is ignored unless the game is in battlefield, coop battle or raid mode.
-        if (GameState.ActiveMode != GameMode.BATTLEFIELD && GameState.ActiveMode != GameMode.COOPBATTLE && GameState.ActiveMode != GameMode.RAID)
+        // Replay is ignored unless the game is in build, explore or visit mode.
+        if (GameState.ActiveMode != GameState.BUILDMODE && GameState.ActiveMode != GameState.EXPLOREMODE && GameState.ActiveMode != GameState.VISITMODE)
         {
             Debug.Log("OnReplayButtonClicked NOT");
             return;

@@ -401,12 +401,12 @@ public class BattleManager : MonoBehaviour
 		}
 		
 		// check if we are playing a battle or a _ordinary_ replay
-		if (GameState.ActiveMode == (int)GameMode.REPLAY
+		if (GameState.ActiveMode == (int)GameState.REPLAYMODE
 			&& ReplayManager.IsActive())
 		{
 			// continue
 		}
-		else if (GameState.ActiveMode != (int)GameMode.BATTLE
+		else if (GameState.ActiveMode != (int)GameState.BATTLEMODE
 			|| BattleModeUI.ActiveInstance.HasBattleEnded())
 		{
 			return true;
@@ -542,7 +542,7 @@ public class BattleManager : MonoBehaviour
 		Queue<AgentState> typedAgentStates;
 		foreach (AgentState agentState in agentStates)
 		{
-			if (agentState.Status != (int)AgentState.Statuses.READY)
+			if (agentState.Status != (int)AgentStatus.Ready)
 			{
 				continue;
 			}
@@ -719,7 +719,7 @@ public class BattleManager : MonoBehaviour
 	    	GameObject villager;
 	    	int amount;
 	    	
-	    	if (GameState.ActiveMode == (int)GameMode.PLAYER_BASE_VIEW)
+	    	if (GameState.ActiveMode == (int)GameState.BUILDMODE)
 	    	{
 		    	amount = GameState.PlayerState.Level * 2;
 	    	}
@@ -840,10 +840,10 @@ public class BattleManager : MonoBehaviour
 	/// Agents are created only in the player's base view, or in the opponent's base view for agents
 	/// that are on the ship. In any other mode nothing is instantiated.
 	/// </summary>
-	public void CreateShipAgent(AgentState agentState, GameObject agentPrefab, Vector3 position, bool isOnShip)
+	public void CreateShipAgent(AgentState agentState, GameObject agentPrefab, Vector3 position, bool isOnShip = false)
 	{
-		if (GameState.ActiveMode == (int)GameMode.PLAYER_BASE_VIEW
-			|| (GameState.ActiveMode == (int)GameMode.OPPONENT_BASE_VIEW && isOnShip))
+		if (GameState.ActiveMode == (int)GameState.BUILDMODE
+			|| (GameState.ActiveMode == (int)GameState.SCOUTMODE && isOnShip))
 		{
 			agentState.AgentObject = Instantiate(agentPrefab) as GameObject;
 			agentState.AgentHealth = agentState.AgentObject.GetComponent<Health>();
@@ -895,9 +895,9 @@ public class BattleManager : MonoBehaviour
 	
 	public void CreatePatrollingAgent(AgentState agentState, GameObject agentPrefab)
 	{
-		if (GameState.ActiveMode != (int)GameMode.PLAYER_BASE_VIEW
-			&& GameState.ActiveMode != (int)GameMode.OPPONENT_BASE_VIEW
-			&& GameState.ActiveMode != (int)GameMode.TUTORIAL)
+		if (GameState.ActiveMode != (int)GameState.BUILDMODE
+			&& GameState.ActiveMode != (int)GameState.SCOUTMODE
+			&& GameState.ActiveMode != (int)GameState.BUILDMODE)
 		{
 			return;
 		}
@@ -930,8 +930,8 @@ public class BattleManager : MonoBehaviour
 	
 	public void CreateOffensiveAgent(AgentState agentState, GameObject agentPrefab, Vector3 position)
 	{
-		if (GameState.ActiveMode != (int)GameMode.BATTLE
-			&& GameState.ActiveMode != (int)GameMode.REPLAY)
+		if (GameState.ActiveMode != (int)GameState.BATTLEMODE
+			&& GameState.ActiveMode != (int)GameState.REPLAYMODE)
 		{
 			Debug.LogWarning("Offensive agents can only be created iduring battle (or replay)!");
 			return;
@@ -939,7 +939,7 @@ public class BattleManager : MonoBehaviour
 		
 		// Each deploy destroys one decoration of the same type on the ship, so the ship shows one
 		// fewer of that unit.
-		if (GameState.ActiveMode == (int)GameMode.BATTLE)
+		if (GameState.ActiveMode == (int)GameState.BATTLEMODE)
 		{  
 	  		foreach (GameObject agent in DecoAgentsShip)
 	  		{
@@ -988,8 +988,8 @@ public class BattleManager : MonoBehaviour
 		}
 		else if (agentState.Kind == ProjectileAgent.KIND)
 		{
-			if (GameState.ActiveMode == (int)GameMode.BATTLE
-			|| GameState.ActiveMode == (int)GameMode.REPLAY)
+			if (GameState.ActiveMode == (int)GameState.BATTLEMODE
+			|| GameState.ActiveMode == (int)GameState.REPLAYMODE)
 			{
 				agentState.AgentObject.transform.parent = PrefabLibrary.ActiveInstance.AgentsParent;
 				ProjectileAgent projectileAgent = agentState.AgentObject.GetComponent<ProjectileAgent>();
@@ -1147,8 +1147,8 @@ public class BattleManager : MonoBehaviour
 	
 	private void LateUpdate()
 	{
-		if (GameState.ActiveMode != (int)GameMode.BATTLE
-			&& GameState.ActiveMode != (int)GameMode.REPLAY)
+		if (GameState.ActiveMode != (int)GameState.BATTLEMODE
+			&& GameState.ActiveMode != (int)GameState.REPLAYMODE)
 		{
 			return;
 		}
@@ -1205,7 +1205,7 @@ public class BattleManager : MonoBehaviour
 		
 		
 		// check end game conditions
-		if (GameState.ActiveMode == (int)GameMode.BATTLE)
+		if (GameState.ActiveMode == (int)GameState.BATTLEMODE)
 		{
 			// the conditions
 			if (everythingDestroyed || (readyOffensiveAgents.Count <= 0 && fightingOffensiveAgents.Count <= 0))

@@ -68,8 +68,8 @@ public class BattleMessenger : MonoBehaviour
         // in an outpost battle; otherwise entries wait in the queue.
         if (currentEntry == null && !onDisplay && messages.Count > 0 &&
             WindowManager.numOpenWindows == 0 &&
-            GameState.ActiveMode != (int)GameState.Mode.OUTPOST_BATTLE &&
-            GameState.ActiveMode != (int)GameState.Mode.OUTPOST_LOSS_BATTLE)
+            GameState.ActiveMode != (int)GameState.BATTLEMODE &&
+            GameState.ActiveMode != (int)GameState.REPLAYMODE)
         {
             currentEntry = messages[0];
             messages.RemoveAt(0);

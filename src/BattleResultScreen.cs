@@ -461,7 +461,7 @@ public class BattleResultScreen : MonoBehaviour
 		
 		GameObject.Destroy(gameObject);
 		
-		GameState.SwitchMode((int)GameState.Mode.ENEMY_WORLD);
+		GameState.SwitchMode((int)GameState.EXPLOREMODE);
 	}
 	
 	void OnExitBtnClicked() 
@@ -474,6 +474,6 @@ public class BattleResultScreen : MonoBehaviour
 		
         GameObject.Destroy(gameObject);
         
-        GameState.SwitchMode((int)GameState.Mode.ENEMY_WORLD);
+        GameState.SwitchMode((int)GameState.EXPLOREMODE);
     }
 }

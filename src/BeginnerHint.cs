@@ -20,7 +20,7 @@ public class BeginnerHint : MonoBehaviour
 	{
 		var visible = true;
 		// The build-mode check applies only when onlyInBuildmode is set.
-		if (onlyInBuildmode && GameState.ActiveMode != GameMode.BuildMode) visible = false;
+		if (onlyInBuildmode && GameState.ActiveMode != GameState.BUILDMODE) visible = false;
 		
 		if (tex != null) tex.text = LocalizationDB.GetStringForID(LocalizationDbId);
 		// The hint shows only below levelThreshold; at the default of 4, that means levels 1 to 3.

@@ -1088,7 +1088,7 @@ public class BuildModeUI : MonoBehaviour
 
     private static void DragUpdate(BuildModeUI mode)
     {
-        Vector3 endHitPosition;
+        Vector3 endHitPosition = Vector3.zero;
         // Both hit positions are ground points, so the difference between the previous and the
         // current pointer moves the camera by exactly the ground distance dragged.
         bool endHit = mode.distanceCamera.CanMove() && GeneralHelper.CalculateHitPosition(Input.mousePosition,

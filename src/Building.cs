@@ -111,10 +111,10 @@ public class Building : MonoBehaviour {
         BuildingTemplate nextLevel = TemplateDB.GetNextLevelBuildingTemplate(this._state.Template);
 		// Affordability is computed before any early return, so the flag is fresh even when no
 		// marker is shown; jewel-priced upgrades never count as affordable.
-		this.upgradeAffordable = GameState.PlayerCanAfford(nextLevel.BuildResource, nextLevel.BuildCost, false) && !(nextLevel.BuildResource == (int)ModelInfoItem.EType.jewels);
+		this.upgradeAffordable = GameState.PlayerCanAfford(nextLevel.BuildResource, nextLevel.BuildCost, false) && !(nextLevel.BuildResource == (int)GameResource.Jewels);
 
 		// The last requirement is only needed for the tutorial.
-		if (GameState.ActiveMode != GameMode.PLAYERHOME || this._state.Status != EBuildingStatus.UPGRADED) {
+		if (GameState.ActiveMode != GameState.BUILDMODE || this._state.Status != BuildingStatus.IDLE) {
 			return false;
 		}
 		
@@ -201,7 +201,7 @@ public class Building : MonoBehaviour {
         }
 		
 		// we also need the collectable resource by it's own collect ( aka. any other statue )
-        if (this._state.ResourceAmount > 0 && GameState.ActiveMode == GameMode.BOSS_AREA && this._state.ResourceAmount > 0 && _state.Status != EBuildingStatus.BUILDING && _state.Template.ResourceGenerationPerHour > 0 && _state.Template.Filter.Contains(BuildingFilter.RESOURCE_BIT)) {
+        if (this._state.ResourceAmount > 0 && GameState.ActiveMode == GameState.BATTLEMODE && this._state.ResourceAmount > 0 && _state.Status != BuildingStatus.CONSTRUCTION && _state.Template.ResourceGenerationPerHour > 0 && _state.Template.Filter.Contains(BuildingFilter.RESOURCE_BIT)) {
 			FxHelper.CreateCollectFx(this._state.BuildingObject.transform.localPosition, this._state.Template.ResourceType);
 
 			ResourceCollectTweener.ActiveInstance.CollectResource(this._state.Template.ResourceType, 5, this._state.BuildingObject.transform.localPosition);

@@ -470,25 +470,25 @@ public class BuildingActivityTimer
 
 		if (buildingState != null)
 		{
-			if (buildingState.Status == BuildingStatus.Penalty)
+			if (buildingState.Status == BuildingStatus.UPGRADING)
 			{
-				type = ContextTimerType.ConstructionInvalidated;
+				type = ContextTimer.BUILDINGUPGRADE;
 			}
 			else
 			{
-				type = ContextTimerType.Construction;
+				type = ContextTimer.BUILDINGRAISE;
 			}
 
 			anchor = buildingState.BuildingObject;
 		}
 		else if (agentState != null)
 		{
-			type = ContextTimerType.Training;
+			type = ContextTimer.AGENTHIRE;
 			anchor = GameState.PlayerState.GetBuildingState(agentState.BuildingInstanceID).BuildingObject;
 		}
 		else if (agentUpgrade != null)
 		{
-			type = ContextTimerType.Upgrade;
+			type = ContextTimer.AGENTUPGRADE;
 			anchor = GameState.PlayerState.CampState.BuildingObject;
 		}
 		else
@@ -499,7 +499,7 @@ public class BuildingActivityTimer
 
 		// Don't show if the building is not visible.
 
-		if (anchor == null || remainingSeconds <= 0 || GameState.ActiveMode != Mode.BuildMode)
+		if (anchor == null || remainingSeconds <= 0 || GameState.ActiveMode != GameState.BUILDMODE)
 		{
 			return;
 		}

@@ -74,8 +74,8 @@ public class BuildingFactory {
 			navmeshCut.isDual = true;
 			// In these modes the wall cut stays single rather than dual, so the navmesh is
 			// actually cut down around the walls.
-			if (GameState.ActiveMode == GameMode.KEPLER_ROOM || GameState.ActiveMode == GameMode.PYTHAGORAS_FOG 
-				|| GameState.ActiveMode == GameMode.PYTHAGORAS_ROOM) { // the kepler maze relies on the cutting down of the navmesh
+			if (GameState.ActiveMode == GameState.BUILDMODE || GameState.ActiveMode == GameState.SCOUTMODE 
+				|| GameState.ActiveMode == GameState.VISITMODE) { // the kepler maze relies on the cutting down of the navmesh
 				navmeshCut.isDual = false;
 			}
 		} else {
@@ -98,14 +98,14 @@ public class BuildingFactory {
 		buildingState.BuildingHealth = buildingObject.AddComponent<Health>();
 		
 		Color healthbarColor;
-		if(GameState.ActiveMode == GameMode.ANDROMEDA_FREEPLAY) {
+		if(GameState.ActiveMode == GameState.REPLAYMODE) {
 			healthbarColor = PrefabLibrary.ActiveInstance.ColorHealthbarAllies;
 		} else {
 			healthbarColor = PrefabLibrary.ActiveInstance.ColorHealthbarEnemies;
 		}
 				
 		// Check if we are in build mode or not (must not be for tutorial and andromeda freeplay)
-		buildingState.BuildingHealth.Initialize(template.Health, healthbarColor, GameState.ActiveMode == GameMode.KEPLER_ROOM); // GameMode.KEPLER_ROOM is build mode
+		buildingState.BuildingHealth.Initialize(template.Health, healthbarColor, GameState.ActiveMode == GameState.BUILDMODE);
 
 
 		// Add further special components depending on the template filter bits
@@ -121,6 +121,7 @@ public class BuildingFactory {
 			// This is, if it is no attacking building, a passive building. 
 			UnarmedBuilding unarmedBuilding = buildingObject.AddComponent<UnarmedBuilding>();
 			unarmedBuilding.SetUp(buildingState);
+			buildingState.Kind = UnarmedBuilding.KIND;
 		}
 
 		// Add a range indicator
@@ -213,9 +214,9 @@ public class BuildingFactory {
 	
 	
 	public static void UpdateFillState(BuildingState buildingState) {
-		// Only METAL and CRYSTAL storages show fill levels.
-		if(buildingState.Template.ResourceType != ResourceType.METAL 
-				&& buildingState.Template.ResourceType != ResourceType.CRYSTAL) {
+		// Only gold and chicken storages show fill levels.
+		if(buildingState.Template.ResourceType != GameResource.Gold 
+				&& buildingState.Template.ResourceType != GameResource.Chicken) {
 			return;
 		}
 		
@@ -226,10 +227,10 @@ public class BuildingFactory {
 		string spriteName = null;
 		
 		float gm_sr = 1f;
-		if(GameState.ActiveMode == GameMode.PYTHAGORAS_ROOM) {
+		if(GameState.ActiveMode == GameState.LOOTMODE) {
 			gm_sr = 0.2f;
 		}
-		// The fill ratio uses only 20% of the capacity in PYTHAGORAS_ROOM. For example, 40 units
+		// The fill ratio uses only 20% of the capacity in loot mode. For example, 40 units
 		// with capacity 100 gives 0.4 normally and 2.0 there. A zero capacity yields infinity or
 		// NaN, not an exception.
 		float percFilled = 1f * buildingState.ResourceAmount / (buildingState.Template.ResourceCapacity*gm_sr);
@@ -427,9 +428,10 @@ public class BuildingFactory {
 		
 		ShooterBuilding shooter = buildingObject.AddComponent<ShooterBuilding>();
 		shooter.SetUp(buildingState, turretObject, fxPosition);
+		buildingState.Kind = ShooterBuilding.KIND;
 		// Shooter, spawner and trap behaviours stay disabled while the building is under
 		// construction. Other code must enable them on completion.
-		if(buildingState.Status == BuildingStatus.UNDER_CONSTRUCTION) {
+		if(buildingState.Status == BuildingStatus.CONSTRUCTION) {
 			shooter.enabled = false;
 		}
 	}
@@ -441,7 +443,8 @@ public class BuildingFactory {
 		// SpawnerBuilding. Without one, the SetUp call throws.
 		SpawnerBuilding spawner = buildingObject.GetComponent<SpawnerBuilding>();
 		spawner.SetUp(buildingState);
-		if(buildingState.Status == BuildingStatus.UNDER_CONSTRUCTION) {
+		buildingState.Kind = SpawnerBuilding.KIND;
+		if(buildingState.Status == BuildingStatus.CONSTRUCTION) {
 			spawner.enabled = false;
 		}
 		
@@ -456,7 +459,8 @@ public class BuildingFactory {
 		
 		TrapBuilding trapper = buildingObject.AddComponent<TrapBuilding>();
 		trapper.SetUp(buildingState);
-		if(buildingState.Status == BuildingStatus.UNDER_CONSTRUCTION) {
+		buildingState.Kind = TrapBuilding.KIND;
+		if(buildingState.Status == BuildingStatus.CONSTRUCTION) {
 			trapper.enabled = false;
 		}
 		

@@ -88,7 +88,7 @@ public class BuildingResourceTimer {
 		foreach (BuildingResourceTimer timer in allTimers.Values) {
 			BuildingState state = timer.buildingState;
 
-			if (state.Status == BuildingState.StatusType.TowerBuilding) continue;
+			if (state.Status == BuildingStatus.CONSTRUCTION) continue;
 
 			timer.remainingSeconds -= secondsSinceLastTick;
 			int cap = state.Template.ResourceCapacity;

@@ -43,8 +43,8 @@ public class Bullet : MonoBehaviour
 		
 		if(factor >= 1f)
 		{
-			// no damage sent in tutorial mode
-			if( GameState.ActiveMode != GameState.Mode.TUTORIAL)
+			// no damage sent in replay mode
+			if( GameState.ActiveMode != GameState.REPLAYMODE)
 				target.gameObject.SendMessage("MessageDamage", damageAmount, SendMessageOptions.DontRequireReceiver);
 			
 			Destroy(this.gameObject);

@@ -337,9 +337,9 @@ public class BuyResourceScreen : MonoBehaviour
 	/// Opens the jewel shop . empty as in the general IngameUi Buy in that case
 	/// </summary>
 	private void openJewelShop() {
-	    // iOS buys gems through the browser payment, other platforms through the in-game gem
+	    // The browser method buys gems on the web page, the other methods through the in-game gem
 	    // purchase.
-	    if(GameState.PaymentMethod == PaymentMethod.iOS) {
+	    if(GameState.PaymentMethod == PaymentMethod.Browser) {
             IngameUi.ActiveInstance.openBrowserPayment();
         }
         else {

@@ -24,7 +24,7 @@ public static class CommandProcessor {
     /// emptied. Registering again a callback that was deregistered but not yet cleaned up revives
     /// its existing entry, but only if the parameter is the same.
     /// </summary>
-    public static void RegisterCallback(Type type, CommandCallback callback, UnityEngine.Object parameter) {
+    public static void RegisterCallback(Type type, CommandCallback callback, UnityEngine.Object parameter = null) {
         if (callback == null) {
             Debug.LogWarning("Trying to register an empty callback for " + type + "! Ignoring.");
             return;

@@ -457,7 +457,7 @@ public class ExploreModeUI : MonoBehaviour
 		{
 			mode.selection = null;
 			mode.SwitchToState(State.Idle);
-			GameState.SwitchMode(GameModeType.Build);
+			GameState.SwitchMode(GameState.BUILDMODE);
 		}
 		else
 		{

@@ -213,7 +213,7 @@ public class ForceConfirmScreen : MonoBehaviour
 	/// </summary>
 	void Update() {
 		if (targetAgentUpgrade != null) {
-			if (targetAgentUpgrade.Status == ObjectStatus.COUNTING) {
+			if (targetAgentUpgrade.Status == AgentStatus.UPGRADE_QUEUED) {
 				int durationLeft = BuildingActivityTimer.GetAgentUpgradeTimer().RemainingSeconds;
 				forceCost = Currencies.GetDiscountedJewels(Currencies.ConvertSecondsToJewels(durationLeft));
 				timerTextMesh.text = MasterTimer.GetDescriptiveTimeString(durationLeft);
@@ -278,7 +278,7 @@ public class ForceConfirmScreen : MonoBehaviour
 			} else if (targetAgentUpgrade != null) {
 				// DEFAULT status means the upgrade has not started yet, so it is started as an
 				// instant upgrade; otherwise the running upgrade is completed.
-				if (targetAgentUpgrade.Status == ObjectStatus.DEFAULT) {
+				if (targetAgentUpgrade.Status == AgentStatus.Ready) {
 					BuildModeUI.ActiveInstance.UpgradeAgentType(targetAgentUpgrade, true);
 				} else {
 					BuildModeUI.ActiveInstance.InstantCompleteUpgradeAgentType(targetAgentUpgrade);

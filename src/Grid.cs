@@ -175,7 +175,7 @@ public class Grid : MonoBehaviour
 		foreach (BuildingState state in buildingStates)
 		{
 			// Unbuilt buildings appear only in mode 1.
-			if (GameState.ActiveMode != 1 && state.Status == BuildingStatus.Unbuild)
+			if (GameState.ActiveMode != 1 && state.Status == BuildingStatus.CONSTRUCTION)
 			{
 				continue;
 			}
@@ -218,7 +218,7 @@ public class Grid : MonoBehaviour
 			{
 				BuildingTemplate template = state.Template;
 				
-				if (state.Status == BuildingStatus.Construct)
+				if (state.Status == BuildingStatus.UPGRADING)
 				{
 					template = TemplateDB.GetNextLevelBuildingTemplate(state.Template);
 				}
@@ -247,7 +247,7 @@ public class Grid : MonoBehaviour
 			{
 				BuildingTemplate template = usedShipState.Template;
 				
-				if (usedShipState.Status == BuildingStatus.Construct)
+				if (usedShipState.Status == BuildingStatus.UPGRADING)
 				{
 					template = TemplateDB.GetNextLevelBuildingTemplate(usedShipState.Template);
 				}

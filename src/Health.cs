@@ -180,7 +180,7 @@ public class Health : MonoBehaviour
     public void MessageDamage(float damage)
     {
         // Do not do damage outside of battle mode.
-        if (GameState.ActiveMode != GameMode.BATTLE)
+        if (GameState.ActiveMode != GameState.BATTLEMODE)
         {
             Debug.LogWarning("Damage can only be dealt during battle! Ignoring.");
             return;
@@ -208,7 +208,7 @@ public class Health : MonoBehaviour
         {
             // The value is already clamped to 0..maxValue, which is at most ushort.MaxValue, so
             // the cast cannot overflow.
-            ReplayManager.RecordEvent(replayIndex, ReplayEvent.MetaEventType.HEALTH, (ushort)this.value);
+            ReplayManager.RecordEvent(replayIndex, ReplayEventTypes.Health, (ushort)this.value);
         }
 
         // There was a death!

@@ -210,7 +210,7 @@ public class HireQueue
 				AgentTemplate agentTemplate = agentState.Template;
 				seconds += agentTemplate.TrainingDuration;
 				
-				if (agentTemplate.TrainingResource == Currency.Jewels)
+				if (agentTemplate.TrainingResource == GameResource.Jewels)
 				{
 					Debug.LogWarning("Jewel agent hiring costs should not used to calculate instant hiring costs any more, only the duration should be taken into account!");
 					Debug.Break();

@@ -145,7 +145,7 @@ public class HireScreen : MonoBehaviour
 			timeRemaing = visibleHireQueue.Timer.RemainingSeconds;
 			instantButtonCost = visibleHireQueue.ComputeInstantHireCost();
 		} else if (visibleHireQueue.AgentStates.Count > 0 && visibleHireQueue.Timer == null) {
-			if (visibleHireQueue.CurrentAgentState == null || visibleHireQueue.CurrentAgentState.Status != ObjectStatus.PAUSED) {
+			if (visibleHireQueue.CurrentAgentState == null || visibleHireQueue.CurrentAgentState.Status != AgentStatus.Build) {
 				visibleHireQueue.Update();
 			}
 		}		

@@ -261,7 +261,7 @@ public class IngameUi : MonoBehaviour {
 
     public void updateShopItemCount()
     {
-        if (this.shopItemCount != null && GameState.ActiveMode == GameMode.BuildMode)
+        if (this.shopItemCount != null && GameState.ActiveMode == GameState.BUILDMODE)
         {
             int count = ShopUi.getBuyablesCount(1) + ShopUi.getBuyablesCount(2) + ShopUi.getBuyablesCount(3);
             this.shopItemCount.text = count.ToString();
@@ -514,7 +514,7 @@ public class IngameUi : MonoBehaviour {
     }
 	private void OnShopBtnClicked()
 	{
-		if (GameState.ActiveMode == GameMode.BuildMode)
+		if (GameState.ActiveMode == GameState.BUILDMODE)
 		{
 			shopWindowLayout.gameObject.SetActive(true);
 			shopWindowLayout.gameObject.SendMessage("SetUpShop");
@@ -539,7 +539,7 @@ public class IngameUi : MonoBehaviour {
 			return;
 		}
 		// Refuses to open a second battle menu while one exists or outside scouting mode.
-		if (GameState.ActiveMode != GameMode.ScoutingMode ||
+		if (GameState.ActiveMode != GameState.SCOUTMODE ||
 				BattleMenu.ActiveInstance != null)
 		{
 			Debug.LogWarning("The attack units bar can only be activated in scout mode.");
@@ -574,10 +574,10 @@ public class IngameUi : MonoBehaviour {
         // twice.
         StartCoroutine(PauseTravelButton());
         
-        if (GameState.ActiveMode == GameMode.BuildMode ||
-				GameState.ActiveMode == GameMode.ScoutingMode)
+        if (GameState.ActiveMode == GameState.BUILDMODE ||
+				GameState.ActiveMode == GameState.SCOUTMODE)
 		{
-		    GameState.SwitchMode(GameMode.ExploreMode);
+		    GameState.SwitchMode(GameState.EXPLOREMODE);
         	travelBtnWorldmap.SetActive(true);
         	travelBtnBattle.SetActive(false);
         	travelBtnHome.SetActive(false);
@@ -585,7 +585,7 @@ public class IngameUi : MonoBehaviour {
             SetShopButtonEnabled(false);
 		}
         
-        else if (GameState.ActiveMode == GameMode.BattleMode)
+        else if (GameState.ActiveMode == GameState.BATTLEMODE)
  		{
             // Leaving a running battle needs confirmation; endBattle runs only if the player
             // confirms.
@@ -595,12 +595,12 @@ public class IngameUi : MonoBehaviour {
 		}
         
         //destroy replay
-        else if (GameState.ActiveMode == GameMode.ReplayMode)
+        else if (GameState.ActiveMode == GameState.REPLAYMODE)
  		{
         	// send message to inform playOver control
 			ReplayManager.OnPlaybackStop -= new Action(this.ShowReplayEndScreen);
 			ReplayManager.PlaybackStop();
-			GameState.SwitchMode(GameMode.BuildMode);
+			GameState.SwitchMode(GameState.BUILDMODE);
         	travelBtnWorldmap.SetActive(false);
         	travelBtnBattle.SetActive(false);
         	travelBtnHome.SetActive(true);
@@ -611,7 +611,7 @@ public class IngameUi : MonoBehaviour {
 		
 		else
 		{
-			GameState.SwitchMode(GameMode.BuildMode);
+			GameState.SwitchMode(GameState.BUILDMODE);
         	travelBtnWorldmap.SetActive(false);
         	travelBtnBattle.SetActive(false);
         	travelBtnHome.SetActive(true);
@@ -1111,13 +1111,13 @@ public class IngameUi : MonoBehaviour {
 					visitCommand.loot.gold);
             Debug.Log("+++++++++ VisitCallback: gold: " + visitCommand.loot.gold);
             Debug.Log("+++++++++ VisitCallback: chicks: " + visitCommand.loot.chicken);
-			GameState.SwitchMode(GameMode.ScoutingMode);
+			GameState.SwitchMode(GameState.SCOUTMODE);
 			Debug.Log("Server has accepted the scouting of the island with snapshot ID "
 					+ visitCommand.island.snapshotRef + ".");
 		}
 		else
 		{
-			GameState.SwitchMode(GameMode.VisitorMode);
+			GameState.SwitchMode(GameState.VISITMODE);
 			PlayerDetailScreen.UnblockVisiting();
 			Debug.Log("Server has accepted the visiting of the island with snapshot ID "
 					+ visitCommand.island.snapshotRef + ".");

@@ -128,9 +128,9 @@ public class IslandWorldMap : MonoBehaviour
 		
 		if (ownerID == GameState.PlayerState.UserID)
 		{
-			typeResJewels.SetActive(template.ResourceType == ResourceTypeHelper.Jewels);
-			typeResChicken.SetActive(template.ResourceType == ResourceTypeHelper.Chicken);
-			typeResGold.SetActive(template.ResourceType == ResourceTypeHelper.Gold);
+			typeResJewels.SetActive(template.ResourceType == GameResource.Jewels);
+			typeResChicken.SetActive(template.ResourceType == GameResource.Chicken);
+			typeResGold.SetActive(template.ResourceType == GameResource.Gold);
 			
 			typeOccupied.SetActive(false);
 			typeOutOfRange.SetActive(false);

@@ -31,7 +31,7 @@ public class JewelPackCard : MonoBehaviour
     public void SetUp(int shopItemIndex, string amountJewels, PurchasableItem item)
     {
         this.item = item;
-        jewelAmountText.text = amountJewels + " " + Currencies.GetLocalization(Currency.Gems);
+        jewelAmountText.text = amountJewels + " " + Currencies.GetLocalization(GameResource.Jewels);
         // The price is shown with two decimals, for example 4.99 followed by the ISO currency
         // code.
         costText.text = this.item.priceInLocalCurrency.ToString("f2") + " " + this.item.isoCurrencySymbol;

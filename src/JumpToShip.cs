@@ -49,7 +49,7 @@ public class JumpToShip : MonoBehaviour
 
         // Outside replay mode the jump is skipped: the object snaps to the end of the arc and is
         // removed.
-        if (progress > 1.0f || progress < 0 || GameState.ActiveMode != GameMode.REPLAY)
+        if (progress > 1.0f || progress < 0 || GameState.ActiveMode != GameState.REPLAYMODE)
         {
             // Forced to 1 even in reverse, so the final position is always the ship.
             progress = 1.0f;

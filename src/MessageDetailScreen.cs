@@ -62,7 +62,7 @@ public class MessageDetailScreen : MonoBehaviour
     {
         // Any type other than a clan invitation is handled as a join request to the player's
         // alliance.
-        if(entry.Type == (int)MessageEntry.MessageType.PLAYER_INVITE_TO_CLAN){
+        if(entry.Type == (int)MessageDAO.MSG_TYPE_CLAN_INVITE){
             PlayerAlliance.DenyInviteRequest(entry.ClanRef);
 
         }else{
@@ -75,7 +75,7 @@ public class MessageDetailScreen : MonoBehaviour
 
     void OnAcceptBtnClicked()
     {
-        if(entry.Type == (int)MessageEntry.MessageType.PLAYER_INVITE_TO_CLAN){
+        if(entry.Type == (int)MessageDAO.MSG_TYPE_CLAN_INVITE){
 
             //CLAN INVITATION ACCEPTED
             if(GameState.PlayerState.AllianceCaveState.Template.Level < 2){
@@ -128,7 +128,7 @@ public class MessageDetailScreen : MonoBehaviour
 
         // Join requests and granted invites load the author's profile. The visit button then
         // depends on that reply.
-        if(entry.Type == (int)MessageEntry.MessageType.PLAYER_JOIN_REQUEST || entry.Type == (int)MessageEntry.MessageType.INVITE_REQUEST_GRANTED){
+        if(entry.Type == (int)MessageDAO.MSG_TYPE_CLAN_REQUEST || entry.Type == (int)MessageDAO.MSG_TYPE_CLAN_JOIN){
             CommandProcessor.RegisterCallback(typeof(ClientCmdUserInfoResp), PlayerInfoCallback);
             CommandQueue.PushToServer(new ServerCmdUserInfo(entry.AuthorRef, entry.AuthorPID, entry.AuthorServerRef));
             needsCallbackDeregister = true;
@@ -139,7 +139,7 @@ public class MessageDetailScreen : MonoBehaviour
 
         switch (entry.Type)
         {
-            case (int)MessageEntry.MessageType.PLAYER_INVITE_TO_CLAN:
+            case (int)MessageDAO.MSG_TYPE_CLAN_INVITE:
                 DescriptionText.text = LocalizationDB.GetStringForID(183);
                 LabelNameTextMesh.text = LocalizationDB.GetStringForID(109);
                 acceptButtonLabel.text = LocalizationDB.GetStringForID(188);
@@ -152,10 +152,10 @@ public class MessageDetailScreen : MonoBehaviour
                 acceptButton.gameObject.SetActive(PlayerAlliance.AllianceID == 0);
                 getAllianceDetails(this.entry.ClanRef);
                 break;
-            case (int)MessageEntry.MessageType.INVITE_REQUEST_GRANTED:
+            case (int)MessageDAO.MSG_TYPE_CLAN_JOIN:
                 DescriptionText.text = LocalizationDB.GetStringForID(181);
                 break;
-            case (int)MessageEntry.MessageType.PLAYER_JOIN_REQUEST:
+            case (int)MessageDAO.MSG_TYPE_CLAN_REQUEST:
                 DescriptionText.text = LocalizationDB.GetStringForID(182);
                 // Only members with a rank below 3 may accept or deny join requests.
                 acceptButton.gameObject.SetActive(PlayerAlliance.AllianceID != 0 && PlayerAlliance.PlayerRank < 3);
@@ -188,7 +188,7 @@ public class MessageDetailScreen : MonoBehaviour
         visitButton.gameObject.SetActive(userDAO.id == GameState.PlayerState.UserID ? false : true);
 
         // A granted invite is only informational, so accept and deny are hidden.
-        if(entry.Type == (int)MessageEntry.MessageType.INVITE_REQUEST_GRANTED){
+        if(entry.Type == (int)MessageDAO.MSG_TYPE_CLAN_JOIN){
             acceptButton.gameObject.SetActive(false);
             denyButton.gameObject.SetActive(false);
         }
@@ -210,7 +210,7 @@ public class MessageDetailScreen : MonoBehaviour
         
         // Passing -1 for both values clears any opponent snapshot before the island visit.
         GameState.SetOpponentSnapshotID(-1, -1);
-        CommandQueue.PushToServer(new ServerCmdIslandVisit(false, -1, state.UserID, state.PortalID, state.ServerRef));
+        CommandQueue.PushToServer(new ServerCmdIslandVisit(false, -1, state.UserID, state.PortalID, state.ServerRef, -1));
 
         OnCloseBtnClicked();
         ChatScreen.ActiveInstance.close(true);

@@ -123,7 +123,7 @@ public class MobilePortalScreen : MonoBehaviour {
     /// </summary>
     private void OnDeleteButtonClicked() {
         ConfirmScreen cs = ConfirmScreen.create();
-        cs.Setup(LocalizationDB.GetStringForID(371), ConfirmScreen.ButtonLayouts.OKOnly, ScreenTypes.Modal, false, true, LocalizationDB.GetStringForID(370));
+        cs.Setup(LocalizationDB.GetStringForID(371), 0, 0, false, true, LocalizationDB.GetStringForID(370));
         cs.ExecuteConfirmCallback = doDeleteAccount;
     }
 
@@ -296,7 +296,7 @@ public class MobilePortalScreen : MonoBehaviour {
                 GameState.PlayerState.PortalID = cmd.portalId;
 
                 ConfirmScreen cs = ConfirmScreen.create();
-                cs.Setup(LocalizationDB.GetStringForID(369).Replace("[USERNAME]", cmd.username), ConfirmScreen.ButtonLayouts.OKOnly, ScreenTypes.Modal, false, false, string.Empty);
+                cs.Setup(LocalizationDB.GetStringForID(369).Replace("[USERNAME]", cmd.username), 0, 0, false, false, string.Empty);
             }
         } else if (cmd.errorCode == 1) {
             ScreenMuter.hide();

@@ -54,8 +54,8 @@ public class Mortar : MonoBehaviour
 		if(radius <= 0)
 		{
 			// damage to buildings
-			// no damage sent in tutorial mode
-			if( GameState.ActiveMode != GameState.Mode.TUTORIAL)
+			// no damage sent in replay mode
+			if( GameState.ActiveMode != GameState.REPLAYMODE)
 			{
 				float splashRadius = buildingState.Template.AttackSplashRadius;
 				
@@ -86,7 +86,7 @@ public class Mortar : MonoBehaviour
 		}
 		else if(agentState.Template.DamageAmount > 0)
 		{
-			if( GameState.ActiveMode != GameState.Mode.TUTORIAL)
+			if( GameState.ActiveMode != GameState.REPLAYMODE)
 			{
 				float splashRadius = agentState.Template.AttackSplashRadius;
 				
@@ -115,8 +115,8 @@ public class Mortar : MonoBehaviour
 		}
 		else if(agentState.Template.DamageAmount < 0)
 		{
-			// no damage sent in tutorial mode
-			if( GameState.ActiveMode != GameState.Mode.TUTORIAL)
+			// no damage sent in replay mode
+			if( GameState.ActiveMode != GameState.REPLAYMODE)
 			{
 				float splashRadius = agentState.Template.AttackSplashRadius;
 				

@@ -44,7 +44,7 @@ public class ProjectileAgent : MonoBehaviour
         this.interpolationFactor = 0;
         this.isLaunched = true;
 
-        ReplayManager.RecordEvent(this.agentState.ReplayIndex, ReplayEvent.MetaEventType.MOVE, GeneralHelper.ComputeQuantizedWorldIndex(this.startPosition));
+        ReplayManager.RecordEvent(this.agentState.ReplayIndex, ReplayEventTypes.Move, GeneralHelper.ComputeQuantizedWorldIndex(this.startPosition));
 
         SoundHelper.playBuildingAttackSound(GameState.OpponentState.ShipState.BuildingObject, GameState.PlayerState.ShipState.Template.TypeID);
     }
@@ -75,10 +75,10 @@ public class ProjectileAgent : MonoBehaviour
         this.Explode();
 
         // Only in battle mode will missiles be despawned via messages... and in replay.
-        if (GameState.ActiveMode == GameMode.BATTLE)
+        if (GameState.ActiveMode == GameState.BATTLEMODE)
         {
             // Erase the main body.
-            ReplayManager.RecordEvent(this.agentState.ReplayIndex, ReplayEvent.MetaEventType.MOVE, GeneralHelper.ComputeQuantizedWorldIndex(this.endPosition));
+            ReplayManager.RecordEvent(this.agentState.ReplayIndex, ReplayEventTypes.Move, GeneralHelper.ComputeQuantizedWorldIndex(this.endPosition));
             this.MessageDespawn();
             
         }
@@ -105,7 +105,7 @@ public class ProjectileAgent : MonoBehaviour
         BattleManager.GetBuildingsInRange(position, radius, buildings, targetBuildings);
         BattleManager.GetAgentsInRange(position, radius, agents, targetAgents);
 
-        BattleManager.ApplyDamage(isAttacker: true, damage: this.agentState.Template.DamageAmount, priorityMultiplier: this.agentState.Template.PriorityDamageMultiplier, priority: this.agentState.Template.Priority, affectedBuildings: targetBuildings, affectedAgents: targetAgents);
+        BattleManager.ApplyDamage(isDefensive: false, damageAmount: this.agentState.Template.DamageAmount, priorityDamageMultiplier: this.agentState.Template.PriorityDamageMultiplier, priority: this.agentState.Template.Priority, targetBuildings: targetBuildings, targetAgents: targetAgents);
     }
 
     /**
@@ -131,9 +131,9 @@ public class ProjectileAgent : MonoBehaviour
         
         }
 
-        if (GameState.ActiveMode == GameMode.BATTLE)
+        if (GameState.ActiveMode == GameState.BATTLEMODE)
         {
-            ReplayManager.RecordEvent(this.agentState.ReplayIndex, ReplayEvent.MetaEventType.DESPAWN, GeneralHelper.ComputeQuantizedWorldIndex(this.agentState.AgentObject.transform.position));
+            ReplayManager.RecordEvent(this.agentState.ReplayIndex, ReplayEventTypes.Despawn, GeneralHelper.ComputeQuantizedWorldIndex(this.agentState.AgentObject.transform.position));
         }
 
         // The explosion Fx sit 2 units above the planned target, not where the projectile ended

@@ -53,8 +53,8 @@ public class RangeDamage : MonoBehaviour
 	/// </summary>
 	void OnTriggerEnter(Collider hitTarget)
 	{
-		// no damage sent in tutorial mode
-		if( GameState.ActiveMode == GameState.Mode.TUTORIAL)
+		// no damage sent in replay mode
+		if( GameState.ActiveMode == GameState.REPLAYMODE)
 						return;
 
 		if(hitTarget.gameObject.tag == "Agent")

@@ -220,7 +220,7 @@ public class ReplayTrackPlayer {
                     }
 
                     break;
-                case ReplayEventTypes.LongWait:
+                case ReplayEventTypes.TimingGap:
                     // We do not use these events as of now.
                     break;
                 default:

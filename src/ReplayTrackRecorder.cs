@@ -2,7 +2,7 @@ using UnityEngine;
 
 /// <summary>
 /// Records one entity's events into a ReplayTrack. Each entry stores the ticks waited since the
-/// previous entry in one byte, and longer waits are split off into LongWait entries.
+/// previous entry in one byte, and longer waits are split off into TimingGap entries.
 /// </summary>
 public class ReplayTrackRecorder {
     // Tick counter for keeping track of the time-space continum.
@@ -70,7 +70,7 @@ public class ReplayTrackRecorder {
             byte longTick = (byte)(255 & (ticksUntilNextEvent / 256));
             ticksUntilNextEvent -= (longTick * 256u);
 
-            track.RecordEvent(ReplayEventTypes.LongWait, longTick, 0);
+            track.RecordEvent(ReplayEventTypes.TimingGap, longTick, 0);
         }
 
         // The remainder fits, do just as initially planned.
@@ -148,7 +148,7 @@ public class ReplayTrackRecorder {
                 case ReplayEventTypes.Move:
                     DebugLogger.AddLine("Entity #" + track.EntityIndex + " moves to position #" + eventValue + " in tick " + ReplayManager.TickCount + " (encoded wait ticks: " + replayEvent.TicksToWait + ")");
                     break;
-                case ReplayEventTypes.LongWait:
+                case ReplayEventTypes.TimingGap:
                     break;
                 default:
                     Debug.LogWarning("Cannot process invalid event type ID " + eventType + " for entity #" + track.EntityIndex + "! Stopping corrupt replay.");

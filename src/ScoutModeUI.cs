@@ -176,7 +176,7 @@ public class ScoutModeUI : UnityEngine.MonoBehaviour
         else if (response.errorCode == -1) {
             BattleManager.ActiveInstance.InitalizeBattle(battleReference, response.seed);
 
-            GameState.SwitchMode(CurrentMode.Fight);
+            GameState.SwitchMode(GameState.BATTLEMODE);
 
             BattleTimer.ActiveInstance.DisplayCounter(duration);
 

@@ -93,7 +93,7 @@ public class ShipSlotCounter : MonoBehaviour {
 
     // Update is called once per frame
     void Update () {
-        if(GameState.ActiveMode == GameState.ModeEnum.BATTLE) {
+        if(GameState.ActiveMode == GameState.BATTLEMODE) {
             int offenders = BattleManager.ActiveInstance.GetReadyOffensiveAgentCount();
             int totalAgents = GameState.PlayerState.BattleAgentStates.Count;
 
@@ -125,11 +125,11 @@ public class ShipSlotCounter : MonoBehaviour {
           return;
         }
 
-        // When agents are added in tutorial mode the display is left unchanged; lastCount is not
+        // When agents are added in battle or replay mode the display is left unchanged; lastCount is not
         // updated either, so the check runs again each frame.
         if(lastCount < newCount) {
-            if(GameState.ActiveMode == GameState.ModeEnum.BATTLE || GameState.ActiveMode == GameState.ModeEnum.TUTORIAL) {
-                // no new cannons in battle/tutorial
+            if(GameState.ActiveMode == GameState.BATTLEMODE || GameState.ActiveMode == GameState.REPLAYMODE) {
+                // no new cannons in battle/replay
                 return;
             }
         }
@@ -150,7 +150,7 @@ public class ShipSlotCounter : MonoBehaviour {
     /// </summary>
     void OnButtClicked() {
         // Do not allow the player to open infopanes in BattleMode
-        if(GameState.ActiveMode == GameState.ModeEnum.BATTLE) {
+        if(GameState.ActiveMode == GameState.BATTLEMODE) {
             return;
         }
         BuildingState shipState = Grid.ActiveInstance.ShipState;

@@ -164,12 +164,12 @@ public class ShooterBuilding : MonoBehaviour
 		}
 
 		// Exiting aim state
-		if(GameState.ActiveMode == GameMode.PLAY && 
+		if(GameState.ActiveMode == GameState.BATTLEMODE && 
 		   currentState == State.Aim && state != State.Aim) {
 			// Leaving aim records the current look direction as a point two units ahead, so the
 			// replay can rebuild the turn.
 			Vector3 target = transform.position + Quaternion.Euler(0, lookInterpolationAngle, 0) * (Vector3.forward * 2.0f);
-			ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventBuildingStartAiming, GeneralHelper.ComputeQuantizedWorldIndex(target));
+			ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Move, GeneralHelper.ComputeQuantizedWorldIndex(target));
 		}
 
 		switch (state) {
@@ -183,9 +183,9 @@ public class ShooterBuilding : MonoBehaviour
 			// in ProcessAim.
 			lookInterpolationDuration = AimAtTargetDuration;
 
-			if(GameState.ActiveMode == GameMode.PLAY) {
+			if(GameState.ActiveMode == GameState.BATTLEMODE) {
 				Vector3 target = transform.position + Quaternion.Euler(0, lookInterpolationAngle, 0) * (Vector3.forward * 2.0f);
-				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventBuildingStartAiming, GeneralHelper.ComputeQuantizedWorldIndex(target));
+				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Move, GeneralHelper.ComputeQuantizedWorldIndex(target));
 			}
 			break;
 
@@ -318,8 +318,8 @@ public class ShooterBuilding : MonoBehaviour
 	{
 		// Replay event and destruction happen only when the battle manager accepts the despawn.
 		if(BattleManager.ActiveInstance.BuildingDespawn(buildingState)) {
-			if(GameState.ActiveMode == GameMode.PLAY) {
-				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventHideHealthBar, 
+			if(GameState.ActiveMode == GameState.BATTLEMODE) {
+				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Despawn, 
 				                          GeneralHelper.ComputeQuantizedWorldIndex(buildingState.BuildingObject.transform.position));
 			}
 
@@ -362,8 +362,8 @@ public class ShooterBuilding : MonoBehaviour
 
 		if (this.archer != null)
 			this.archer.PlayShootAnimation(true);
-		if(GameState.ActiveMode == GameMode.PLAY) {
-			ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventAgentAttack, 
+		if(GameState.ActiveMode == GameState.BATTLEMODE) {
+			ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Act, 
 			                          GeneralHelper.ComputeQuantizedWorldIndex(target.transform.position));
 		}
 		SoundHelper.playBuildingAttackSound(transform.parent.gameObject, buildingState.Template.TypeID);

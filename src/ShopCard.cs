@@ -132,13 +132,13 @@ public class ShopCard : MonoBehaviour {
         titleText.color = itemColor;
         this.template = template;
         switch(this.template.BuildResource) {            
-            case ResourceTypeIDs.COIN:
+            case GameResource.Gold:
                 currency1Sprite.gameObject.SetActive(true);
                 break;
-            case ResourceTypeIDs.OIL:
+            case GameResource.Chicken:
                 currency2Sprite.gameObject.SetActive(true);
                 break;
-            case ResourceTypeIDs.JEWEL:
+            case GameResource.Jewels:
                 currency3Sprite.gameObject.SetActive(true);
                 break;
             default:

@@ -35,7 +35,7 @@ public class SmallAgentCard : MonoBehaviour
 			
 			// Checks at most every half second. An agent counts as cancelable only with strictly
 			// more than the configured minimum seconds left and no aborted hire.
-			if (remainingHireTime > minimumRemainingTimeForCancel && agentState.Status != AgentStatus.HireAborted) {
+			if (remainingHireTime > minimumRemainingTimeForCancel && agentState.Status != AgentStatus.Build) {
 				isCancelable = true;
 				break;
 			}

@@ -155,8 +155,8 @@ public static class SoundHelper
 			return; 
 
 		// make priests sound similar to soldiers
-		if( agentID == (int)AgentsDefinitions.ID.PRIEST)
-			agentID = (int)AgentsDefinitions.ID.SOLDIER;
+		if( agentID == (int)SpecialIDsTable.ActiveInstance.PriestessTypeID)
+			agentID = (int)SpecialIDsTable.ActiveInstance.GruntTypeID;
 
 		float agentVolume = 1f;
 		float adjust = 0.4f;
@@ -177,7 +177,7 @@ public static class SoundHelper
 						agentID = (int)AgentsDefinitions.ID.BONEY;
 				} else if (agentID == (int)AgentsDefinitions.ID_ENEMY.GRAAL_SCOUT) {
 						agentVolume = adjust;
-						agentID = (int)AgentsDefinitions.ID.SOLDIER;
+						agentID = (int)SpecialIDsTable.ActiveInstance.GruntTypeID;
 				}
 								                       
 
@@ -186,9 +186,9 @@ public static class SoundHelper
 			if( agentID == (int)AgentsDefinitions.ID.BONEY || agentID == (int)AgentsDefinitions.ID.MARSH 
 			  || agentID == (int)AgentsDefinitions.ID.SHAMAN
 			   )
-				agentID = (int)AgentsDefinitions.ID.SOLDIER;
+				agentID = (int)SpecialIDsTable.ActiveInstance.GruntTypeID;
 			else if( agentID == (int)AgentsDefinitions.ID.GIANT)
-				agentID = (int)AgentsDefinitions.ID.CAPTAIN;
+				agentID = (int)SpecialIDsTable.ActiveInstance.HeroTypeID;
 			// Attack sounds always play at full volume, even for the enemy variants that were
 			// turned down above.
 			agentVolume = 1f;
@@ -235,12 +235,12 @@ public static class SoundHelper
 		float adjustedPercentOptimal = 0.3f;
 		string soundGroup = "work_pickaxe";
 		
-		if (resourceID == (int)ResourceDefinitions.ID.STONE) {
+		if (resourceID == (int)GameResource.Chicken) {
 			soundGroup = "work_roaster"; 
 			adjustedPercentOptimal = 0.1f;
 		}
 		
-		if (resourceID == (int)ResourceDefinitions.ID.GOLD) {
+		if (resourceID == (int)GameResource.Gold) {
 			soundGroup = "work_goldmine";
 			adjustedPercentOptimal = 0.15f; 
 		}
@@ -308,7 +308,7 @@ public static class SoundHelper
 
 		// lighthouse uses a captain's sound
 		if (bldgID == (int)BuildingDefinitions.ID_WAVE.LIGHHOUSE) {
-		        playAgentSound (bldgObj,  (int)AgentsDefinitions.ID.CAPTAIN, "yeah", true);
+		        playAgentSound (bldgObj,  (int)SpecialIDsTable.ActiveInstance.HeroTypeID, "yeah", true);
 			return;
 		}
 

@@ -181,7 +181,7 @@ public class SpawnerBuilding : MonoBehaviour
 		}
 
 		// Outside play mode the spawner keeps its target but never emits.
-		if (GameState.ActiveMode != GameMode.PLAY)
+		if (GameState.ActiveMode != GameState.BATTLEMODE)
 			return;
 
 		if (attackDelay <= 0.0f) {
@@ -192,8 +192,8 @@ public class SpawnerBuilding : MonoBehaviour
 	private void ProcessDespawn()
 	{
 		if(BattleManager.ActiveInstance.BuildingDespawn(buildingState)) {
-			if (GameState.ActiveMode == GameMode.PLAY) {
-				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventHideHealthBar, 
+			if (GameState.ActiveMode == GameState.BATTLEMODE) {
+				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Despawn, 
 				                          GeneralHelper.ComputeQuantizedWorldIndex(buildingState.BuildingObject.transform.position));
 			}
 
@@ -215,7 +215,7 @@ public class SpawnerBuilding : MonoBehaviour
 		// Position is quantized before use so the live spawn matches the point stored in the
 		// replay.
 		Vector3 position = GeneralHelper.ComputeQuantizedWorldPosition(transform.position);
-		ReplayManager.RecordEvent(state.ReplayIndex, ReplayManager.EventAgentCreate, 
+		ReplayManager.RecordEvent(state.ReplayIndex, ReplayEventTypes.Spawn, 
 		                          GeneralHelper.ComputeQuantizedWorldIndex(position));
 
 		switch (Type) {

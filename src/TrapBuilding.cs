@@ -138,7 +138,7 @@ public class TrapBuilding : MonoBehaviour
 		collider.enabled = false;
 
 		// Outside play mode the trap stays in place and goes back to idle.
-		if(GameState.ActiveMode == GameMode.PLAY)
+		if(GameState.ActiveMode == GameState.BATTLEMODE)
 			SwitchState(State.Despawn);
 		else
 			SwitchState(State.Idle);
@@ -147,8 +147,8 @@ public class TrapBuilding : MonoBehaviour
 	private void ProcessDespawn()
 	{
 		if(BattleManager.ActiveInstance.BuildingDespawn(buildingState)) {
-			if(GameState.ActiveMode == GameMode.PLAY) {
-				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventHideHealthBar, 
+			if(GameState.ActiveMode == GameState.BATTLEMODE) {
+				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Despawn, 
 				                          GeneralHelper.ComputeQuantizedWorldIndex(buildingState.BuildingObject.transform.position));
 			}
 

@@ -73,8 +73,8 @@ public class UnarmedBuilding : MonoBehaviour
 	private void ProcessDespawn()
 	{
 		if(BattleManager.ActiveInstance.BuildingDespawn(buildingState)) {
-			if(GameState.ActiveMode == GameMode.PLAY) {
-				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayManager.EventHideHealthBar, 
+			if(GameState.ActiveMode == GameState.BATTLEMODE) {
+				ReplayManager.RecordEvent(buildingState.ReplayIndex, ReplayEventTypes.Despawn, 
 				                          GeneralHelper.ComputeQuantizedWorldIndex(buildingState.BuildingObject.transform.position));
 			}
 

@@ -557,7 +557,7 @@ public class UserState
 
 	public void ShowTimers()
 	{
-		if (GameState.ActiveMode != GameMode.Build)
+		if (GameState.ActiveMode != GameState.BUILDMODE)
 		{
 			Debug.LogWarning("Timers can only be shown in build mode! Ignoring.");
 			return;
@@ -859,7 +859,7 @@ public class UserState
 			buildingState.Workers = buildingWorkers[index];
 		}
 		// show new Workers in unity after situations where a worker has died/been hired
-		if (GameState.ActiveMode == GameMode.Build)
+		if (GameState.ActiveMode == GameState.BUILDMODE)
 		{
 			for (var index = 0; index < buildingIDs.Length; index++)
 			{

@@ -52,9 +52,9 @@ public class VillagerMover : CustomNavAgent {
 		
 			this.originalY = Model.transform.position.y;
 			
-			// Wall jumping is turned off in boss and raid modes; elsewhere villagers climb walls
+			// Wall jumping is turned off in scout, battle and replay modes; elsewhere villagers climb walls
 			// through the trigger handlers.
-			if (GameState.ActiveMode == GameMode.BOSS_AREA || GameState.ActiveMode == GameMode.BOSSEVENT || GameState.ActiveMode == GameMode.RAID) {
+			if (GameState.ActiveMode == GameState.SCOUTMODE || GameState.ActiveMode == GameState.BATTLEMODE || GameState.ActiveMode == GameState.REPLAYMODE) {
 				this.canjump = false;
 			}
 			else {
@@ -188,7 +188,7 @@ public class VillagerMover : CustomNavAgent {
 		case EVillagerState.RunAway:
 			break;
 		case EVillagerState.Die:
-			SoundHelper.playAgentSound(gameObject, (int)AgentState.ESoundType.Death, "die", true);
+			SoundHelper.playAgentSound(gameObject, (int)SpecialIDsTable.ActiveInstance.GruntTypeID, "die", true);
 			// Destroy takes effect at the end of the frame, so currentState is still set to Die
 			// below.
 			Destroy(gameObject);
@@ -227,7 +227,7 @@ public class VillagerMover : CustomNavAgent {
 	}
 	
 	public void RunAway() {
-		if (GameState.ActiveMode == GameMode.BOSSEVENT) {
+		if (GameState.ActiveMode == GameState.BATTLEMODE) {
 			Start();
 		}
 		// The flee target is the opponent's home base; speed is multiplied on every call, so
@@ -257,14 +257,14 @@ public class VillagerMover : CustomNavAgent {
 		
 		// About one target change in five plays the "yeah" sound.
 		if (UnityEngine.Random.value < 0.2f) {
-			SoundHelper.playAgentSound(gameObject, (int)AgentState.ESoundType.Attack, "yeah", false);
+			SoundHelper.playAgentSound(gameObject, (int)SpecialIDsTable.ActiveInstance.GruntTypeID, "yeah", false);
 		}
 		
 		this.UpdatePath();
 	}
 	
 	public void TakeDamage() {
-		SoundHelper.playAgentSound(gameObject, (int)AgentState.ESoundType.Death, "pain", true);
+		SoundHelper.playAgentSound(gameObject, (int)SpecialIDsTable.ActiveInstance.GruntTypeID, "pain", true);
 	}
 
 	public void MessageDespawn() {

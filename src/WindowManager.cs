@@ -21,7 +21,7 @@ public class WindowManager {
 		numOpenWindows++;
 		winList.Add (win);
 
-		if (GameState.ActiveMode == GameState.Mode.BUILD && !keepBuildmodState) {
+		if (GameState.ActiveMode == GameState.BUILDMODE && !keepBuildmodState) {
 			BuildModeUI.ActiveInstance.SetEnabled (false);
 		}
 
@@ -35,7 +35,7 @@ public class WindowManager {
 		// Restoring only when the last window closes lets windows stack without the build UI
 		// flickering back.
 		if (numOpenWindows == 1) {
-			if (GameState.ActiveMode == GameState.Mode.BUILD && BuildModeUI.ActiveInstance != null && !keepBuildmodState) {
+			if (GameState.ActiveMode == GameState.BUILDMODE && BuildModeUI.ActiveInstance != null && !keepBuildmodState) {
 				BuildModeUI.ActiveInstance.SetEnabled (true);
 			}
 			if (IngameUi.ActiveInstance != null) {

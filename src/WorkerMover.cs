@@ -112,7 +112,7 @@ public class WorkerMover: MonoBehaviour {
 			duration = 0;
 			break;
 		case EWorkerState.Die:
-			SoundHelper.playAgentSound(gameObject, (int)AgentState.ESoundType.Death, "die", true);
+			SoundHelper.playAgentSound(gameObject, (int)SpecialIDsTable.ActiveInstance.GruntTypeID, "die", true);
 			Destroy(gameObject);
 			break;
 		default:
@@ -137,7 +137,7 @@ public class WorkerMover: MonoBehaviour {
 	}
 		
 	public void TakeDamage() {
-		SoundHelper.playAgentSound(gameObject, (int)AgentState.ESoundType.Death, "pain", true);
+		SoundHelper.playAgentSound(gameObject, (int)SpecialIDsTable.ActiveInstance.GruntTypeID, "pain", true);
 	}
 	
 	public void MessageDespawn() {

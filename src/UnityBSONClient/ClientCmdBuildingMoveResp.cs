@@ -1,0 +1,27 @@
+using Kernys.Bson;
+
+namespace UnityBSONClient
+{
+	/// <summary>
+	/// Reply to moving a building: the building at its new position.
+	/// </summary>
+	public class ClientCmdBuildingMoveResp : BaseClientCmd
+	{
+		public BuildingDAO building;
+
+		public ClientCmdBuildingMoveResp()
+		{
+		}
+
+		public override void decode(BSONObject obj)
+		{
+			this.id = obj["id"].int32Value;
+			this.meta = obj["meta"].stringValue;
+			if (!obj["building"].isNone)
+			{
+				this.building = new BuildingDAO();
+				this.building.decode(obj["building"]);
+			}
+		}
+	}
+}

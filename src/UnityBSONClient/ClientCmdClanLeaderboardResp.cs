@@ -1,0 +1,40 @@
+using System.Collections.ObjectModel;
+using Kernys.Bson;
+
+namespace UnityBSONClient
+{
+	/// <summary>
+	/// One page of the clan leaderboard; no list means the request was denied.
+	/// </summary>
+	public class ClientCmdClanLeaderboardResp : BaseClientCmd
+	{
+		public Collection<ClanLeaderboardDAO> leaderboard;
+
+		public int currentPage;
+
+		public int totalPages;
+
+		public ClientCmdClanLeaderboardResp()
+		{
+		}
+
+		public override void decode(BSONObject obj)
+		{
+			this.id = obj["id"].int32Value;
+			this.meta = obj["meta"].stringValue;
+			if (!obj["leaderboard"].isNone)
+			{
+				this.leaderboard = new Collection<ClanLeaderboardDAO>();
+				BSONArray leaderboardArray = (BSONArray)obj["leaderboard"];
+				for (int i = 0; i < leaderboardArray.Count; i++)
+				{
+					ClanLeaderboardDAO dao = new ClanLeaderboardDAO();
+					dao.decode(leaderboardArray[i]);
+					this.leaderboard.Add(dao);
+				}
+			}
+			this.currentPage = obj["currentPage"].int32Value;
+			this.totalPages = obj["totalPages"].int32Value;
+		}
+	}
+}

@@ -1,0 +1,52 @@
+using System.Collections.ObjectModel;
+using Kernys.Bson;
+
+namespace UnityBSONClient
+{
+	/// <summary>
+	/// Reply to changing the enemy on an island: the island with its new owner, the credit and the
+	/// storages after the cost.
+	/// </summary>
+	public class ClientCmdIslandNewEnemyResp : BaseClientCmd
+	{
+		public int errorCode;
+
+		public CreditDAO credit;
+
+		public Collection<BuildingDAO> storageBuildings;
+
+		public WorldMapIslandDAO island;
+
+		public ClientCmdIslandNewEnemyResp()
+		{
+		}
+
+		public override void decode(BSONObject obj)
+		{
+			this.id = obj["id"].int32Value;
+			this.meta = obj["meta"].stringValue;
+			this.errorCode = obj["errorCode"].int32Value;
+			if (!obj["credit"].isNone)
+			{
+				this.credit = new CreditDAO();
+				this.credit.decode(obj["credit"]);
+			}
+			if (!obj["storageBuildings"].isNone)
+			{
+				this.storageBuildings = new Collection<BuildingDAO>();
+				BSONArray storageBuildingsArray = (BSONArray)obj["storageBuildings"];
+				for (int i = 0; i < storageBuildingsArray.Count; i++)
+				{
+					BuildingDAO dao = new BuildingDAO();
+					dao.decode(storageBuildingsArray[i]);
+					this.storageBuildings.Add(dao);
+				}
+			}
+			if (!obj["island"].isNone)
+			{
+				this.island = new WorldMapIslandDAO();
+				this.island.decode(obj["island"]);
+			}
+		}
+	}
+}

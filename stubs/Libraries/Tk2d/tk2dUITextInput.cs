@@ -1,0 +1,40 @@
+// Stands in for 2D Toolkit's tk2dUITextInput (a text field); headless, there is no keyboard: whoever drives the
+// run sets Text, which raises OnTextChange as typing would.
+using System;
+using UnityEngine;
+
+/// <summary>
+/// A text field with a label shown while it is empty.
+/// </summary>
+public class tk2dUITextInput : MonoBehaviour
+{
+	/// <summary>The label that shows emptyDisplayText while the field is empty.</summary>
+	public tk2dTextMesh emptyDisplayLabel;
+
+	/// <summary>The text shown while the field is empty.</summary>
+	public string emptyDisplayText = string.Empty;
+
+	private string text = string.Empty;
+
+	public event Action<tk2dUITextInput> OnTextChange;
+
+	/// <summary>The field's text; a change raises OnTextChange.</summary>
+	public string Text
+	{
+		get { return text; }
+		set
+		{
+			string newText = value ?? string.Empty;
+			if (newText == text)
+				return;
+			text = newText;
+			if (OnTextChange != null)
+				OnTextChange(this);
+		}
+	}
+
+	/// <summary>Gives or takes the keyboard focus; headless there is no keyboard to direct.</summary>
+	public void SetFocus(bool focus)
+	{
+	}
+}
