@@ -54,7 +54,7 @@ public class WindowManager {
 	/// Each window's Close does the destroying. The list is cleared here, not by those calls.
 	/// </summary>
 	public static void closeAllWindows() {
-		foreach( var win in winList) {
+		foreach( var win in winList.ToArray()) {
 			win.BroadcastMessage("Close",SendMessageOptions.DontRequireReceiver);
 		}
 		winList.Clear();

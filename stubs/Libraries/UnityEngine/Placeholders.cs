@@ -23,6 +23,10 @@ namespace UnityEngine
 					continue;
 				if (field.GetValue(script) != null || s_Making.Contains(type))
 					continue;
+				// Unity has no bare Collider component: a scene holds a box or sphere there, or
+				// leaves the field unassigned.
+				if (type == typeof(Collider))
+					continue;
 				s_Making.Add(type);
 				try
 				{

@@ -1,0 +1,139 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using UnityEngine;
+
+/// <summary>
+/// Runs the program as the host does: the server stand-in on free ports in its own process, then
+/// the loader scene, frames stepped until the island stands in build mode.
+/// </summary>
+public sealed class GameRun : IDisposable
+{
+	private Process server;
+	private readonly int port;
+	private readonly int httpPort;
+
+	/// <summary>What the server stand-in has printed, line by line.</summary>
+	public readonly System.Collections.Concurrent.ConcurrentQueue<string> ServerLog = new System.Collections.Concurrent.ConcurrentQueue<string>();
+
+	public GameRun()
+	{
+		port = FreePort();
+		httpPort = FreePort();
+		StartServer();
+
+		EngineHost.Reset();
+		PlayerPrefs.SetInt(LoginScreen.ServerPortKey, port);
+		PlayerPrefs.SetString(LoginScreen.DataLocationKey, "http://localhost:" + httpPort + "/");
+		Scenes.Register();
+		Application.LoadLevel(Scenes.Loader);
+		if (!StepUntil(() => EngineHost.LoadedLevelName == LoginScreen.MainSceneName
+			&& GameState.ActiveMode == GameState.BUILDMODE, 60))
+		{
+			throw new TimeoutException("The island did not come up in build mode.");
+		}
+	}
+
+	/// <summary>
+	/// Steps frames of the host's length, giving the server time to answer, until the condition
+	/// holds or the seconds of real time have passed.
+	/// </summary>
+	public bool StepUntil(Func<bool> condition, float seconds = 10)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (!condition())
+		{
+			if (clock.Elapsed.TotalSeconds > seconds)
+			{
+				return false;
+			}
+			EngineHost.Step(Program.FrameSeconds);
+			Thread.Sleep(1);
+		}
+		return true;
+	}
+
+	/// <summary>Steps the given number of frames.</summary>
+	public void Step(int frames = 1)
+	{
+		for (int i = 0; i < frames; i++)
+		{
+			EngineHost.Step(Program.FrameSeconds);
+			Thread.Sleep(1);
+		}
+	}
+
+	/// <summary>Starts the server stand-in in its own process and waits until it listens.</summary>
+	public void StartServer()
+	{
+		string root = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(root, "Game.sln")))
+		{
+			root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+		}
+		ProcessStartInfo start = new ProcessStartInfo("dotnet");
+		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
+		foreach (string arg in new[] { "--port", port.ToString(), "--http-port", httpPort.ToString(), "--data", Path.Combine(root, "data") })
+		{
+			start.ArgumentList.Add(arg);
+		}
+		ServerLog.Clear();
+		start.RedirectStandardOutput = true;
+		start.RedirectStandardError = true;
+		server = Process.Start(start);
+		server.OutputDataReceived += (s, e) => { if (e.Data != null) ServerLog.Enqueue(e.Data); };
+		server.ErrorDataReceived += (s, e) => { if (e.Data != null) ServerLog.Enqueue(e.Data); };
+		server.BeginOutputReadLine();
+		server.BeginErrorReadLine();
+		WaitForPort(port);
+	}
+
+	/// <summary>Stops the server stand-in, as a lost server would.</summary>
+	public void StopServer()
+	{
+		if (!server.HasExited)
+		{
+			server.Kill(true);
+			server.WaitForExit();
+		}
+		server.Dispose();
+	}
+
+	public void Dispose()
+	{
+		StopServer();
+	}
+
+	private static int FreePort()
+	{
+		TcpListener listener = new TcpListener(IPAddress.Loopback, 0);
+		listener.Start();
+		int port = ((IPEndPoint)listener.LocalEndpoint).Port;
+		listener.Stop();
+		return port;
+	}
+
+	private static void WaitForPort(int port)
+	{
+		Stopwatch clock = Stopwatch.StartNew();
+		while (clock.Elapsed.TotalSeconds < 30)
+		{
+			try
+			{
+				using (TcpClient probe = new TcpClient())
+				{
+					probe.Connect(IPAddress.Loopback, port);
+					return;
+				}
+			}
+			catch (SocketException)
+			{
+				Thread.Sleep(100);
+			}
+		}
+		throw new TimeoutException("The server stand-in did not start.");
+	}
+}
