@@ -16,16 +16,16 @@ public static class GameState
 	private const int NOMODE = 0;
 
 	// Payment methods
-	private const int SERVER_PURCHASE_NONE = 0;
-	private const int SERVER_PURCHASE_NETWORK = 2;
+	private const int SERVER_PURCHASE_NONE = global::PaymentMethod.None;
+	private const int SERVER_PURCHASE_NETWORK = global::PaymentMethod.Mobile;
 
 	// Resource types
-	private const int RESOURCE_TYPE_GEMS = 1;
-	private const int RESOURCE_TYPE_FOOD = 2;
-	private const int RESOURCE_TYPE_GOLD = 3;
+	private const int RESOURCE_TYPE_GEMS = GameResource.Jewels;
+	private const int RESOURCE_TYPE_FOOD = GameResource.Chicken;
+	private const int RESOURCE_TYPE_GOLD = GameResource.Gold;
 
 	// Agent status
-	private const int AGENT_STATUS_READY = 0;
+	private const int AGENT_STATUS_READY = AgentStatus.Ready;
 
 	public static readonly bool UsePayment = true;							// Flagship features stuff
 	public static int PaymentMethod										// Overall payment method for the game
