@@ -202,6 +202,8 @@ public static partial class Scenes
 		AllianceScreen alliance = Window<AllianceScreen>("AllianceWindow");
 		alliance.memberCardPrefab = MemberCard(alliance);
 		alliance.allianceCardPrefab = Card<AllianceCard>(alliance, "AllianceCard");
+		// The second tab (members, or the alliances to join) sends its message to the window.
+		MessageButton(alliance, "Tab2", "onTab2Clicked");
 		lib.AllianceWindowPrefab = alliance.gameObject;
 		AllianceRealDetailScreen allianceDetail = Window<AllianceRealDetailScreen>("AllianceRealDetailWindow");
 		allianceDetail.memberCardPrefab = MemberCard(allianceDetail);
@@ -230,6 +232,12 @@ public static partial class Scenes
 		LeaderboardScreen leaderboard = Window<LeaderboardScreen>("LeaderboardWindow");
 		leaderboard.CardPrefab = Card<LeaderboardCard>(leaderboard, "LeaderboardCard");
 		leaderboard.AllianceCardPrefab = Card<AllianceCard>(leaderboard, "AllianceCard");
+		// The search field and the two tabs send their messages to the window (wired in the inspector).
+		leaderboard.SearchField = Child<tk2dUITextInput>(leaderboard.transform, "SearchField");
+		leaderboard.SearchField.sendMessageTarget = leaderboard.gameObject;
+		leaderboard.SearchField.SendMessageOnTextChangeMethodName = "onSearchfieldChanged";
+		MessageButton(leaderboard, "Tab1", "onTab1clicked");
+		MessageButton(leaderboard, "Tab2", "onTab2clicked");
 		lib.LeaderboardWindowPrefab = leaderboard.gameObject;
 		NewsScreen news = Window<NewsScreen>("NewsWindow");
 		news.NewsCardPrefab = Card<AdminMsgCard>(news, "NewsCard");
@@ -591,6 +599,17 @@ public static partial class Scenes
 	{
 		tk2dUIItem button = Child<tk2dUIItem>(parent, name);
 		button.gameObject.AddComponent<BoxCollider>();
+		return button;
+	}
+
+	/// <summary>
+	/// A button of a window that sends its click message to the window.
+	/// </summary>
+	private static tk2dUIItem MessageButton(Component window, string name, string method)
+	{
+		tk2dUIItem button = Button(window.transform, name);
+		button.sendMessageTarget = window.gameObject;
+		button.SendMessageOnClickMethodName = method;
 		return button;
 	}
 

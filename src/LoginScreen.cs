@@ -202,6 +202,8 @@ public class LoginScreen : MonoBehaviour
 	{
 		if (clan == null || clan.clanId <= 0)
 		{
+			// No alliance (any more): nothing of an earlier login's alliance is kept.
+			PlayerAlliance.Set(0, 0, 0, null, null, null, 0);
 			return;
 		}
 		List<AllianceMemberEntry> members = new List<AllianceMemberEntry>();

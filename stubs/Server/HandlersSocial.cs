@@ -9,7 +9,7 @@ namespace Server
 {
 	public static partial class Handlers
 	{
-		const int PageSize = 20;
+		const int PageSize = 5;
 
 		static List<User> Ranking()
 		{

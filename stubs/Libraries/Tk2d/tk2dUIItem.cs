@@ -37,6 +37,15 @@ public class tk2dUIItem : MonoBehaviour
 			sendMessageTarget.SendMessage(SendMessageOnClickMethodName, SendMessageOptions.DontRequireReceiver);
 	}
 
+	/// <summary>Presses the item and holds it until Release: raises OnDown and OnDownUIItem.</summary>
+	public void Press()
+	{
+		if (OnDown != null)
+			OnDown();
+		if (OnDownUIItem != null)
+			OnDownUIItem(this);
+	}
+
 	/// <summary>Releases the item: raises OnUp.</summary>
 	public void Release()
 	{

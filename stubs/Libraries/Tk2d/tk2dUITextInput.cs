@@ -1,5 +1,5 @@
 // Stands in for 2D Toolkit's tk2dUITextInput (a text field); headless, there is no keyboard: whoever drives the
-// run sets Text, which raises OnTextChange as typing would.
+// run sets Text, which raises OnTextChange and sends the text-change message to the wired target as typing would.
 using System;
 using UnityEngine;
 
@@ -13,6 +13,12 @@ public class tk2dUITextInput : MonoBehaviour
 
 	/// <summary>The text shown while the field is empty.</summary>
 	public string emptyDisplayText = string.Empty;
+
+	/// <summary>The object that receives SendMessageOnTextChangeMethodName on a change (wired as in the inspector).</summary>
+	public GameObject sendMessageTarget;
+
+	/// <summary>The method called on sendMessageTarget on a change; empty sends nothing.</summary>
+	public string SendMessageOnTextChangeMethodName = string.Empty;
 
 	private string text = string.Empty;
 
@@ -30,6 +36,8 @@ public class tk2dUITextInput : MonoBehaviour
 			text = newText;
 			if (OnTextChange != null)
 				OnTextChange(this);
+			if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnTextChangeMethodName))
+				sendMessageTarget.SendMessage(SendMessageOnTextChangeMethodName, SendMessageOptions.DontRequireReceiver);
 		}
 	}
 

@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Concurrent;
+using System.Diagnostics;
+using System.Linq;
+using System.Net.Sockets;
+using System.Threading;
+using MongoDB.Bson;
+using MongoDB.Bson.Serialization;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The social jobs against the server stand-in, run as a user runs them: the leaderboards, a
+/// player's and an alliance's details, the alliance in the alliance cave, joining, the inbox's
+/// answers, the alliance chat and the mail. What other players do, they do from their own
+/// connection (OtherPlayer).
+/// </summary>
+public class SocialTests
+{
+	[Fact]
+	public void PlayerLeaderboardPagesAndSearches()
+	{
+		using (GameRun run = new GameRun())
+		{
+			LeaderboardScreen board = OpenLeaderboard(run);
+			Assert.Contains(Cards<LeaderboardCard>(board), card => card.NameText.text == GameState.PlayerState.Name);
+			// The board opens on the player's own page, the last one: the newcomer has no skulls.
+			Assert.Equal(LocalizationDB.GetStringForID(309) + " 2/2", board.pageCounter.text);
+
+			board.scrollUpButton.SimulateClick();
+			Assert.True(run.StepUntil(() => board.pageCounter.text.EndsWith(" 1/2")));
+			Assert.DoesNotContain(Cards<LeaderboardCard>(board), card => card.NameText.text == GameState.PlayerState.Name);
+
+			board.SearchField.Text = "jake";
+			Assert.True(run.StepUntil(() => Cards<LeaderboardCard>(board).Length == 3));
+			Assert.All(Cards<LeaderboardCard>(board), card => Assert.StartsWith("Jake", card.NameText.text));
+		}
+	}
+
+	[Fact]
+	public void PlayerDetailsAndInviteToTheAlliance()
+	{
+		using (GameRun run = new GameRun())
+		{
+			CreateAlliance(run, "Iron Gulls", false).OnCloseBtnClicked();
+			LeaderboardScreen board = OpenLeaderboard(run);
+			board.SearchField.Text = "Jake1";
+			Assert.True(run.StepUntil(() => Cards<LeaderboardCard>(board).Length == 1));
+			Cards<LeaderboardCard>(board)[0].VisitButton.SimulateClick();
+			PlayerDetailScreen details = UnityEngine.Object.FindObjectOfType<PlayerDetailScreen>();
+			Assert.Equal("Jake1", details.NameTextMesh.text);
+			Assert.True(run.StepUntil(() => details.inviteButton.gameObject.activeSelf && details.AllianceTextMesh.text == "-"));
+
+			details.inviteButton.SimulateClick();
+			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(166))));
+			using (OtherPlayer jake = new OtherPlayer("Jake1"))
+			{
+				BsonDocument accepted = jake.Call("ServerCmdClanInviteAccept", new BsonDocument("clanId", PlayerAlliance.AllianceID));
+				Assert.Equal(-1, accepted["errorCode"].ToInt32());
+			}
+		}
+	}
+
+	[Fact]
+	public void AllianceLeaderboardAndAllianceDetails()
+	{
+		using (GameRun run = new GameRun())
+		{
+			LeaderboardScreen board = OpenLeaderboard(run);
+			Click(board, "Tab2");
+			Assert.True(run.StepUntil(() => Cards<AllianceCard>(board).Length == 1));
+			AllianceCard card = Cards<AllianceCard>(board)[0];
+			Assert.Equal("Sea Dogs", card.NameText.text);
+			Assert.Equal("300", card.SkullsText.text);
+
+			card.DetailsButton.SimulateClick();
+			Assert.True(run.StepUntil(() => AllianceRealDetailScreen.ActiveInstance != null));
+			AllianceRealDetailScreen details = AllianceRealDetailScreen.ActiveInstance;
+			Assert.Equal("Sea Dogs", details.NameTextMesh.text);
+			Assert.Equal("2", details.MembersTextMesh.text);
+			Assert.Equal(new[] { "Morgan Flint", "Anne Tide" }, Cards<AllianceMemberCard>(details).Select(member => member.NameText.text));
+		}
+	}
+
+	[Fact]
+	public void AllianceIsCreatedSetUpManagedAndLeft()
+	{
+		using (GameRun run = new GameRun())
+		{
+			int gold = GameState.PlayerState.Gold;
+			AllianceScreen cave = CreateAlliance(run, "Iron Gulls", false);
+			Assert.Equal(gold - GameConfiguration.AllianceFoundGold, GameState.PlayerState.Gold);
+			Assert.Equal(HumanReadable.StringOfInt(GameState.PlayerState.Gold), IngameUi.ActiveInstance.coinsText.text);
+			Assert.Equal("Iron Gulls", cave.allianceNameDisplay.text);
+
+			// Jake2 joins the open alliance; reopening the cave refreshes it.
+			using (OtherPlayer jake = new OtherPlayer("Jake2"))
+			{
+				Assert.Equal(-1, jake.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID))["errorCode"].ToInt32());
+			}
+			cave.OnCloseBtnClicked();
+			cave = OpenCave(run);
+			Assert.Equal(2, PlayerAlliance.Members.Count);
+			Click(cave, "Tab2");
+			Assert.Equal(new[] { GameState.PlayerState.Name, "Jake2" }, Cards<AllianceMemberCard>(cave).Select(card => card.NameText.text));
+
+			// Promoted to vice, demoted again, kicked.
+			Member(cave, "Jake2").DetailsButton.SimulateClick();
+			cave.PromoteMemberBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => Rank("Jake2") == 2));
+			Member(cave, "Jake2").DetailsButton.SimulateClick();
+			cave.DegradeMemberBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => Rank("Jake2") == 3));
+			Member(cave, "Jake2").DetailsButton.SimulateClick();
+			cave.btnKickMember.SimulateClick();
+			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 1 && Cards<AllianceMemberCard>(cave).Length == 1));
+			// The window has taken in the reply before the user goes on.
+			Assert.True(run.StepUntil(() => PlayerAlliance.LastAction == PlayerAlliance.ActionType.None));
+
+			// Join rule "on request", 100 skulls at least: the plus button is held for a step.
+			cave.StatusToggleControl.SimulateClick();
+			cave.minSkullsUpControl.Press();
+			Assert.True(run.StepUntil(() => cave.minSkullsTextMesh.text == "100"));
+			cave.minSkullsUpControl.Release();
+			cave.btnChangeStatus.SimulateClick();
+			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(126))));
+			Assert.Equal(1, PlayerAlliance.Status);
+			Assert.Equal(100, PlayerAlliance.MinSkullsToEnter);
+
+			// The last member leaves: the alliance is dissolved.
+			Member(cave, GameState.PlayerState.Name).DetailsButton.SimulateClick();
+			cave.btnLeaveAlliance.SimulateClick();
+			UnityEngine.Object.FindObjectOfType<ConfirmScreen>().confirmButton.SimulateClick();
+			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 0 && cave.allianceNameInput.gameObject.activeSelf));
+		}
+	}
+
+	static AllianceMemberCard Member(Component window, string name)
+	{
+		return Cards<AllianceMemberCard>(window).First(card => card.NameText.text == name);
+	}
+
+	static int Rank(string name)
+	{
+		return PlayerAlliance.Members.First(member => member.member.name == name).member.rank;
+	}
+
+	// ---- Helpers --------------------------------------------------------------------------------
+
+	static LeaderboardScreen OpenLeaderboard(GameRun run)
+	{
+		IngameUi.ActiveInstance.leaderboardBtn.SimulateClick();
+		Assert.True(run.StepUntil(() => LeaderboardScreen.ActiveInstance != null && LeaderboardScreen.Cards.Count > 0));
+		return LeaderboardScreen.ActiveInstance;
+	}
+
+	/// <summary>
+	/// Clicks the alliance cave on the island and the alliance button of its context menu.
+	/// </summary>
+	static AllianceScreen OpenCave(GameRun run)
+	{
+		// The news the login shows are closed first.
+		NewsScreen news = UnityEngine.Object.FindObjectOfType<NewsScreen>();
+		if (news != null)
+		{
+			news.CloseButton.SimulateClick();
+			run.Step();
+		}
+		Vector3 screen = Camera.main.WorldToScreenPoint(GameState.PlayerState.AllianceCaveState.BuildingObject.transform.position);
+		Input.mousePosition = new Vector3(screen.x, screen.y, 0f);
+		Input.PressButton("Left Click");
+		run.Step();
+		Input.ReleaseButton("Left Click");
+		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
+		Assert.True(run.StepUntil(() => context.ButtonAlliance != null && context.ButtonAlliance.gameObject.activeInHierarchy));
+		context.ButtonAlliance.SimulateClick();
+		AllianceScreen cave = UnityEngine.Object.FindObjectOfType<AllianceScreen>();
+		Assert.True(run.StepUntil(() => AllianceScreen.ActiveInstance == cave && !PlayerAlliance.WaitingForResponse));
+		return cave;
+	}
+
+	/// <summary>
+	/// Founds an alliance in the cave, open or on request; the cave stays open.
+	/// </summary>
+	static AllianceScreen CreateAlliance(GameRun run, string name, bool onRequest)
+	{
+		AllianceScreen cave = OpenCave(run);
+		cave.allianceNameInput.Text = name;
+		if (onRequest)
+		{
+			cave.StatusToggleControl.SimulateClick();
+		}
+		cave.createAllianceBtn.SimulateClick();
+		Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID > 0 && cave.allianceNameDisplay.gameObject.activeSelf));
+		return cave;
+	}
+
+	static T[] Cards<T>(Component window) where T : Component
+	{
+		return window.gameObject.GetComponentsInChildren<T>();
+	}
+
+	/// <summary>
+	/// Clicks a button of a window that the scene wires by name.
+	/// </summary>
+	static void Click(Component window, string name)
+	{
+		window.gameObject.GetComponentsInChildren<tk2dUIItem>().First(item => item.name == name).SimulateClick();
+	}
+
+	/// <summary>
+	/// Whether an on-screen message shows the text.
+	/// </summary>
+	static bool Shown(string text)
+	{
+		return OnscreenMessages.ActiveInstance.gameObject.GetComponentsInChildren<OnscreenMessage>().Any(message => message.texMesh.text == text);
+	}
+
+	/// <summary>
+	/// Another player of the world, logged in on their own connection to the server stand-in.
+	/// </summary>
+	sealed class OtherPlayer : IDisposable
+	{
+		readonly TcpClient client = new TcpClient();
+		readonly NetworkStream stream;
+		readonly BlockingCollection<BsonDocument> received = new BlockingCollection<BsonDocument>();
+		int nextId = 1;
+
+		public OtherPlayer(string name)
+		{
+			client.Connect("127.0.0.1", PlayerPrefs.GetInt(LoginScreen.ServerPortKey, 0));
+			stream = client.GetStream();
+			new Thread(Read) { IsBackground = true }.Start();
+			Call("ServerCmdLogin", new BsonDocument { { "name", name }, { "isPortal", false }, { "serverId", 1 } });
+		}
+
+		/// <summary>Sends a request and returns its reply.</summary>
+		public BsonDocument Call(string meta, BsonDocument fields)
+		{
+			int id = nextId++;
+			BsonDocument request = new BsonDocument { { "id", id }, { "meta", meta } };
+			request.AddRange(fields);
+			byte[] bytes = request.ToBson();
+			stream.Write(bytes, 0, bytes.Length);
+			return Next(document => document["id"].ToInt32() == id);
+		}
+
+		/// <summary>The next document received that matches, within five seconds.</summary>
+		public BsonDocument Next(Func<BsonDocument, bool> match)
+		{
+			BsonDocument document;
+			Stopwatch clock = Stopwatch.StartNew();
+			while (received.TryTake(out document, TimeSpan.FromSeconds(5) - clock.Elapsed))
+			{
+				if (match(document))
+				{
+					return document;
+				}
+			}
+			throw new TimeoutException("No such reply.");
+		}
+
+		void Read()
+		{
+			try
+			{
+				byte[] prefix = new byte[4];
+				while (true)
+				{
+					stream.ReadExactly(prefix, 0, 4);
+					byte[] bytes = new byte[BitConverter.ToInt32(prefix, 0)];
+					Array.Copy(prefix, bytes, 4);
+					stream.ReadExactly(bytes, 4, bytes.Length - 4);
+					received.Add(BsonSerializer.Deserialize<BsonDocument>(bytes));
+				}
+			}
+			catch (Exception)
+			{
+			}
+		}
+
+		public void Dispose()
+		{
+			client.Close();
+		}
+	}
+}
