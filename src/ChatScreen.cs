@@ -409,6 +409,14 @@ public class ChatScreen : MonoBehaviour
 		CommandProcessor.RegisterCallback( typeof( ClientCmdClanChatMsgResp ), MessageCallback, null );
 		CommandProcessor.RegisterCallback( typeof( ClientCmdClanMemberOnline ), MembersOnlineCallback, null);
 	}
+
+	/// <summary>
+	/// A destroyed chat (the scene left) no longer takes the online list; the next scene's chat does.
+	/// </summary>
+	private void OnDestroy()
+	{
+		CommandProcessor.DeregisterCallback( typeof( ClientCmdClanMemberOnline ), MembersOnlineCallback );
+	}
 	
 	private void MembersOnlineCallback(IClientCmd command, UnityEngine.Object parameter)
 	{

@@ -135,6 +135,171 @@ public class SocialTests
 		}
 	}
 
+	[Fact]
+	public void JoiningAnAllianceAfterTheClientsRefusals()
+	{
+		using (GameRun run = new GameRun())
+		using (OtherPlayer morgan = new OtherPlayer("Morgan Flint"))
+		{
+			// The leader of the Sea Dogs asks for 50 skulls; the newcomer has none.
+			morgan.Call("ServerCmdClanStatus", new BsonDocument { { "clanStatus", 0 }, { "minSkulls", 50 } });
+			AllianceScreen cave = OpenCave(run);
+			Click(cave, "Tab2");
+			Assert.True(run.StepUntil(() => Cards<AllianceCard>(cave).Length == 1));
+			AllianceRealDetailScreen details = Details(run, Cards<AllianceCard>(cave)[0]);
+			details.joinButton.SimulateClick();
+			Assert.True(Shown(LocalizationDB.GetStringForID(144)));
+			details.closeBtn.SimulateClick();
+
+			// No skulls asked any more, but the cave is still at level 1.
+			morgan.Call("ServerCmdClanStatus", new BsonDocument { { "clanStatus", 0 }, { "minSkulls", 0 } });
+			BuildingState caveState = GameState.PlayerState.AllianceCaveState;
+			BuildingTemplate level2 = caveState.Template;
+			caveState.Template = TemplateDB.GetBuildingTemplateByType(level2.TypeID, 1);
+			details = Details(run, Cards<AllianceCard>(cave)[0]);
+			details.joinButton.SimulateClick();
+			Assert.True(Shown(LocalizationDB.GetStringForID(130)));
+
+			// At level 2 the open alliance is joined at once.
+			caveState.Template = level2;
+			details.joinButton.SimulateClick();
+			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 1));
+			Assert.True(Shown(LocalizationDB.GetStringForID(187).Replace("[NAME]", "Sea Dogs")));
+			Assert.True(run.StepUntil(() => cave.allianceNameDisplay.gameObject.activeSelf && cave.allianceNameDisplay.text == "Sea Dogs"));
+			Assert.Equal(3, PlayerAlliance.Members.Count);
+		}
+	}
+
+	[Fact]
+	public void InvitationAndJoinRequestAnsweredFromTheInbox()
+	{
+		using (GameRun run = new GameRun())
+		using (OtherPlayer morgan = new OtherPlayer("Morgan Flint"))
+		using (OtherPlayer jake = new OtherPlayer("Jake2"))
+		{
+			ChatScreen chat = OpenChat(run);
+
+			// Morgan Flint invites the player into the Sea Dogs; the player declines.
+			Invite(morgan);
+			MessageDetailScreen message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE);
+			Assert.Equal("Sea Dogs", message.NameTextMesh.text);
+			message.denyButton.SimulateClick();
+			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(193))));
+			Assert.Equal(0, PlayerAlliance.AllianceID);
+
+			// Jake2 asks to join the player's alliance; the player lets him in.
+			CreateAlliance(run, "Iron Gulls", true).OnCloseBtnClicked();
+			jake.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID));
+			message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST);
+			Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake2"));
+			message.acceptButton.SimulateClick();
+			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 2));
+			Assert.Contains(PlayerAlliance.Members, member => member.member.name == "Jake2");
+		}
+	}
+
+	[Fact]
+	public void AllianceChatWithTheMembersOnline()
+	{
+		using (GameRun run = new GameRun())
+		using (OtherPlayer jake = new OtherPlayer("Jake2"))
+		{
+			CreateAlliance(run, "Iron Gulls", false).OnCloseBtnClicked();
+			jake.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID));
+			ChatScreen chat = OpenChat(run);
+
+			chat.messageTextInput.Text = "Ahoy";
+			chat.sendButton.SimulateClick();
+			Assert.True(run.StepUntil(() => jake.Heard("ClientCmdClanChatMsgResp", push => push["chatMsgs"][0]["msg"] == "Ahoy")));
+			jake.Call("ServerCmdClanChatMsg", new BsonDocument("msg", "Aye"));
+			Assert.True(run.StepUntil(() => Cards<ChatMessage>(chat).Any(card => card.messageTextMesh.text == "Aye")));
+
+			ChatMessage[] cards = Cards<ChatMessage>(chat);
+			Assert.Equal(new[] { "Ahoy", "Aye" }, cards.Select(card => card.messageTextMesh.text).OrderBy(text => text));
+			ChatMessage jakes = cards.First(card => card.messageTextMesh.text == "Aye");
+			Assert.Equal("Jake2", jakes.AuthorName);
+			Assert.False(jakes.isOnline);
+			// The player's own line shows once, dated by the server's echo.
+			Assert.NotEqual(string.Empty, cards.First(card => card.messageTextMesh.text == "Ahoy").dateTextMesh.text);
+
+			// Jake3 joins too: the members-online list that follows marks Jake2's line online.
+			using (OtherPlayer other = new OtherPlayer("Jake3"))
+			{
+				other.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID));
+				Assert.True(run.StepUntil(() => jakes.isOnline));
+			}
+		}
+	}
+
+	[Fact]
+	public void InboxAndOutboxTakeTheMail()
+	{
+		using (GameRun run = new GameRun())
+		using (OtherPlayer morgan = new OtherPlayer("Morgan Flint"))
+		{
+			ChatScreen chat = ChatScreen.ActiveInstance;
+			int inbox = Cards<InOutBoxMessage>(chat.inboxScroller).Length;
+			int outbox = Cards<InOutBoxMessage>(chat.outboxScroller).Length;
+			Invite(morgan);
+			Assert.True(run.StepUntil(() => Cards<InOutBoxMessage>(chat.inboxScroller).Length == inbox + 1));
+			Assert.Equal("Morgan Flint", MessageManager.ActiveInstance.InBox.Last().AuthorName);
+			// The chat is closed: its icon flashes for the new mail.
+			run.Step(10);
+			Assert.NotEqual(Color.white, chat.chatIcon.color);
+
+			// Accepting the invitation mails the alliance's leader: that mail is in the outbox.
+			OpenChat(run);
+			MessageDetailScreen message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE);
+			Assert.True(run.StepUntil(() => PlayerAlliance.cEntry != null && PlayerAlliance.cEntry.ID == 1));
+			message.acceptButton.SimulateClick();
+			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 1 && Cards<InOutBoxMessage>(chat.outboxScroller).Length == outbox + 1));
+			Assert.Equal(UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE_ACCEPT, MessageManager.ActiveInstance.OutBox.Last().Type);
+			Assert.True(morgan.Heard("ClientCmdMessage", push => push.Contains("inbox") && push["inbox"][0]["type"] == UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE_ACCEPT));
+		}
+	}
+
+	/// <summary>
+	/// Clicks an alliance card's details button and returns the details window that the reply opens.
+	/// </summary>
+	static AllianceRealDetailScreen Details(GameRun run, AllianceCard card)
+	{
+		AllianceRealDetailScreen before = AllianceRealDetailScreen.ActiveInstance;
+		card.DetailsButton.SimulateClick();
+		Assert.True(run.StepUntil(() => AllianceRealDetailScreen.ActiveInstance != null && AllianceRealDetailScreen.ActiveInstance != before));
+		return AllianceRealDetailScreen.ActiveInstance;
+	}
+
+	static ChatScreen OpenChat(GameRun run)
+	{
+		ChatScreen chat = ChatScreen.ActiveInstance;
+		chat.toggleButton.SimulateClick();
+		run.Step();
+		Assert.True(chat.content.gameObject.activeSelf);
+		return chat;
+	}
+
+	/// <summary>
+	/// The other player, leader of the Sea Dogs, invites the player.
+	/// </summary>
+	static void Invite(OtherPlayer leader)
+	{
+		UserState player = GameState.PlayerState;
+		BsonDocument reply = leader.Call("ServerCmdClanInvite", new BsonDocument { { "userId", player.UserID }, { "userPid", 0 }, { "userServerRef", 1 } });
+		Assert.Equal(-1, reply["errorCode"].ToInt32());
+	}
+
+	/// <summary>
+	/// Waits for the inbox card of a mail of the type and clicks it.
+	/// </summary>
+	static MessageDetailScreen OpenMessage(GameRun run, ChatScreen chat, int type)
+	{
+		Assert.True(run.StepUntil(() => MessageManager.ActiveInstance.InBox.Count > 0 && MessageManager.ActiveInstance.InBox.Last().Type == type));
+		Cards<InOutBoxMessage>(chat.inboxScroller).Last().hitBox.SimulateClick();
+		MessageDetailScreen message = UnityEngine.Object.FindObjectOfType<MessageDetailScreen>();
+		Assert.NotNull(message);
+		return message;
+	}
+
 	static AllianceMemberCard Member(Component window, string name)
 	{
 		return Cards<AllianceMemberCard>(window).First(card => card.NameText.text == name);
@@ -224,6 +389,7 @@ public class SocialTests
 		readonly TcpClient client = new TcpClient();
 		readonly NetworkStream stream;
 		readonly BlockingCollection<BsonDocument> received = new BlockingCollection<BsonDocument>();
+		readonly ConcurrentQueue<BsonDocument> pushes = new ConcurrentQueue<BsonDocument>();
 		int nextId = 1;
 
 		public OtherPlayer(string name)
@@ -245,8 +411,14 @@ public class SocialTests
 			return Next(document => document["id"].ToInt32() == id);
 		}
 
+		/// <summary>Whether a push of that class that matches has come.</summary>
+		public bool Heard(string meta, Func<BsonDocument, bool> match)
+		{
+			return pushes.Any(push => push["meta"] == meta && match(push));
+		}
+
 		/// <summary>The next document received that matches, within five seconds.</summary>
-		public BsonDocument Next(Func<BsonDocument, bool> match)
+		BsonDocument Next(Func<BsonDocument, bool> match)
 		{
 			BsonDocument document;
 			Stopwatch clock = Stopwatch.StartNew();
@@ -271,7 +443,9 @@ public class SocialTests
 					byte[] bytes = new byte[BitConverter.ToInt32(prefix, 0)];
 					Array.Copy(prefix, bytes, 4);
 					stream.ReadExactly(bytes, 4, bytes.Length - 4);
-					received.Add(BsonSerializer.Deserialize<BsonDocument>(bytes));
+					BsonDocument document = BsonSerializer.Deserialize<BsonDocument>(bytes);
+					received.Add(document);
+					pushes.Enqueue(document);
 				}
 			}
 			catch (Exception)
