@@ -983,7 +983,8 @@ namespace Server
 				dao["clanName"] = Clans[message.ClanId].Name;
 			}
 			dao["msg"] = message.Text;
-			dao["header"] = "";
+			// The client shows the header where the author's name goes (card, message window).
+			dao["header"] = author != null ? author.Name : "";
 			dao["type"] = message.Type;
 			dao["status"] = 0;
 			dao["created"] = message.Created;

@@ -96,7 +96,7 @@ public class SocialTests
 			// Jake2 joins the open alliance; reopening the cave refreshes it.
 			using (OtherPlayer jake = new OtherPlayer("Jake2"))
 			{
-				Assert.Equal(-1, jake.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID))["errorCode"].ToInt32());
+				Assert.Equal(-1, Join(jake));
 			}
 			cave.OnCloseBtnClicked();
 			cave = OpenCave(run);
@@ -180,8 +180,7 @@ public class SocialTests
 			ChatScreen chat = OpenChat(run);
 
 			// Morgan Flint invites the player into the Sea Dogs; the player declines.
-			Invite(morgan);
-			MessageDetailScreen message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE);
+			MessageDetailScreen message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE, () => Invite(morgan));
 			Assert.Equal("Sea Dogs", message.NameTextMesh.text);
 			message.denyButton.SimulateClick();
 			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(193))));
@@ -189,12 +188,22 @@ public class SocialTests
 
 			// Jake2 asks to join the player's alliance; the player lets him in.
 			CreateAlliance(run, "Iron Gulls", true).OnCloseBtnClicked();
-			jake.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID));
-			message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST);
+			message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST, () => Join(jake));
 			Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake2"));
 			message.acceptButton.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 2));
 			Assert.Contains(PlayerAlliance.Members, member => member.member.name == "Jake2");
+
+			// Jake3 asks too; the player turns him down and he is told so.
+			using (OtherPlayer other = new OtherPlayer("Jake3"))
+			{
+				message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST, () => Join(other));
+				Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake3"));
+				message.denyButton.SimulateClick();
+				Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(180))));
+				Assert.True(other.Heard("ClientCmdMessage", push => push.Contains("inbox") && push["inbox"][0]["type"] == UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST_DENY));
+				Assert.Equal(2, PlayerAlliance.Members.Count);
+			}
 		}
 	}
 
@@ -205,7 +214,7 @@ public class SocialTests
 		using (OtherPlayer jake = new OtherPlayer("Jake2"))
 		{
 			CreateAlliance(run, "Iron Gulls", false).OnCloseBtnClicked();
-			jake.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID));
+			Join(jake);
 			ChatScreen chat = OpenChat(run);
 
 			chat.messageTextInput.Text = "Ahoy";
@@ -225,7 +234,7 @@ public class SocialTests
 			// Jake3 joins too: the members-online list that follows marks Jake2's line online.
 			using (OtherPlayer other = new OtherPlayer("Jake3"))
 			{
-				other.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID));
+				Join(other);
 				Assert.True(run.StepUntil(() => jakes.isOnline));
 			}
 		}
@@ -242,14 +251,17 @@ public class SocialTests
 			int outbox = Cards<InOutBoxMessage>(chat.outboxScroller).Length;
 			Invite(morgan);
 			Assert.True(run.StepUntil(() => Cards<InOutBoxMessage>(chat.inboxScroller).Length == inbox + 1));
-			Assert.Equal("Morgan Flint", MessageManager.ActiveInstance.InBox.Last().AuthorName);
+			Assert.Equal("Morgan Flint", Cards<InOutBoxMessage>(chat.inboxScroller).Last().nameTextMesh.text);
 			// The chat is closed: its icon flashes for the new mail.
 			run.Step(10);
 			Assert.NotEqual(Color.white, chat.chatIcon.color);
 
 			// Accepting the invitation mails the alliance's leader: that mail is in the outbox.
 			OpenChat(run);
-			MessageDetailScreen message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE);
+			Cards<InOutBoxMessage>(chat.inboxScroller).Last().hitBox.SimulateClick();
+			MessageDetailScreen message = UnityEngine.Object.FindObjectOfType<MessageDetailScreen>();
+			Assert.Equal("Morgan Flint", message.HeaderText.text);
+			Assert.Equal(LocalizationDB.GetStringForID(183), message.DescriptionText.text);
 			Assert.True(run.StepUntil(() => PlayerAlliance.cEntry != null && PlayerAlliance.cEntry.ID == 1));
 			message.acceptButton.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 1 && Cards<InOutBoxMessage>(chat.outboxScroller).Length == outbox + 1));
@@ -279,6 +291,14 @@ public class SocialTests
 	}
 
 	/// <summary>
+	/// The other player asks to join the player's alliance; returns the error code (-1 none).
+	/// </summary>
+	static int Join(OtherPlayer applicant)
+	{
+		return applicant.Call("ServerCmdClanJoin", new BsonDocument("clanId", PlayerAlliance.AllianceID))["errorCode"].ToInt32();
+	}
+
+	/// <summary>
 	/// The other player, leader of the Sea Dogs, invites the player.
 	/// </summary>
 	static void Invite(OtherPlayer leader)
@@ -289,11 +309,15 @@ public class SocialTests
 	}
 
 	/// <summary>
-	/// Waits for the inbox card of a mail of the type and clicks it.
+	/// Another player's action that mails the player: waits for the new inbox card, of the type,
+	/// and clicks it.
 	/// </summary>
-	static MessageDetailScreen OpenMessage(GameRun run, ChatScreen chat, int type)
+	static MessageDetailScreen OpenMessage(GameRun run, ChatScreen chat, int type, Action mailed)
 	{
-		Assert.True(run.StepUntil(() => MessageManager.ActiveInstance.InBox.Count > 0 && MessageManager.ActiveInstance.InBox.Last().Type == type));
+		int seen = MessageManager.ActiveInstance.InBox.Count;
+		mailed();
+		Assert.True(run.StepUntil(() => MessageManager.ActiveInstance.InBox.Count > seen));
+		Assert.Equal(type, MessageManager.ActiveInstance.InBox.Last().Type);
 		Cards<InOutBoxMessage>(chat.inboxScroller).Last().hitBox.SimulateClick();
 		MessageDetailScreen message = UnityEngine.Object.FindObjectOfType<MessageDetailScreen>();
 		Assert.NotNull(message);
