@@ -534,22 +534,22 @@ public static partial class Scenes
 		ChatScreen chat = Child<ChatScreen>(hud.transform, "Chat");
 		chat.content = Child<tk2dUILayout>(chat.transform, "Content");
 		chat.content.gameObject.AddComponent<BoxCollider>();
+		chat.msgCardPrefab = Child<ChatMessage>(chat.transform, "ChatCard").gameObject;
+		chat.msgCardPrefab.AddComponent<BoxCollider>();
+		chat.inOutBoxCardPrefab = Child<InOutBoxMessage>(chat.transform, "MailCard").gameObject;
+		chat.inOutBoxCardPrefab.AddComponent<BoxCollider>();
 		// The cards are filled in before they are shown, so they hold their texts and sprites.
-		ChatMessage chatCard = Child<ChatMessage>(chat.transform, "ChatCard");
-		chatCard.gameObject.AddComponent<BoxCollider>();
+		ChatMessage chatCard = chat.msgCardPrefab.GetComponent<ChatMessage>();
 		chatCard.nameTextMesh = Child<tk2dTextMesh>(chatCard.transform, "NameText");
 		chatCard.dateTextMesh = Child<tk2dTextMesh>(chatCard.transform, "DateText");
 		chatCard.messageTextMesh = Child<tk2dTextMesh>(chatCard.transform, "MessageText");
 		chatCard.onlineMarker = Child<tk2dSprite>(chatCard.transform, "OnlineMarker");
-		chat.msgCardPrefab = chatCard.gameObject;
-		InOutBoxMessage mailCard = Child<InOutBoxMessage>(chat.transform, "MailCard");
-		mailCard.gameObject.AddComponent<BoxCollider>();
+		InOutBoxMessage mailCard = chat.inOutBoxCardPrefab.GetComponent<InOutBoxMessage>();
 		mailCard.nameTextMesh = Child<tk2dTextMesh>(mailCard.transform, "NameText");
 		mailCard.dateTextMesh = Child<tk2dTextMesh>(mailCard.transform, "DateText");
 		mailCard.messageTextMesh = Child<tk2dTextMesh>(mailCard.transform, "MessageText");
 		mailCard.messageBg = Child<tk2dSlicedSprite>(mailCard.transform, "MessageBg");
 		mailCard.interactArrow = Child<tk2dSprite>(mailCard.transform, "InteractArrow");
-		chat.inOutBoxCardPrefab = mailCard.gameObject;
 
 		Child<BattleMessenger>(hud.transform, "BattleMessenger");
 		Child<PaymentMessenger>(hud.transform, "PaymentMessenger");
