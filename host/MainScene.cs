@@ -248,6 +248,9 @@ public static partial class Scenes
 
 		OptionsScreen options = Window<OptionsScreen>("OptionsWindow");
 		options.cursorCheck = Child<CursorCheckbox>(options.transform, "CursorCheckbox");
+		options.jewelConfirmSlider = Child<tk2dUIScrollbar>(options.transform, "JewelConfirmSlider");
+		options.jewelConfirmSlider.SendMessageTarget = options.gameObject;
+		options.jewelConfirmSlider.SendMessageOnScrollMethodName = "ChangeJewelThreshold";
 		lib.OpionsWindowPrefab = options.gameObject;
 
 		lib.InfoWindowPrefab = Window<InfoScreen>("InfoWindow").gameObject;
