@@ -1,4 +1,6 @@
 using System.Linq;
+using System.Net.Sockets;
+using MongoDB.Bson;
 using UnityEngine;
 using Xunit;
 
@@ -67,9 +69,85 @@ public class AccountTests
 		}
 	}
 
+	[Fact]
+	public void PortalAccountRegistersLogsInAndIsDeleted()
+	{
+		using (GameRun run = new GameRun())
+		{
+			Assert.True(GameState.PlayerState.PortalID < 1);
+			MobilePortalScreen portal = OpenPortal();
+			Assert.True(portal.RegisterTab.activeSelf);
+			portal.RegisterNameField.Text = "Blackbeard";
+			portal.RegisterPassField.Text = "secret";
+			portal.RegisterEmailField.Text = "captain@example.org";
+			portal.RegisterButton.SimulateClick();
+			Assert.True(run.StepUntil(() => GameState.PlayerState.PortalID > 0));
+			string name = GameState.PlayerState.Name;
+			ConfirmScreen registered = Window<ConfirmScreen>();
+			Assert.Equal(LocalizationDB.GetStringForID(369).Replace("[USERNAME]", name), registered.descTextMesh.text);
+			registered.closeBtn.SimulateClick();
+			portal.CloseButton.SimulateClick();
+
+			// Logging in to the account this device is bound to keeps the player and closes the window.
+			int portalId = GameState.PlayerState.PortalID;
+			portal = OpenPortal();
+			Assert.False(portal.RegisterTab.activeSelf);
+			portal.LoginNameField.Text = "Blackbeard";
+			portal.LoginPassField.Text = "secret";
+			portal.LoginButton.SimulateClick();
+			Assert.True(run.StepUntil(() => ScreenMuter.ActiveInstance == null));
+			portal.CloseButton.SimulateClick();
+			Assert.Equal(portalId, GameState.PlayerState.PortalID);
+			Assert.Equal(name, GameState.PlayerState.Name);
+
+			portal = OpenPortal();
+			portal.DeleteButton.SimulateClick();
+			Window<ConfirmScreen>().confirmButton.SimulateClick();
+			Assert.True(run.StepUntil(() => EngineHost.QuitRequested));
+		}
+	}
+
+	[Fact]
+	public void QuitLogsOutAndASecondLoginForcesTheLogout()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// Closing the application logs out.
+			Application.Quit();
+			Assert.True(run.StepUntil(() => NetworkConnection.IsClosed()));
+			Assert.True(run.StepUntil(() => run.ServerLog.Any(line => line.StartsWith("<- ServerCmdLogout"))));
+		}
+		using (GameRun run = new GameRun())
+		{
+			// The same player logs in on another device: the server pushes Logout to this one.
+			using (TcpClient other = new TcpClient("localhost", PlayerPrefs.GetInt(LoginScreen.ServerPortKey, 0)))
+			{
+				byte[] login = new BsonDocument
+				{
+					{ "id", 1 }, { "meta", "ServerCmdLoginMobile" }, { "deviceId", GameConfiguration.DeviceUID }, { "language", "en" }
+				}.ToBson();
+				other.GetStream().Write(login, 0, login.Length);
+				ConfirmScreen notice = null;
+				Assert.True(run.StepUntil(() => (notice = Window<ConfirmScreen>(false)) != null));
+				Assert.Equal(LocalizationDB.GetStringForID(207), notice.descTextMesh.text);
+				Assert.True(NetworkConnection.IsClosed());
+				notice.confirmButton.SimulateClick();
+				Assert.True(EngineHost.QuitRequested);
+			}
+		}
+	}
+
 	//----------------------------------------------------------------------------------------
 	// Helpers
 	//----------------------------------------------------------------------------------------
+
+	/// <summary>The portal window, opened from the options' account button.</summary>
+	private static MobilePortalScreen OpenPortal()
+	{
+		IngameUi.ActiveInstance.settingsBtn.SimulateClick();
+		Window<OptionsScreen>().accountButton.SimulateClick();
+		return Window<MobilePortalScreen>();
+	}
 
 	/// <summary>The open window of the type (the active one), after a frame for its start.</summary>
 	private static T Window<T>(bool required = true) where T : Component
