@@ -1,5 +1,6 @@
 using System.Linq;
 using System.Net.Sockets;
+using System.Reflection;
 using MongoDB.Bson;
 using UnityEngine;
 using Xunit;
@@ -10,6 +11,15 @@ using Xunit;
 /// </summary>
 public class AccountTests
 {
+	private const string LeftClick = "Left Click";
+
+	// The static data of data/: the Master Builder achievement, the palisade (built at once) and a
+	// free cell of the start island.
+	private const int MasterBuilderID = 1;
+	private const int PalisadeType = 6;
+	private const int FreeCellX = 2;
+	private const int FreeCellZ = 30;
+
 	[Fact]
 	public void NameChangeRefusesAnInvalidNameAndRenames()
 	{
@@ -137,9 +147,107 @@ public class AccountTests
 		}
 	}
 
+	[Fact]
+	public void NewsAreShownOnTheFirstLoginOfTheDayOnly()
+	{
+		// The debug reset button logs in again within the run.
+		IngameUi.SetResetButtonEnabled(true);
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				NewsScreen news = Window<NewsScreen>();
+				AdminMsgCard card = Assert.Single(EngineHost.FindObjectsOfType<AdminMsgCard>());
+				Assert.Equal("Welcome aboard!", card.HeadlineText.text);
+				news.CloseButton.SimulateClick();
+
+				IngameUi.ActiveInstance.resetBtn.SimulateClick();
+				Assert.True(run.StepUntil(() => EngineHost.LoadedLevelName == Scenes.Loader));
+				Assert.True(run.StepUntil(() => EngineHost.LoadedLevelName == LoginScreen.MainSceneName
+					&& GameState.ActiveMode == GameState.BUILDMODE, 30));
+				news = Window<NewsScreen>(false);
+				Assert.True(news == null || EngineHost.FindObjectsOfType<AdminMsgCard>().Length == 0);
+			}
+		}
+		finally
+		{
+			IngameUi.SetResetButtonEnabled(false);
+		}
+	}
+
+	[Fact]
+	public void AchievementProgressUnlocksAStageWhoseLootIsClaimed()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			Achievements.Entry builder = Achievements.GetAchievements().First(a => a.ID == MasterBuilderID);
+			Assert.Equal(Achievements.LOCKEDLOOT, builder.StageStates[0]);
+			Assert.False(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
+
+			// A palisade is finished at once: the server pushes the achievement's progress.
+			PlaceFromShop(run, PalisadeType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.UNLOCKEDLOOT));
+			Assert.True(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
+
+			int jewels = player.Jewels;
+			Click(run, IngameUi.ActiveInstance.achievementsBtn);
+			AchievementCard card = EngineHost.FindObjectsOfType<AchievementCard>().First(c => c.titleText.text == builder.Name);
+			Click(run, card.claimButton);
+			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.CLAIMEDLOOT));
+			Assert.Equal(jewels + builder.StageLootJewels[0], player.Jewels);
+			Assert.Equal(2, builder.Stage);
+			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
+		}
+	}
+
 	//----------------------------------------------------------------------------------------
 	// Helpers
 	//----------------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Opens the shop, buys the type's card, places the building with a press and release over the
+	/// cell and confirms it in the context menu.
+	/// </summary>
+	private static void PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
+	{
+		Click(run, IngameUi.ActiveInstance.shopBtn);
+		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
+		ShopCard card = null;
+		foreach (tk2dUIItem tab in new[] { shop.tab1Btn, shop.tab2Btn, shop.tab3Btn })
+		{
+			Click(run, tab);
+			card = EngineHost.FindObjectsOfType<ShopCard>().FirstOrDefault(c => CardTemplate(c).TypeID == typeID);
+			if (card != null)
+			{
+				break;
+			}
+		}
+		Click(run, card.buyBtn);
+		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		Vector3 ground = new Vector3(first + cellX + placed.Template.Size * 0.5f, 0f, first + cellZ + placed.Template.Size * 0.5f);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton(LeftClick);
+		run.Step();
+		Input.ReleaseButton(LeftClick);
+		run.Step();
+		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
+		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
+	}
+
+	private static BuildingTemplate CardTemplate(ShopCard card)
+	{
+		return (BuildingTemplate)typeof(ShopCard).GetField("template", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
+	}
+
+	/// <summary>Clicks a shown button and lets a frame pass.</summary>
+	private static void Click(GameRun run, tk2dUIItem button)
+	{
+		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
+		button.SimulateClick();
+		run.Step();
+	}
 
 	/// <summary>The portal window, opened from the options' account button.</summary>
 	private static MobilePortalScreen OpenPortal()
