@@ -74,6 +74,8 @@ public class Session : MonoBehaviour {
         // Without session support the ID becomes a fixed placeholder, so GetID stops returning
         // null once RequestID has run.
         id = "no session";
+        // The payment service is a web service of the portal, at the portal host of the settings.
+        paymentUrl = LoginScreen.GetMobilePortalHost() + "payment";
         waiting = false;
     }
 }

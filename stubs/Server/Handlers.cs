@@ -249,7 +249,7 @@ namespace Server
 		///   unitUpgrades  [UnitUpgradeDAO]  one per trainable unit type: unitId = its current level template,
 		///                      userBuildingId = the camp, status 4 and upgradeTimer while an upgrade runs
 		///   achievements  [AchievementStatusDAO]
-		///   bonus         [PaymentBonusDAO]  (none)
+		///   bonus         [PaymentBonusDAO]  the bonuses of the jewel packs bought
 		///   inbox, outbox [MessageDAO]
 		///   adminMsgs     [AdminMsgDAO]  the news
 		///   clan          ClanDAO with creator and members; only when the user is in a clan
@@ -322,7 +322,7 @@ namespace Server
 				{ "units", units },
 				{ "unitUpgrades", upgrades },
 				{ "achievements", achievements },
-				{ "bonus", new BsonArray() },
+				{ "bonus", State.BonusDaos(user) },
 				{ "inbox", inbox },
 				{ "outbox", outbox },
 				{ "adminMsgs", State.News },
@@ -471,6 +471,41 @@ namespace Server
 				u.Name = name;
 			}
 			s.Reply(r, "ClientCmdChangeUsername", new BsonDocument("errorCode", ok ? -1 : 1));
+		}
+
+		/// <summary>
+		/// The payment service (HTTP POST /payment, the form of the client's PaymentCommunication: userId, gameId,
+		/// country, server, payArtId, itemId, receipt): books the pack's jewels and bonuses for the user and pushes
+		/// ClientCmdPayment {credit, jewels} and, when the pack has bonuses, ClientCmdPaymentBonusUpdate {bonus}.
+		/// False (not accepted) for an unknown user or item.
+		/// </summary>
+		public static bool Payment(System.Collections.Specialized.NameValueCollection form)
+		{
+			int userId;
+			User u = int.TryParse(form["userId"], out userId) ? State.FindUser(userId) : null;
+			BsonDocument pack;
+			if (u == null || form["itemId"] == null || !State.JewelPacks.TryGetValue(form["itemId"], out pack))
+			{
+				return false;
+			}
+			int jewels = pack["jewels"].ToInt32();
+			u.Jewels += jewels;
+			BsonArray bonuses = pack.GetValue("bonus", new BsonArray()).AsBsonArray;
+			foreach (BsonValue bonus in bonuses)
+			{
+				int type = bonus["bonus"].ToInt32();
+				u.Bonus[type] = (u.Bonus.ContainsKey(type) ? u.Bonus[type] : 0) + bonus["amount"].ToInt32();
+			}
+			Console.WriteLine("   payment of " + u.Name + ": " + form["itemId"] + " (" + jewels + " jewels)");
+			if (u.Session != null)
+			{
+				u.Session.Push("ClientCmdPayment", new BsonDocument { { "credit", State.Credit(u) }, { "jewels", jewels } });
+				if (bonuses.Count > 0)
+				{
+					u.Session.Push("ClientCmdPaymentBonusUpdate", new BsonDocument("bonus", State.BonusDaos(u)));
+				}
+			}
+			return true;
 		}
 
 		static void TutorialLevel(Session s, BsonDocument r, User u)

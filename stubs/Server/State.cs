@@ -24,6 +24,8 @@ namespace Server
 		public int Skulls;
 		public int TutorialLevel;
 		public int JakeLvl;
+		/// <summary>Payment bonuses: bonus type to amount.</summary>
+		public SortedDictionary<int, int> Bonus = new SortedDictionary<int, int>();
 		public bool Shield;
 		public long LastLogin;
 		public long LastLogout;
@@ -160,6 +162,8 @@ namespace Server
 		public static readonly List<Battle> Battles = new List<Battle>();
 		public static readonly List<Message> Messages = new List<Message>();
 		public static readonly BsonArray News = new BsonArray();
+		/// <summary>The jewel packs of the store by item id: {id, jewels, bonus?: [{bonus, amount}]}.</summary>
+		public static readonly Dictionary<string, BsonDocument> JewelPacks = new Dictionary<string, BsonDocument>();
 		static BsonDocument start;
 		static BsonArray map;
 		static int gridCellsX;
@@ -228,6 +232,10 @@ namespace Server
 				user.LastLogin = user.LastLogout = Now();
 				FillIsland(user, player["buildings"].AsBsonArray);
 				Users.Add(user.Id, user);
+			}
+			foreach (BsonValue pack in world["jewelPacks"].AsBsonArray)
+			{
+				JewelPacks.Add(pack["id"].AsString, pack.AsBsonDocument);
 			}
 			foreach (BsonValue news in world["news"].AsBsonArray)
 			{
@@ -784,6 +792,17 @@ namespace Server
 		public static int Level(User user)
 		{
 			return (int)Math.Sqrt(user.Xp / Statics.Value("ExperienceToLevelScale")) + 1;
+		}
+
+		/// <summary>The user's payment bonuses as [PaymentBonusDAO] {id, userId, bonus, amount}.</summary>
+		public static BsonArray BonusDaos(User user)
+		{
+			BsonArray boni = new BsonArray();
+			foreach (KeyValuePair<int, int> bonus in user.Bonus)
+			{
+				boni.Add(new BsonDocument { { "id", bonus.Key }, { "userId", user.Id }, { "bonus", bonus.Key }, { "amount", bonus.Value } });
+			}
+			return boni;
 		}
 
 		public static BsonDocument Credit(User user)

@@ -197,7 +197,53 @@ public class AccountTests
 			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.CLAIMEDLOOT));
 			Assert.Equal(jewels + builder.StageLootJewels[0], player.Jewels);
 			Assert.Equal(2, builder.Stage);
-			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(HumanReadable.StringOfInt(player.Jewels), IngameUi.ActiveInstance.gemsText.text);
+		}
+	}
+
+	[Fact]
+	public void JewelShopListsThePacksRefusesAnUnpaidPurchaseAndBooksAPaidOne()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			int jewels = player.Jewels;
+			Click(run, IngameUi.ActiveInstance.AddJewelsBtn);
+			JewelPackCard[] packs = null;
+			Assert.True(run.StepUntil(() => (packs = EngineHost.FindObjectsOfType<JewelPackCard>()).Length == 3));
+			JewelPackCard biggest = packs.Single(p => p.jewelAmountText.text.StartsWith("2500 "));
+			Assert.Equal("19.99 EUR", biggest.costText.text);
+			Assert.False(ShieldIcon.ActiveInstance.activeShield.activeSelf);
+
+			// The store answers unpaid: nothing is booked and the player is told.
+			Click(run, biggest.buyBtn);
+			Assert.True(Told(LocalizationDB.GetStringForID(359)));
+			Assert.Null(ScreenMuter.ActiveInstance);
+			Assert.False(PlayerPrefs.HasKey("MB_PendingPayment"));
+			Assert.Equal(jewels, player.Jewels);
+
+			// Paid: the receipt goes to the payment service, the server books the jewels and the bonuses.
+			Unibiller.SetPaidForTests(true);
+			try
+			{
+				Click(run, biggest.buyBtn);
+				Assert.True(PlayerPrefs.HasKey("MB_PendingPayment"));
+				Assert.True(run.StepUntil(() => player.Jewels == jewels + 2500 && player.Bonus_Baumeister == 2));
+				Assert.True(run.StepUntil(() => !PlayerPrefs.HasKey("MB_PendingPayment")));
+			}
+			finally
+			{
+				Unibiller.SetPaidForTests(false);
+			}
+			run.Step(2);
+			Assert.Equal(HumanReadable.StringOfInt(player.Jewels), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(LocalizationDB.GetStringForID(314).Replace("[AMOUNT]", "2500"), PaymentMessenger.ActiveInstance.EventText.text);
+			ShieldIcon shield = ShieldIcon.ActiveInstance;
+			Assert.Equal(3, player.Bonus_Diebstahlversicherung);
+			Assert.Equal("3", shield.bonusamount.text);
+			Assert.True(shield.activeShield.activeSelf);
+			Assert.Equal("2", BuilderIcon.ActiveInstance.bonusAmount.text);
+			Assert.True(BuilderIcon.ActiveInstance.bonusIcon.activeSelf);
 		}
 	}
 
@@ -247,6 +293,12 @@ public class AccountTests
 		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
 		button.SimulateClick();
 		run.Step();
+	}
+
+	/// <summary>Whether an onscreen message shows the text.</summary>
+	private static bool Told(string message)
+	{
+		return EngineHost.FindObjectsOfType<OnscreenMessage>().Any(m => m.texMesh.text == message);
 	}
 
 	/// <summary>The portal window, opened from the options' account button.</summary>
