@@ -1,0 +1,323 @@
+using System.Linq;
+using System.Net.Sockets;
+using System.Reflection;
+using MongoDB.Bson;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The account and meta jobs from the program's start against the server stand-in: the name change,
+/// the options, the portal account, logout, the news, achievements, the jewel shop and the tutorial.
+/// </summary>
+public class AccountTests
+{
+	private const string LeftClick = "Left Click";
+
+	// The static data of data/: the Master Builder achievement, the palisade (built at once) and a
+	// free cell of the start island.
+	private const int MasterBuilderID = 1;
+	private const int PalisadeType = 6;
+	private const int FreeCellX = 2;
+	private const int FreeCellZ = 30;
+
+	[Fact]
+	public void NameChangeRefusesAnInvalidNameAndRenames()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// The third won battle of a player without a portal account opens the rename window.
+			GameState.PlayerState.JakeLevel = 3;
+			IngameUi.ActiveInstance.CheckMobilePlayerRenamePoint();
+			NameChangeScreen screen = Window<NameChangeScreen>();
+			screen.NewNameField.Text = "Bad name";
+			screen.RenameButton.SimulateClick();
+			Assert.Equal(LocalizationDB.GetStringForID(350).Replace("[CHAR]", " "), screen.invalidText.text);
+
+			screen.NewNameField.Text = "Blackbeard";
+			Assert.Equal(string.Empty, screen.invalidText.text);
+			screen.RenameButton.SimulateClick();
+			Assert.True(run.StepUntil(() => GameState.PlayerState.Name == "Blackbeard"));
+			Assert.Equal("Blackbeard", IngameUi.ActiveInstance.nameText.text);
+			Assert.Equal("Blackbeard", ValueStore.ReadString("user_name"));
+			run.Step(2);
+			Assert.Null(Window<NameChangeScreen>(false));
+		}
+	}
+
+	[Fact]
+	public void OptionsSwitchSoundAndMusicSetTheThresholdAndCursorAndOpenTheLegalPages()
+	{
+		using (GameRun run = new GameRun())
+		{
+			IngameUi.ActiveInstance.settingsBtn.SimulateClick();
+			OptionsScreen options = Window<OptionsScreen>();
+			options.soundButton.SimulateClick();
+			options.musicButton.SimulateClick();
+			Assert.True(SoundManager.IsSFXMuted());
+			Assert.True(SoundManager.IsMusicMuted());
+			Assert.Equal(1, ValueStore.ReadInt("SoundSetting", 0));
+			Assert.Equal(LocalizationDB.GetStringForID(89), options.MusicBtnText.text);
+			options.soundButton.SimulateClick();
+			Assert.False(SoundManager.IsSFXMuted());
+			Assert.Equal(LocalizationDB.GetStringForID(86), options.soundBtnText.text);
+
+			// The slider from 0 to 1 sets the threshold from 1 to the configured maximum.
+			options.jewelConfirmSlider.Value = 0f;
+			Assert.Equal(1, GameSettings.ConfirmJewelSpendThreshold);
+			Assert.Equal("1", options.jewelValueText.text);
+
+			options.cursorCheck.switcher.SimulateClick();
+			Assert.Equal(1, ValueStore.ReadInt("useDefaultCursor", 0));
+			Assert.True(options.cursorCheck.checker.gameObject.activeSelf);
+
+			options.infoAGBButton.SimulateClick();
+			AGBScreen legal = Window<AGBScreen>();
+			legal.privacyButton.SimulateClick();
+			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/mprivacy", EngineHost.LastOpenedUrl);
+			legal.agbButton.SimulateClick();
+			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/terms", EngineHost.LastOpenedUrl);
+		}
+	}
+
+	[Fact]
+	public void PortalAccountRegistersLogsInAndIsDeleted()
+	{
+		using (GameRun run = new GameRun())
+		{
+			Assert.True(GameState.PlayerState.PortalID < 1);
+			MobilePortalScreen portal = OpenPortal();
+			Assert.True(portal.RegisterTab.activeSelf);
+			portal.RegisterNameField.Text = "Blackbeard";
+			portal.RegisterPassField.Text = "secret";
+			portal.RegisterEmailField.Text = "captain@example.org";
+			portal.RegisterButton.SimulateClick();
+			Assert.True(run.StepUntil(() => GameState.PlayerState.PortalID > 0));
+			string name = GameState.PlayerState.Name;
+			ConfirmScreen registered = Window<ConfirmScreen>();
+			Assert.Equal(LocalizationDB.GetStringForID(369).Replace("[USERNAME]", name), registered.descTextMesh.text);
+			registered.closeBtn.SimulateClick();
+			portal.CloseButton.SimulateClick();
+
+			// Logging in to the account this device is bound to keeps the player and closes the window.
+			int portalId = GameState.PlayerState.PortalID;
+			portal = OpenPortal();
+			Assert.False(portal.RegisterTab.activeSelf);
+			portal.LoginNameField.Text = "Blackbeard";
+			portal.LoginPassField.Text = "secret";
+			portal.LoginButton.SimulateClick();
+			Assert.True(run.StepUntil(() => ScreenMuter.ActiveInstance == null));
+			portal.CloseButton.SimulateClick();
+			Assert.Equal(portalId, GameState.PlayerState.PortalID);
+			Assert.Equal(name, GameState.PlayerState.Name);
+
+			portal = OpenPortal();
+			portal.DeleteButton.SimulateClick();
+			Window<ConfirmScreen>().confirmButton.SimulateClick();
+			Assert.True(run.StepUntil(() => EngineHost.QuitRequested));
+		}
+	}
+
+	[Fact]
+	public void QuitLogsOutAndASecondLoginForcesTheLogout()
+	{
+		using (GameRun run = new GameRun())
+		{
+			// Closing the application logs out.
+			Application.Quit();
+			Assert.True(run.StepUntil(() => NetworkConnection.IsClosed()));
+			Assert.True(run.StepUntil(() => run.ServerLog.Any(line => line.StartsWith("<- ServerCmdLogout"))));
+		}
+		using (GameRun run = new GameRun())
+		{
+			// The same player logs in on another device: the server pushes Logout to this one.
+			using (TcpClient other = new TcpClient("localhost", PlayerPrefs.GetInt(LoginScreen.ServerPortKey, 0)))
+			{
+				byte[] login = new BsonDocument
+				{
+					{ "id", 1 }, { "meta", "ServerCmdLoginMobile" }, { "deviceId", GameConfiguration.DeviceUID }, { "language", "en" }
+				}.ToBson();
+				other.GetStream().Write(login, 0, login.Length);
+				ConfirmScreen notice = null;
+				Assert.True(run.StepUntil(() => (notice = Window<ConfirmScreen>(false)) != null));
+				Assert.Equal(LocalizationDB.GetStringForID(207), notice.descTextMesh.text);
+				Assert.True(NetworkConnection.IsClosed());
+				notice.confirmButton.SimulateClick();
+				Assert.True(EngineHost.QuitRequested);
+			}
+		}
+	}
+
+	[Fact]
+	public void NewsAreShownOnTheFirstLoginOfTheDayOnly()
+	{
+		// The debug reset button logs in again within the run.
+		IngameUi.SetResetButtonEnabled(true);
+		try
+		{
+			using (GameRun run = new GameRun())
+			{
+				NewsScreen news = Window<NewsScreen>();
+				AdminMsgCard card = Assert.Single(EngineHost.FindObjectsOfType<AdminMsgCard>());
+				Assert.Equal("Welcome aboard!", card.HeadlineText.text);
+				news.CloseButton.SimulateClick();
+
+				IngameUi.ActiveInstance.resetBtn.SimulateClick();
+				Assert.True(run.StepUntil(() => EngineHost.LoadedLevelName == Scenes.Loader));
+				Assert.True(run.StepUntil(() => EngineHost.LoadedLevelName == LoginScreen.MainSceneName
+					&& GameState.ActiveMode == GameState.BUILDMODE, 30));
+				news = Window<NewsScreen>(false);
+				Assert.True(news == null || EngineHost.FindObjectsOfType<AdminMsgCard>().Length == 0);
+			}
+		}
+		finally
+		{
+			IngameUi.SetResetButtonEnabled(false);
+		}
+	}
+
+	[Fact]
+	public void AchievementProgressUnlocksAStageWhoseLootIsClaimed()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			Achievements.Entry builder = Achievements.GetAchievements().First(a => a.ID == MasterBuilderID);
+			Assert.Equal(Achievements.LOCKEDLOOT, builder.StageStates[0]);
+			Assert.False(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
+
+			// A palisade is finished at once: the server pushes the achievement's progress.
+			PlaceFromShop(run, PalisadeType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.UNLOCKEDLOOT));
+			Assert.True(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
+
+			int jewels = player.Jewels;
+			Click(run, IngameUi.ActiveInstance.achievementsBtn);
+			AchievementCard card = EngineHost.FindObjectsOfType<AchievementCard>().First(c => c.titleText.text == builder.Name);
+			Click(run, card.claimButton);
+			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.CLAIMEDLOOT));
+			Assert.Equal(jewels + builder.StageLootJewels[0], player.Jewels);
+			Assert.Equal(2, builder.Stage);
+			Assert.Equal(HumanReadable.StringOfInt(player.Jewels), IngameUi.ActiveInstance.gemsText.text);
+		}
+	}
+
+	[Fact]
+	public void JewelShopListsThePacksRefusesAnUnpaidPurchaseAndBooksAPaidOne()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			int jewels = player.Jewels;
+			Click(run, IngameUi.ActiveInstance.AddJewelsBtn);
+			JewelPackCard[] packs = null;
+			Assert.True(run.StepUntil(() => (packs = EngineHost.FindObjectsOfType<JewelPackCard>()).Length == 3));
+			JewelPackCard biggest = packs.Single(p => p.jewelAmountText.text.StartsWith("2500 "));
+			Assert.Equal("19.99 EUR", biggest.costText.text);
+			Assert.False(ShieldIcon.ActiveInstance.activeShield.activeSelf);
+
+			// The store answers unpaid: nothing is booked and the player is told.
+			Click(run, biggest.buyBtn);
+			Assert.True(Told(LocalizationDB.GetStringForID(359)));
+			Assert.Null(ScreenMuter.ActiveInstance);
+			Assert.False(PlayerPrefs.HasKey("MB_PendingPayment"));
+			Assert.Equal(jewels, player.Jewels);
+
+			// Paid: the receipt goes to the payment service, the server books the jewels and the bonuses.
+			Unibiller.SetPaidForTests(true);
+			try
+			{
+				Click(run, biggest.buyBtn);
+				Assert.True(PlayerPrefs.HasKey("MB_PendingPayment"));
+				Assert.True(run.StepUntil(() => player.Jewels == jewels + 2500 && player.Bonus_Baumeister == 2));
+				Assert.True(run.StepUntil(() => !PlayerPrefs.HasKey("MB_PendingPayment")));
+			}
+			finally
+			{
+				Unibiller.SetPaidForTests(false);
+			}
+			run.Step(2);
+			Assert.Equal(HumanReadable.StringOfInt(player.Jewels), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(LocalizationDB.GetStringForID(314).Replace("[AMOUNT]", "2500"), PaymentMessenger.ActiveInstance.EventText.text);
+			ShieldIcon shield = ShieldIcon.ActiveInstance;
+			Assert.Equal(3, player.Bonus_Diebstahlversicherung);
+			Assert.Equal("3", shield.bonusamount.text);
+			Assert.True(shield.activeShield.activeSelf);
+			Assert.Equal("2", BuilderIcon.ActiveInstance.bonusAmount.text);
+			Assert.True(BuilderIcon.ActiveInstance.bonusIcon.activeSelf);
+		}
+	}
+
+	//----------------------------------------------------------------------------------------
+	// Helpers
+	//----------------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Opens the shop, buys the type's card, places the building with a press and release over the
+	/// cell and confirms it in the context menu.
+	/// </summary>
+	private static void PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
+	{
+		Click(run, IngameUi.ActiveInstance.shopBtn);
+		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
+		ShopCard card = null;
+		foreach (tk2dUIItem tab in new[] { shop.tab1Btn, shop.tab2Btn, shop.tab3Btn })
+		{
+			Click(run, tab);
+			card = EngineHost.FindObjectsOfType<ShopCard>().FirstOrDefault(c => CardTemplate(c).TypeID == typeID);
+			if (card != null)
+			{
+				break;
+			}
+		}
+		Click(run, card.buyBtn);
+		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		Vector3 ground = new Vector3(first + cellX + placed.Template.Size * 0.5f, 0f, first + cellZ + placed.Template.Size * 0.5f);
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton(LeftClick);
+		run.Step();
+		Input.ReleaseButton(LeftClick);
+		run.Step();
+		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
+		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
+	}
+
+	private static BuildingTemplate CardTemplate(ShopCard card)
+	{
+		return (BuildingTemplate)typeof(ShopCard).GetField("template", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
+	}
+
+	/// <summary>Clicks a shown button and lets a frame pass.</summary>
+	private static void Click(GameRun run, tk2dUIItem button)
+	{
+		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
+		button.SimulateClick();
+		run.Step();
+	}
+
+	/// <summary>Whether an onscreen message shows the text.</summary>
+	private static bool Told(string message)
+	{
+		return EngineHost.FindObjectsOfType<OnscreenMessage>().Any(m => m.texMesh.text == message);
+	}
+
+	/// <summary>The portal window, opened from the options' account button.</summary>
+	private static MobilePortalScreen OpenPortal()
+	{
+		IngameUi.ActiveInstance.settingsBtn.SimulateClick();
+		Window<OptionsScreen>().accountButton.SimulateClick();
+		return Window<MobilePortalScreen>();
+	}
+
+	/// <summary>The open window of the type (the active one), after a frame for its start.</summary>
+	private static T Window<T>(bool required = true) where T : Component
+	{
+		EngineHost.Step(Program.FrameSeconds);
+		T window = EngineHost.FindObjectsOfType<T>().FirstOrDefault(w => w.gameObject.activeInHierarchy);
+		if (required)
+		{
+			Assert.NotNull(window);
+		}
+		return window;
+	}
+}
