@@ -165,7 +165,7 @@ public class Tutorial : MonoBehaviour
 		}
 		foreach(BuildingState state in GameState.PlayerState.BuildingStates) {
 			BuildingTemplate templ = state.Template as BuildingTemplate;
-			if (templ.Filter == BuildingFilter.TAVERN){
+			if (templ.Filter.Mask == BuildingFilter.TAVERN.Mask){
 				tavernState = state;
 				break;
 			}
@@ -179,7 +179,7 @@ public class Tutorial : MonoBehaviour
 		}
 		foreach(BuildingState state in GameState.PlayerState.BuildingStates) {
 			BuildingTemplate templ = state.Template as BuildingTemplate;
-			if (templ.Filter == BuildingFilter.FOUNDRY){
+			if (templ.Filter.Mask == BuildingFilter.FOUNDRY.Mask){
 				foundryState = state;
 				break;
 			}

@@ -202,11 +202,15 @@ namespace Server
 			return random.Next(max);
 		}
 
-		public static void Load(string dataDir)
+		/// <summary>
+		/// Reads data/world.json; new players start from its entry startKey ("start", or "tutorialStart" for a
+		/// fresh island whose player begins the tutorial).
+		/// </summary>
+		public static void Load(string dataDir, string startKey)
 		{
 			BsonDocument world = BsonDocument.Parse(File.ReadAllText(Path.Combine(dataDir, "world.json")));
 			gridCellsX = world["gridCellsX"].ToInt32();
-			start = world["start"].AsBsonDocument;
+			start = world[startKey].AsBsonDocument;
 			map = world["map"].AsBsonArray;
 			foreach (BsonValue alliance in world["alliances"].AsBsonArray)
 			{

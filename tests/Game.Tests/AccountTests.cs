@@ -17,6 +17,10 @@ public class AccountTests
 	// free cell of the start island.
 	private const int MasterBuilderID = 1;
 	private const int PalisadeType = 6;
+	private const int GoldMineType = 2;
+	private const int RoasterType = 3;
+	private const int TavernType = 16;
+	private const int FoundryType = 22;
 	private const int FreeCellX = 2;
 	private const int FreeCellZ = 30;
 
@@ -247,6 +251,85 @@ public class AccountTests
 		}
 	}
 
+	[Fact]
+	public void TutorialRunsANewPlayerFromItsFirstStepToItsEnd()
+	{
+		// A fresh island whose player starts at tutorial level 0; keep-alives each second, since the
+		// battle's game time runs faster than the server's clock.
+		using (GameRun run = new GameRun("--start", "tutorialStart", "--keepalive", "1"))
+		{
+			UserState player = GameState.PlayerState;
+			Assert.Equal(0, player.TutorialLevel);
+			Assert.True(Tutorial.isActive);
+			Assert.False(IngameUi.ActiveInstance.PlayerMenu.activeSelf);
+			Tutorial tutorial = EngineHost.FindObjectsOfType<Tutorial>().Single();
+			string ashore = LocalizationDB.GetStringForID(239);
+			float nextClick = 0f;
+			int levels = 0;
+			int lastLevel = player.TutorialLevel;
+			// The player does what the character and the hand ask, a moment after each other.
+			bool done = run.StepUntil(() =>
+			{
+				if (player.TutorialLevel != lastLevel)
+				{
+					lastLevel = player.TutorialLevel;
+					levels++;
+				}
+				if (player.TutorialLevel == 99 || Time.time < nextClick)
+				{
+					return player.TutorialLevel == 99;
+				}
+				nextClick = Time.time + 0.5f;
+				TutorialCharacter grunt = tutorial.GruntLeft;
+				TutorialMouseHand hand = tutorial.Hand;
+				if (grunt.gameObject.activeInHierarchy && grunt.bubble.gameObject.activeInHierarchy && grunt.bubble.isReady)
+				{
+					grunt.hitBox.SimulateClick();
+				}
+				else if (hand.gameObject.activeInHierarchy)
+				{
+					bool goAshore = hand.description.text == ashore;
+					GameObject spot = hand.GetComponent<Follow3dObject>().Target;
+					hand.replacementButton.SimulateClick();
+					if (goAshore)
+					{
+						// The pirates go ashore where the hand points, one tap each, and the other
+						// card's unit follows them.
+						foreach (BattleCard card in BattleMenu.ActiveInstance.Cards.ToArray())
+						{
+							card.ClickTarget.SimulateClick();
+							for (int i = 0; i < 3; i++)
+							{
+								Tap(run, spot.transform.position);
+							}
+						}
+						Assert.NotEmpty(BattleManager.ActiveInstance.GetFightingOffensiveAgentStates());
+					}
+				}
+				else
+				{
+					BattleResultScreen result = EngineHost.FindObjectsOfType<BattleResultScreen>().FirstOrDefault();
+					if (result != null && result.okBtn.gameObject.activeInHierarchy)
+					{
+						result.okBtn.SimulateClick();
+					}
+				}
+				return false;
+			}, 20);
+			Assert.True(done, "The tutorial stopped at level " + player.TutorialLevel + ".");
+			Assert.False(Tutorial.isActive);
+			// Every level on the way was booked by the server: 1, 2, 3, 4, 8, 9, 10, 11, 99.
+			Assert.Equal(9, levels);
+			foreach (int type in new[] { TavernType, FoundryType, GoldMineType, RoasterType })
+			{
+				Assert.Contains(player.BuildingStates, b => b.Template.TypeID == type && b.Status == 0);
+			}
+			Assert.Equal(GameState.BUILDMODE, GameState.ActiveMode);
+			Assert.True(IngameUi.ActiveInstance.PlayerMenu.activeSelf);
+			Assert.True(BuildModeUI.ActiveInstance.enabled);
+		}
+	}
+
 	//----------------------------------------------------------------------------------------
 	// Helpers
 	//----------------------------------------------------------------------------------------
@@ -273,11 +356,7 @@ public class AccountTests
 		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
 		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
 		Vector3 ground = new Vector3(first + cellX + placed.Template.Size * 0.5f, 0f, first + cellZ + placed.Template.Size * 0.5f);
-		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
-		Input.PressButton(LeftClick);
-		run.Step();
-		Input.ReleaseButton(LeftClick);
-		run.Step();
+		Tap(run, ground);
 		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
 		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
 	}
@@ -285,6 +364,16 @@ public class AccountTests
 	private static BuildingTemplate CardTemplate(ShopCard card)
 	{
 		return (BuildingTemplate)typeof(ShopCard).GetField("template", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
+	}
+
+	/// <summary>Presses and releases the pointer over a ground point.</summary>
+	private static void Tap(GameRun run, Vector3 ground)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton(LeftClick);
+		run.Step();
+		Input.ReleaseButton(LeftClick);
+		run.Step();
 	}
 
 	/// <summary>Clicks a shown button and lets a frame pass.</summary>

@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Threading;
@@ -19,8 +20,12 @@ public sealed class GameRun : IDisposable
 	/// <summary>What the server stand-in has printed, line by line.</summary>
 	public readonly System.Collections.Concurrent.ConcurrentQueue<string> ServerLog = new System.Collections.Concurrent.ConcurrentQueue<string>();
 
-	public GameRun()
+	/// <summary>Extra arguments of the server stand-in, e.g. "--start", "tutorialStart".</summary>
+	private readonly string[] serverArgs;
+
+	public GameRun(params string[] serverArgs)
 	{
+		this.serverArgs = serverArgs;
 		port = FreePort();
 		httpPort = FreePort();
 		StartServer();
@@ -76,7 +81,7 @@ public sealed class GameRun : IDisposable
 		}
 		ProcessStartInfo start = new ProcessStartInfo("dotnet");
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
-		foreach (string arg in new[] { "--port", port.ToString(), "--http-port", httpPort.ToString(), "--data", Path.Combine(root, "data") })
+		foreach (string arg in new[] { "--port", port.ToString(), "--http-port", httpPort.ToString(), "--data", Path.Combine(root, "data") }.Concat(serverArgs))
 		{
 			start.ArgumentList.Add(arg);
 		}
