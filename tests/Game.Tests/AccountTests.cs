@@ -53,6 +53,7 @@ public class AccountTests
 	{
 		using (GameRun run = new GameRun())
 		{
+			Window<NewsScreen>().CloseButton.SimulateClick();
 			IngameUi.ActiveInstance.settingsBtn.SimulateClick();
 			OptionsScreen options = Window<OptionsScreen>();
 			options.soundButton.SimulateClick();
@@ -66,6 +67,8 @@ public class AccountTests
 			Assert.Equal(LocalizationDB.GetStringForID(86), options.soundBtnText.text);
 
 			// The slider from 0 to 1 sets the threshold from 1 to the configured maximum.
+			options.jewelConfirmSlider.Value = 1f;
+			Assert.Equal(GameConfiguration.JewelConfirmMaxValue, GameSettings.ConfirmJewelSpendThreshold);
 			options.jewelConfirmSlider.Value = 0f;
 			Assert.Equal(1, GameSettings.ConfirmJewelSpendThreshold);
 			Assert.Equal("1", options.jewelValueText.text);
@@ -80,6 +83,29 @@ public class AccountTests
 			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/mprivacy", EngineHost.LastOpenedUrl);
 			legal.agbButton.SimulateClick();
 			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/terms", EngineHost.LastOpenedUrl);
+			legal.closeBtn.SimulateClick();
+			options.closeBtn.SimulateClick();
+
+			// The confirm screens ask from the threshold up: at 1, finishing a construction now asks.
+			UserState player = GameState.PlayerState;
+			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
+			Click(run, context.ButtonForceFinish);
+			ForceConfirmScreen confirm = Window<ForceConfirmScreen>();
+			Assert.Equal(1, mine.Status);
+			confirm.exitBtn.SimulateClick();
+
+			// At the maximum the same spend goes through without asking.
+			IngameUi.ActiveInstance.settingsBtn.SimulateClick();
+			options = Window<OptionsScreen>();
+			options.jewelConfirmSlider.Value = 1f;
+			options.closeBtn.SimulateClick();
+			int jewels = player.Jewels;
+			Tap(run, CellCentre(mine, FreeCellX, FreeCellZ));
+			Click(run, context.ButtonForceFinish);
+			Assert.Null(Window<ForceConfirmScreen>(false));
+			Assert.True(run.StepUntil(() => mine.Status == 0));
+			Assert.True(player.Jewels < jewels);
 		}
 	}
 
@@ -338,7 +364,7 @@ public class AccountTests
 	/// Opens the shop, buys the type's card, places the building with a press and release over the
 	/// cell and confirms it in the context menu.
 	/// </summary>
-	private static void PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
+	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
 	{
 		Click(run, IngameUi.ActiveInstance.shopBtn);
 		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
@@ -354,11 +380,17 @@ public class AccountTests
 		}
 		Click(run, card.buyBtn);
 		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
-		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
-		Vector3 ground = new Vector3(first + cellX + placed.Template.Size * 0.5f, 0f, first + cellZ + placed.Template.Size * 0.5f);
-		Tap(run, ground);
+		Tap(run, CellCentre(placed, cellX, cellZ));
 		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
 		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
+		return placed;
+	}
+
+	/// <summary>The ground point at the centre of the building's footprint whose lower-left cell is given.</summary>
+	private static Vector3 CellCentre(BuildingState building, int cellX, int cellZ)
+	{
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		return new Vector3(first + cellX + building.Template.Size * 0.5f, 0f, first + cellZ + building.Template.Size * 0.5f);
 	}
 
 	private static BuildingTemplate CardTemplate(ShopCard card)
