@@ -13,8 +13,8 @@ public class AccountTests
 {
 	private const string LeftClick = "Left Click";
 
-	// The static data of data/: the Master Builder achievement, the palisade (built at once) and a
-	// free cell of the start island.
+	// The static data of data/: the Master Builder achievement, the building types (the palisade is
+	// built at once; the tutorial builds the other four) and a free cell of the start island.
 	private const int MasterBuilderID = 1;
 	private const int PalisadeType = 6;
 	private const int GoldMineType = 2;
