@@ -13,10 +13,14 @@ public class AccountTests
 {
 	private const string LeftClick = "Left Click";
 
-	// The static data of data/: the Master Builder achievement, the palisade (built at once) and a
-	// free cell of the start island.
+	// The static data of data/: the Master Builder achievement, the building types (the palisade is
+	// built at once; the tutorial builds the other four) and a free cell of the start island.
 	private const int MasterBuilderID = 1;
 	private const int PalisadeType = 6;
+	private const int GoldMineType = 2;
+	private const int RoasterType = 3;
+	private const int TavernType = 16;
+	private const int FoundryType = 22;
 	private const int FreeCellX = 2;
 	private const int FreeCellZ = 30;
 
@@ -49,6 +53,7 @@ public class AccountTests
 	{
 		using (GameRun run = new GameRun())
 		{
+			Window<NewsScreen>().CloseButton.SimulateClick();
 			IngameUi.ActiveInstance.settingsBtn.SimulateClick();
 			OptionsScreen options = Window<OptionsScreen>();
 			options.soundButton.SimulateClick();
@@ -62,6 +67,8 @@ public class AccountTests
 			Assert.Equal(LocalizationDB.GetStringForID(86), options.soundBtnText.text);
 
 			// The slider from 0 to 1 sets the threshold from 1 to the configured maximum.
+			options.jewelConfirmSlider.Value = 1f;
+			Assert.Equal(GameConfiguration.JewelConfirmMaxValue, GameSettings.ConfirmJewelSpendThreshold);
 			options.jewelConfirmSlider.Value = 0f;
 			Assert.Equal(1, GameSettings.ConfirmJewelSpendThreshold);
 			Assert.Equal("1", options.jewelValueText.text);
@@ -76,6 +83,29 @@ public class AccountTests
 			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/mprivacy", EngineHost.LastOpenedUrl);
 			legal.agbButton.SimulateClick();
 			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/terms", EngineHost.LastOpenedUrl);
+			legal.closeBtn.SimulateClick();
+			options.closeBtn.SimulateClick();
+
+			// The confirm screens ask from the threshold up: at 1, finishing a construction now asks.
+			UserState player = GameState.PlayerState;
+			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
+			Click(run, context.ButtonForceFinish);
+			ForceConfirmScreen confirm = Window<ForceConfirmScreen>();
+			Assert.Equal(1, mine.Status);
+			confirm.exitBtn.SimulateClick();
+
+			// At the maximum the same spend goes through without asking.
+			IngameUi.ActiveInstance.settingsBtn.SimulateClick();
+			options = Window<OptionsScreen>();
+			options.jewelConfirmSlider.Value = 1f;
+			options.closeBtn.SimulateClick();
+			int jewels = player.Jewels;
+			Tap(run, CellCentre(mine, FreeCellX, FreeCellZ));
+			Click(run, context.ButtonForceFinish);
+			Assert.Null(Window<ForceConfirmScreen>(false));
+			Assert.True(run.StepUntil(() => mine.Status == 0));
+			Assert.True(player.Jewels < jewels);
 		}
 	}
 
@@ -247,6 +277,85 @@ public class AccountTests
 		}
 	}
 
+	[Fact]
+	public void TutorialRunsANewPlayerFromItsFirstStepToItsEnd()
+	{
+		// A fresh island whose player starts at tutorial level 0; keep-alives each second, since the
+		// battle's game time runs faster than the server's clock.
+		using (GameRun run = new GameRun("--start", "tutorialStart", "--keepalive", "1"))
+		{
+			UserState player = GameState.PlayerState;
+			Assert.Equal(0, player.TutorialLevel);
+			Assert.True(Tutorial.isActive);
+			Assert.False(IngameUi.ActiveInstance.PlayerMenu.activeSelf);
+			Tutorial tutorial = EngineHost.FindObjectsOfType<Tutorial>().Single();
+			string ashore = LocalizationDB.GetStringForID(239);
+			float nextClick = 0f;
+			int levels = 0;
+			int lastLevel = player.TutorialLevel;
+			// The player does what the character and the hand ask, a moment after each other.
+			bool done = run.StepUntil(() =>
+			{
+				if (player.TutorialLevel != lastLevel)
+				{
+					lastLevel = player.TutorialLevel;
+					levels++;
+				}
+				if (player.TutorialLevel == 99 || Time.time < nextClick)
+				{
+					return player.TutorialLevel == 99;
+				}
+				nextClick = Time.time + 0.5f;
+				TutorialCharacter grunt = tutorial.GruntLeft;
+				TutorialMouseHand hand = tutorial.Hand;
+				if (grunt.gameObject.activeInHierarchy && grunt.bubble.gameObject.activeInHierarchy && grunt.bubble.isReady)
+				{
+					grunt.hitBox.SimulateClick();
+				}
+				else if (hand.gameObject.activeInHierarchy)
+				{
+					bool goAshore = hand.description.text == ashore;
+					GameObject spot = hand.GetComponent<Follow3dObject>().Target;
+					hand.replacementButton.SimulateClick();
+					if (goAshore)
+					{
+						// The pirates go ashore where the hand points, one tap each, and the other
+						// card's unit follows them.
+						foreach (BattleCard card in BattleMenu.ActiveInstance.Cards.ToArray())
+						{
+							card.ClickTarget.SimulateClick();
+							for (int i = 0; i < 3; i++)
+							{
+								Tap(run, spot.transform.position);
+							}
+						}
+						Assert.NotEmpty(BattleManager.ActiveInstance.GetFightingOffensiveAgentStates());
+					}
+				}
+				else
+				{
+					BattleResultScreen result = EngineHost.FindObjectsOfType<BattleResultScreen>().FirstOrDefault();
+					if (result != null && result.okBtn.gameObject.activeInHierarchy)
+					{
+						result.okBtn.SimulateClick();
+					}
+				}
+				return false;
+			}, 20);
+			Assert.True(done, "The tutorial stopped at level " + player.TutorialLevel + ".");
+			Assert.False(Tutorial.isActive);
+			// Every level on the way was booked by the server: 1, 2, 3, 4, 8, 9, 10, 11, 99.
+			Assert.Equal(9, levels);
+			foreach (int type in new[] { TavernType, FoundryType, GoldMineType, RoasterType })
+			{
+				Assert.Contains(player.BuildingStates, b => b.Template.TypeID == type && b.Status == 0);
+			}
+			Assert.Equal(GameState.BUILDMODE, GameState.ActiveMode);
+			Assert.True(IngameUi.ActiveInstance.PlayerMenu.activeSelf);
+			Assert.True(BuildModeUI.ActiveInstance.enabled);
+		}
+	}
+
 	//----------------------------------------------------------------------------------------
 	// Helpers
 	//----------------------------------------------------------------------------------------
@@ -255,7 +364,7 @@ public class AccountTests
 	/// Opens the shop, buys the type's card, places the building with a press and release over the
 	/// cell and confirms it in the context menu.
 	/// </summary>
-	private static void PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
+	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
 	{
 		Click(run, IngameUi.ActiveInstance.shopBtn);
 		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
@@ -271,20 +380,32 @@ public class AccountTests
 		}
 		Click(run, card.buyBtn);
 		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
-		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
-		Vector3 ground = new Vector3(first + cellX + placed.Template.Size * 0.5f, 0f, first + cellZ + placed.Template.Size * 0.5f);
-		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
-		Input.PressButton(LeftClick);
-		run.Step();
-		Input.ReleaseButton(LeftClick);
-		run.Step();
+		Tap(run, CellCentre(placed, cellX, cellZ));
 		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
 		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
+		return placed;
+	}
+
+	/// <summary>The ground point at the centre of the building's footprint whose lower-left cell is given.</summary>
+	private static Vector3 CellCentre(BuildingState building, int cellX, int cellZ)
+	{
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		return new Vector3(first + cellX + building.Template.Size * 0.5f, 0f, first + cellZ + building.Template.Size * 0.5f);
 	}
 
 	private static BuildingTemplate CardTemplate(ShopCard card)
 	{
 		return (BuildingTemplate)typeof(ShopCard).GetField("template", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
+	}
+
+	/// <summary>Presses and releases the pointer over a ground point.</summary>
+	private static void Tap(GameRun run, Vector3 ground)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton(LeftClick);
+		run.Step();
+		Input.ReleaseButton(LeftClick);
+		run.Step();
 	}
 
 	/// <summary>Clicks a shown button and lets a frame pass.</summary>
