@@ -281,18 +281,18 @@ public class BattleModeUI : MonoBehaviour
 		byte[] replayEventData = new byte[ReplayManager.ComputeReplayEventDataSize()];
 		ReplayManager.SerializeTracksToBytes(ref replayEventData);
 
-		// Damage is the share of health lost in percent, 100 for a destroyed building.
+		// Damage is the health lost, the template's full health for a destroyed building.
 		Collection<BuildingDamageDAO> damagedBuildings = new Collection<BuildingDamageDAO>();
 		foreach (BuildingState buildingState in recordedBuildings)
 		{
 			int damage = 0;
 			if (battleManager.DestroyedBuildings.Contains(buildingState))
 			{
-				damage = 100;
+				damage = buildingState.Template.Health;
 			}
 			else if (buildingState.BuildingHealth != null)
 			{
-				damage = Mathf.RoundToInt((1.0f - buildingState.BuildingHealth.Percentage) * 100.0f);
+				damage = Mathf.RoundToInt((1.0f - buildingState.BuildingHealth.Percentage) * buildingState.Template.Health);
 			}
 
 			if (damage > 0)

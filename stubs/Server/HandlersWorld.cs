@@ -100,9 +100,10 @@ namespace Server
 
 		/// <summary>
 		/// What an attack could take now: the loot percentage (the protected one under a shield) of what the
-		/// island's resource buildings hold.
+		/// island's resource buildings hold. A scouted snapshot's resource buildings then hold that lootable part,
+		/// which the client adds up as the battle's loot.
 		/// </summary>
-		static BsonDocument MaxLoot(User target, Snapshot snapshot)
+		static BsonDocument MaxLoot(User target, Snapshot snapshot, bool isScout)
 		{
 			double percent = Statics.Value(target.Shield ? "LootProtectedPercentage" : "LootBasePercentage") / 100.0;
 			int[] amounts = new int[4];
@@ -111,7 +112,12 @@ namespace Server
 				BsonDocument template = Statics.Building(building["buildingRef"].ToInt32());
 				if (State.IsStorage(template) || State.IsGenerator(template))
 				{
-					amounts[Statics.I(template, "resource_type_ref")] += (int)(building["storage"].ToInt32() * percent);
+					int lootable = (int)(building["storage"].ToInt32() * percent);
+					amounts[Statics.I(template, "resource_type_ref")] += lootable;
+					if (isScout)
+					{
+						building["storage"] = lootable;
+					}
 				}
 			}
 			return new BsonDocument
@@ -137,7 +143,7 @@ namespace Server
 			{
 				Snapshot snapshot = State.TakeSnapshot(target);
 				reply["island"] = State.IslandDao(snapshot);
-				reply["loot"] = MaxLoot(target, snapshot);
+				reply["loot"] = MaxLoot(target, snapshot, isScout);
 			}
 			s.Reply(r, "ClientCmdIslandVisitResp", reply);
 		}
@@ -227,8 +233,8 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Ends a battle. The attacker takes the loot percentage of what the damaged resource buildings hold, in
-		/// proportion to the damage (the workers but one of destroyed generators too, paid at the worker's price),
+		/// Ends a battle. The attacker takes what the damaged resource buildings held as loot in the scouted snapshot, in
+		/// proportion to the damage (health lost) (the workers but one of destroyed generators too, paid at the worker's price),
 		/// skulls (won: +5 x ring, lost: -2 x ring, the defender the opposite) and, when won, 10 x ring experience
 		/// and the island the defender held on the attacker's map. Deployed and killed units are gone.
 		/// Reply ClientCmdIslandAttackDoneResp {errorCode (-1, 0 unknown or ended battle), battleLoot: BattleLootDAO
@@ -246,7 +252,7 @@ namespace Server
 			}
 			User defender = State.FindUser(battle.DefenderId);
 			bool won = Int(r, "winnerUserRef") == u.Id;
-			double percent = Statics.Value(battle.Protected ? "LootProtectedPercentage" : "LootBasePercentage") / 100.0;
+			Snapshot snapshot = State.Snapshots[battle.SnapshotId];
 			int[] loot = new int[4];
 			int[] workerLoot = new int[4];
 			BsonDocument worker = Statics.WorkerTemplate();
@@ -264,7 +270,7 @@ namespace Server
 				if (State.IsStorage(template) || State.IsGenerator(template))
 				{
 					State.Accrue(building);
-					int taken = (int)(building.Stored * percent * share);
+					int taken = (int)Math.Min(building.Stored, SnapshotStorage(snapshot, building.Id) * share);
 					building.Stored -= taken;
 					loot[Statics.I(template, "resource_type_ref")] += taken;
 				}
@@ -349,6 +355,21 @@ namespace Server
 			{
 				PushAttackInfo(defender, new List<Battle> { battle });
 			}
+		}
+
+		/// <summary>
+		/// What the building held in the snapshot fought on: the lootable part, for a scouted one.
+		/// </summary>
+		static int SnapshotStorage(Snapshot snapshot, int buildingId)
+		{
+			foreach (BsonValue building in snapshot.Buildings)
+			{
+				if (building["id"].ToInt32() == buildingId)
+				{
+					return building["storage"].ToInt32();
+				}
+			}
+			return 0;
 		}
 
 		static BsonDocument BattleMsgDao(Battle battle, User viewer)
