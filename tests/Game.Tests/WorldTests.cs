@@ -60,24 +60,139 @@ public class WorldTests
 		}
 	}
 
+	[Fact]
+	public void VisitingAPlayerFromTheLeaderboardShowsTheIslandWithoutAttack()
+	{
+		using (GameRun run = new GameRun())
+		{
+			CloseNews(run);
+			IngameUi.ActiveInstance.leaderboardBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => LeaderboardScreen.ActiveInstance != null && LeaderboardScreen.Cards.Count > 0));
+			LeaderboardCard card = LeaderboardScreen.Cards.Select(c => c.GetComponent<LeaderboardCard>())
+				.First(c => c.entry.data.id != GameState.PlayerState.UserID);
+			card.VisitButton.SimulateClick();
+			PlayerDetailScreen detail = EngineHost.FindObjectsOfType<PlayerDetailScreen>().Single();
+			detail.visitButton.SimulateClick();
+			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.VISITMODE));
+			Assert.Equal(card.entry.data.id, GameState.OpponentState.UserID);
+			Assert.NotEmpty(GameState.OpponentState.BuildingStates);
+			Assert.All(GameState.OpponentState.BuildingStates, state => Assert.NotNull(state.BuildingObject));
+			Assert.True(VisitModeUI.ActiveInstance.enabled);
+		}
+	}
+
+	[Fact]
+	public void ChangingTheEnemyOfAnIslandChargesGoldAndShowsTheNewOwner()
+	{
+		using (GameRun run = new GameRun())
+		{
+			int gold = GameState.PlayerState.Gold;
+			IslandWorldMap island = ChangeEnemy(run);
+			Assert.True(run.StepUntil(() => island.OwnerID != 4));
+			Assert.True(island.OwnerID > 0);
+			Assert.NotEqual("Morgan Flint", island.OwnerName);
+			Assert.Equal(gold - GameConfiguration.EnemyChangeGoldPerRing, GameState.PlayerState.Gold);
+		}
+	}
+
+	[Fact]
+	public void AttackWhileAwayIsPushedAtLoginAndShownInTheAttackLog()
+	{
+		using (GameRun run = new GameRun())
+		{
+			int gold = GameState.PlayerState.Gold;
+			BattleManager battle = RaidFromAnotherDevice(run);
+			int lootGold = battle.LootGold;
+
+			// Back on the first device the push tells of the attack once the news is closed.
+			SwitchDevice(run, FirstDevice);
+			CloseNews(run);
+			Assert.True(run.StepUntil(() => !string.IsNullOrEmpty(BattleMessenger.ActiveInstance.EventText.text)));
+			Assert.Equal(gold - lootGold, GameState.PlayerState.Gold);
+
+			IngameUi.ActiveInstance.attackHistoryBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => EngineHost.FindObjectsOfType<BattleLogCard>().Length > 0));
+			EngineHost.FindObjectsOfType<BattleLogCard>().Single().detailsButton.SimulateClick();
+			BattleLogDetailScreen details = EngineHost.FindObjectsOfType<BattleLogDetailScreen>().Single();
+			Assert.EndsWith(SecondName, details.enemyNameText.text);
+			Assert.Equal(lootGold.ToString(), details.goldAmountText.text);
+		}
+	}
+
+	private static string FirstDevice;
+	private static string SecondName;
+
+	/// <summary>
+	/// The program restarts on another device, whose player changes the enemy of an island to the
+	/// first player, scouts and attacks it.
+	/// </summary>
+	private static BattleManager RaidFromAnotherDevice(GameRun run)
+	{
+		FirstDevice = GameConfiguration.DeviceUID;
+		int firstID = GameState.PlayerState.UserID;
+		SwitchDevice(run, "second-device");
+		SecondName = GameState.PlayerState.Name;
+		IslandWorldMap island = ChangeEnemy(run);
+		Assert.True(run.StepUntil(() => island.OwnerID == firstID));
+		Scout(run, island);
+		BattleManager battle = Fight(run, 3);
+		EngineHost.FindObjectsOfType<BattleResultScreen>().Single().exitBtn.SimulateClick();
+		Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.EXPLOREMODE));
+		return battle;
+	}
+
+	/// <summary>
+	/// Logs out and starts the program again as a player on the given device.
+	/// </summary>
+	private static void SwitchDevice(GameRun run, string device)
+	{
+		NetworkConnection.Disconnect();
+		PlayerPrefs.SetString("DeviceUID", device);
+		typeof(GameConfiguration).GetField("deviceUID", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, null);
+		Application.LoadLevel(Scenes.Loader);
+		Assert.True(run.StepUntil(() => EngineHost.LoadedLevelName == Scenes.Loader));
+		Assert.True(run.StepUntil(() => EngineHost.LoadedLevelName == LoginScreen.MainSceneName
+			&& GameState.ActiveMode == GameState.BUILDMODE, 30));
+	}
+
+	/// <summary>Opens the map, taps the ring-1 island of Morgan Flint and confirms a new enemy.</summary>
+	private static IslandWorldMap ChangeEnemy(GameRun run)
+	{
+		OpenWorldMap(run);
+		IslandWorldMap island = WorldMap.ActiveInstance.Islands.Single(i => i.OwnerName == "Morgan Flint");
+		Tap(run, island.transform.position);
+		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
+		Assert.True(context.ButtonChangeEnemy.gameObject.activeSelf);
+		context.ButtonChangeEnemy.SimulateClick();
+		EngineHost.FindObjectsOfType<ConfirmScreen>().Single().confirmButton.SimulateClick();
+		return island;
+	}
+
 	/// <summary>Opens the map, taps the first enemy island in reach and clicks scout.</summary>
 	private static IslandWorldMap Scout(GameRun run)
 	{
 		OpenWorldMap(run);
 		IslandWorldMap island = WorldMap.ActiveInstance.Islands.First(i => i.Template.Ring == 1 && i.OwnerID > 0);
+		Scout(run, island);
+		return island;
+	}
+
+	/// <summary>Taps the island on the map and clicks scout.</summary>
+	private static void Scout(GameRun run, IslandWorldMap island)
+	{
 		Tap(run, island.transform.position);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(context.ButtonScout.gameObject.activeSelf);
 		context.ButtonScout.SimulateClick();
 		Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.SCOUTMODE));
-		return island;
 	}
 
 	/// <summary>
 	/// Clicks attack, picks each unit card in turn and drops its units beside the island, then lets
-	/// the battle run until the result screen shows.
+	/// the battle run until the result screen shows; after the given number of buildings destroyed
+	/// the player leaves the battle with the travel button.
 	/// </summary>
-	private static BattleManager Fight(GameRun run)
+	private static BattleManager Fight(GameRun run, int leaveAfter = int.MaxValue)
 	{
 		IngameUi.ActiveInstance.startBattleModeBtn.SimulateClick();
 		Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.BATTLEMODE));
@@ -91,6 +206,13 @@ public class WorldTests
 			{
 				Tap(run, center + new Vector3(-22f, 0f, -10f + i++));
 			}
+		}
+		BattleManager battle = BattleManager.ActiveInstance;
+		Assert.True(run.StepUntil(() => battle.DestroyedBuildings.Count >= leaveAfter || BattleModeUI.ActiveInstance.HasBattleEnded(), 15));
+		if (!BattleModeUI.ActiveInstance.HasBattleEnded())
+		{
+			IngameUi.ActiveInstance.travelBtn.SimulateClick();
+			EngineHost.FindObjectsOfType<ConfirmScreen>().Single().confirmButton.SimulateClick();
 		}
 		Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.LOOTMODE, 15));
 		return BattleManager.ActiveInstance;
