@@ -343,8 +343,8 @@ public class ReplayManager : MonoBehaviour {
 		// Playback speed is applied through the global time scale, so it is reset here.
 		Time.timeScale = 1f;
 
-		// Throws if nothing subscribed to OnPlaybackStop.
-		OnPlaybackStop();
+		// Nobody listens once the replay is left with the travel button or has ended before.
+		if (OnPlaybackStop != null) OnPlaybackStop();
 
 		// Do not clear static pools in any case.
 

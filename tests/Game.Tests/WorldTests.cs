@@ -119,8 +119,52 @@ public class WorldTests
 		}
 	}
 
+	[Fact]
+	public void ReplayFromTheLogDestroysTheBuildingsOfTheBattleAtEachSpeedAndRepeats()
+	{
+		using (GameRun run = new GameRun())
+		{
+			RaidFromAnotherDevice(run);
+			int[] destroyed = Destroyed;
+			Assert.NotEmpty(destroyed);
+			SwitchDevice(run, FirstDevice);
+			CloseNews(run);
+			IngameUi.ActiveInstance.attackHistoryBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => EngineHost.FindObjectsOfType<BattleLogCard>().Length > 0));
+			EngineHost.FindObjectsOfType<BattleLogCard>().Single().detailsButton.SimulateClick();
+			EngineHost.FindObjectsOfType<BattleLogDetailScreen>().Single().replayButton.SimulateClick();
+
+			FastForwardBtn fastForward = IngameUi.ActiveInstance.FastForwardButton.GetComponent<FastForwardBtn>();
+			// Each playback starts at the first speed; the repeat plays it again at the next one.
+			for (int speed = 1; speed < fastForward.SpeedValues.Length; speed++)
+			{
+				Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.REPLAYMODE && fastForward.Button.gameObject.activeInHierarchy));
+				for (int click = 0; click < speed; click++)
+				{
+					fastForward.Button.SimulateClick();
+				}
+				Assert.Equal(fastForward.SpeedValues[speed], Time.timeScale);
+				Assert.True(run.StepUntil(() => fastForward.RepeatButton.gameObject.activeInHierarchy, 15));
+				Assert.Equal(destroyed, DestroyedIDs());
+				fastForward.RepeatButton.SimulateClick();
+			}
+
+			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.REPLAYMODE && fastForward.Button.gameObject.activeInHierarchy));
+			IngameUi.ActiveInstance.travelBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.BUILDMODE));
+			Assert.Equal(1f, Time.timeScale);
+		}
+	}
+
 	private static string FirstDevice;
 	private static string SecondName;
+	/// <summary>The buildings the last battle destroyed, by instance id.</summary>
+	private static int[] Destroyed;
+
+	private static int[] DestroyedIDs()
+	{
+		return BattleManager.ActiveInstance.DestroyedBuildings.Select(state => state.InstanceID).OrderBy(id => id).ToArray();
+	}
 
 	/// <summary>
 	/// The program restarts on another device, whose player changes the enemy of an island to the
@@ -214,6 +258,8 @@ public class WorldTests
 			IngameUi.ActiveInstance.travelBtn.SimulateClick();
 			EngineHost.FindObjectsOfType<ConfirmScreen>().Single().confirmButton.SimulateClick();
 		}
+		// The result clears the battle's lists.
+		Destroyed = DestroyedIDs();
 		Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.LOOTMODE, 15));
 		return BattleManager.ActiveInstance;
 	}
