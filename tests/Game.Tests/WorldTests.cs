@@ -82,6 +82,27 @@ public class WorldTests
 	}
 
 	[Fact]
+	public void TappingAConqueredIslandCollectsItsResources()
+	{
+		using (GameRun run = new GameRun())
+		{
+			IslandWorldMap island = Scout(run);
+			Assert.True(Fight(run).WasBattleWon());
+			EngineHost.FindObjectsOfType<BattleResultScreen>().Single().exitBtn.SimulateClick();
+			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.EXPLOREMODE && !ExploreModeUI.selectionBlocked));
+			Assert.Equal(GameState.PlayerState.UserID, island.OwnerID);
+
+			// The island produces on the server's clock for a while.
+			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
+			run.StepUntil(() => clock.Elapsed.TotalSeconds > 2 && island.ResourceAmount > 0);
+			int gold = GameState.PlayerState.Gold;
+			Tap(run, island.transform.position);
+			Assert.True(run.StepUntil(() => GameState.PlayerState.Gold > gold));
+			Assert.Equal(0, island.ResourceAmount);
+		}
+	}
+
+	[Fact]
 	public void ChangingTheEnemyOfAnIslandChargesGoldAndShowsTheNewOwner()
 	{
 		using (GameRun run = new GameRun())
