@@ -234,7 +234,8 @@ namespace Server
 
 		/// <summary>
 		/// Ends a battle. The attacker takes what the damaged resource buildings held as loot in the scouted snapshot, in
-		/// proportion to the damage (health lost) (the workers but one of destroyed generators too, paid at the worker's price),
+		/// proportion to the damage (health lost); the defender loses the workers but one of destroyed generators, counted by the
+		/// generator's resource as workerGold, workerChicken and workerJewels;
 		/// skulls (won: +5 x ring, lost: -2 x ring, the defender the opposite) and, when won, 10 x ring experience
 		/// and the island the defender held on the attacker's map. Deployed and killed units are gone.
 		/// Reply ClientCmdIslandAttackDoneResp {errorCode (-1, 0 unknown or ended battle), battleLoot: BattleLootDAO
@@ -255,7 +256,6 @@ namespace Server
 			Snapshot snapshot = State.Snapshots[battle.SnapshotId];
 			int[] loot = new int[4];
 			int[] workerLoot = new int[4];
-			BsonDocument worker = Statics.WorkerTemplate();
 			BsonValue damaged = r.GetValue("damagedBuildings", new BsonArray());
 			foreach (BsonValue entry in damaged.IsBsonArray ? damaged.AsBsonArray : new BsonArray())
 			{
@@ -276,13 +276,13 @@ namespace Server
 				}
 				if (State.IsGenerator(template) && share >= 1.0 && building.Workers > 1)
 				{
-					workerLoot[Statics.I(worker, "produce_cost_currency_ref")] += (building.Workers - 1) * Statics.I(worker, "produce_cost");
+					workerLoot[Statics.I(template, "resource_type_ref")] += building.Workers - 1;
 					building.Workers = 1;
 				}
 			}
 			for (int resource = Statics.Jewels; resource <= Statics.Gold; resource++)
 			{
-				State.Add(u, resource, loot[resource] + workerLoot[resource]);
+				State.Add(u, resource, loot[resource]);
 			}
 			int skulls;
 			if (won)

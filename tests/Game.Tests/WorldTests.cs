@@ -48,6 +48,7 @@ public class WorldTests
 			Assert.True(battle.BattleGold > 0);
 			Assert.Equal(battle.BattleGold, battle.LootGold);
 			Assert.Equal(battle.BattleChicken, battle.LootChicken);
+			Assert.Equal(battle.StolenWorkers, battle.LootWorkers);
 			Assert.Equal(gold - GameConfiguration.AttackCostGoldPerRing + battle.LootGold, GameState.PlayerState.Gold);
 			Assert.Contains(run.ServerLog, line => line.Contains("ServerCmdIslandAttackSpawnUnit"));
 
