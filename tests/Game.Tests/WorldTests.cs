@@ -110,7 +110,8 @@ public class WorldTests
 		{
 			int gold = GameState.PlayerState.Gold;
 			IslandWorldMap island = ChangeEnemy(run);
-			Assert.True(run.StepUntil(() => island.OwnerID != 4));
+			int owner = island.OwnerID;
+			Assert.True(run.StepUntil(() => island.OwnerID != owner));
 			Assert.True(island.OwnerID > 0);
 			Assert.NotEqual("Morgan Flint", island.OwnerName);
 			Assert.Equal(gold - GameConfiguration.EnemyChangeGoldPerRing, GameState.PlayerState.Gold);
@@ -125,6 +126,7 @@ public class WorldTests
 			int gold = GameState.PlayerState.Gold;
 			BattleManager battle = RaidFromAnotherDevice(run);
 			int lootGold = battle.LootGold;
+			int damage = Mathf.FloorToInt(battle.CalculateDestructionPercentage() * 100f);
 
 			// Back on the first device the push tells of the attack once the news is closed.
 			SwitchDevice(run, FirstDevice);
@@ -138,6 +140,7 @@ public class WorldTests
 			BattleLogDetailScreen details = EngineHost.FindObjectsOfType<BattleLogDetailScreen>().Single();
 			Assert.EndsWith(SecondName, details.enemyNameText.text);
 			Assert.Equal(lootGold.ToString(), details.goldAmountText.text);
+			Assert.StartsWith(damage + "% ", details.percentageText.text);
 		}
 	}
 
