@@ -233,8 +233,8 @@ namespace Server
 		}
 
 		/// <summary>
-		/// Ends a battle. The attacker takes what the damaged resource buildings held as loot in the scouted snapshot, in
-		/// proportion to the damage (health lost); the defender loses the workers but one of destroyed generators, counted by the
+		/// Ends a battle. The attacker takes what the destroyed resource buildings (damage = all their health) held as loot
+		/// in the scouted snapshot, as the client counts it; the defender loses the workers but one of destroyed generators, counted by the
 		/// generator's resource as workerGold, workerChicken and workerJewels;
 		/// skulls (won: +5 x ring, lost: -2 x ring, the defender the opposite) and, when won, 10 x ring experience
 		/// and the island the defender held on the attacker's map. Deployed and killed units are gone.
@@ -270,7 +270,7 @@ namespace Server
 				if (State.IsStorage(template) || State.IsGenerator(template))
 				{
 					State.Accrue(building);
-					int taken = (int)Math.Min(building.Stored, SnapshotStorage(snapshot, building.Id) * share);
+					int taken = share < 1.0 ? 0 : (int)Math.Min(building.Stored, SnapshotStorage(snapshot, building.Id));
 					building.Stored -= taken;
 					loot[Statics.I(template, "resource_type_ref")] += taken;
 				}
