@@ -1,0 +1,479 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+/// <summary>
+/// The village jobs of build mode, each run from the start against the server stand-in as a user
+/// runs it: the HUD, the shop, the context menu and the windows clicked, the pointer pressed and
+/// released on the island, frames stepped until the server's reply has been handled.
+/// </summary>
+public class VillageTests
+{
+	private const string LeftClick = "Left Click";
+	private static readonly Vector3 OffCentre = new Vector3(0.75f, 0f, 0.75f);
+
+	// The start island of data/world.json: building types and the free cell used for new buildings.
+	private const int GoldMineType = 2;
+	private const int ChickenRoasterType = 3;
+	private const int GoldVaultType = 4;
+	private const int ArcherTowerType = 7;
+	private const int PalmTreeType = 23;
+	private const int FreeCellX = 2;
+	private const int FreeCellZ = 30;
+
+	[Fact]
+	public void ShopPlacesABuildingThatCompletes()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			int chicken = player.Chicken;
+			int xp = player.ExperiencePoints;
+			int busy = player.BusyBuilderCount;
+			int count = player.BuildingStates.Count;
+
+			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
+			Assert.Contains(run.ServerLog, line => line.Contains("<- ServerCmdBuildingBuy"));
+			Assert.Equal(count + 1, player.BuildingStates.Count);
+			Assert.Equal(FreeCellZ * 40 + FreeCellX, mine.CellIndex);
+			Assert.Equal(1, mine.Status);
+			Assert.Equal(busy + 1, player.BusyBuilderCount);
+			Assert.NotNull(BuildingActivityTimer.GetBuildingConstructionTimer(mine));
+			Assert.Equal(chicken - mine.Template.BuildCost, player.Chicken);
+			Assert.Equal(HumanReadable.StringOfInt(player.Chicken), IngameUi.ActiveInstance.chickenText.text);
+
+			// The construction's time runs out: Done, the completion push with its experience.
+			Assert.True(run.StepUntil(() => mine.Status == 0 && player.ExperiencePoints > xp, 20));
+			string done = LocalizationDB.GetStringForID(100).Replace("[BUILDING]", mine.Template.Name)
+				.Replace("[LEVEL]", mine.Template.Level.ToString()).Replace("[XP]", (player.ExperiencePoints - xp).ToString());
+			Assert.Contains(EngineHost.FindObjectsOfType<OnscreenMessage>(), m => m.texMesh.text == done);
+			Assert.Equal(busy, player.BusyBuilderCount);
+			Assert.Null(BuildingActivityTimer.GetBuildingConstructionTimer(mine));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void PlacingOnATakenCellIsRefused()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			int busy = player.BusyBuilderCount;
+			int count = player.BuildingStates.Count;
+			BuildingState tower = Building(ArcherTowerType);
+
+			Click(run, IngameUi.ActiveInstance.shopBtn);
+			Click(run, Card(GoldMineType).buyBtn);
+			BuildingState raised = BuildModeUI.ActiveInstance.Selection;
+			Assert.Equal(busy + 1, player.BusyBuilderCount);
+			Tap(run, OnBuilding(tower));
+			run.Step(5);
+
+			// Released over the tower: the raise is cancelled, the building gone, the builder free.
+			Assert.Null(BuildModeUI.ActiveInstance.Selection);
+			Assert.False(raised.BuildingObject);
+			Assert.Equal(busy, player.BusyBuilderCount);
+			Assert.Equal(count, player.BuildingStates.Count);
+			Assert.DoesNotContain(run.ServerLog, line => line.Contains("<- ServerCmdBuildingBuy"));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void MoveABuildingToAFreeCell()
+	{
+		using (GameRun run = Start())
+		{
+			BuildingState tower = Building(ArcherTowerType);
+			Select(run, tower);
+
+			// Pressed on the selected building, dragged to the free cell, released there.
+			Input.mousePosition = Camera.main.WorldToScreenPoint(OnBuilding(tower));
+			Input.PressButton(LeftClick);
+			run.Step(2);
+			Input.mousePosition = Camera.main.WorldToScreenPoint(CellCentre(FreeCellX, FreeCellZ, tower.Template.Size) + OffCentre);
+			run.Step(2);
+			Input.ReleaseButton(LeftClick);
+			run.Step();
+
+			int cell = FreeCellZ * 40 + FreeCellX;
+			Assert.True(run.StepUntil(() => tower.CellIndex == cell));
+			Assert.Equal(cell, Grid.ActiveInstance.GetCellID(tower));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void UpgradeWithResourcesAndInstantlyWithJewels()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+
+			// With resources: the regular button, the builder busy and the timer running.
+			BuildingState mine = Building(GoldMineType);
+			int chicken = player.Chicken;
+			int busy = player.BusyBuilderCount;
+			UpgradeBuildingScreen screen = OpenUpgrade(run, mine);
+			BuildingTemplate next = TemplateDB.GetNextLevelBuildingTemplate(mine.Template);
+			Assert.Equal(HumanReadable.StringOfInt(next.BuildCost), screen.regularCurrencyAmount.text);
+			Click(run, screen.regularBtn);
+			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(mine) != null));
+			Assert.Equal(2, mine.Status);
+			Assert.Equal(busy + 1, player.BusyBuilderCount);
+			Assert.Equal(chicken - next.BuildCost, player.Chicken);
+
+			// Instantly with jewels: the price the window shows is the one the server charges.
+			BuildingState roaster = Building(ChickenRoasterType);
+			int jewels = player.Jewels;
+			next = TemplateDB.GetNextLevelBuildingTemplate(roaster.Template);
+			screen = OpenUpgrade(run, roaster);
+			int price = int.Parse(screen.forceCurrencyAmount.text);
+			Click(run, screen.instantBtn);
+			ForceConfirmScreen confirm = Window<ForceConfirmScreen>();
+			Assert.Equal(price.ToString(), confirm.costText.text);
+			Click(run, confirm.confirmBtn);
+			Assert.True(run.StepUntil(() => roaster.Template.ID == next.ID && roaster.Status == 0));
+			Assert.Equal(jewels - price, player.Jewels);
+			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(busy + 1, player.BusyBuilderCount);
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void FinishUpgradesNowWithJewels()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			BuildingState mine = Building(GoldMineType);
+			BuildingState roaster = Building(ChickenRoasterType);
+			BuildingTemplate mineNext = TemplateDB.GetNextLevelBuildingTemplate(mine.Template);
+			BuildingTemplate roasterNext = TemplateDB.GetNextLevelBuildingTemplate(roaster.Template);
+			Click(run, OpenUpgrade(run, mine).regularBtn);
+			Click(run, OpenUpgrade(run, roaster).regularBtn);
+			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(roaster) != null));
+			Assert.Equal(player.BuilderCapacity, player.BusyBuilderCount);
+
+			// Every builder busy: a third upgrade offers to finish the shortest one now.
+			int jewels = player.Jewels;
+			Click(run, OpenUpgrade(run, Building(GoldVaultType)).regularBtn);
+			ForceConfirmScreen force = Window<ForceConfirmScreen>();
+			BuildingState first = BuildingActivityTimer.GetShortestActiveConstructionTimer().Building;
+			int price = int.Parse(force.costText.text);
+			Click(run, force.confirmBtn);
+			BuildingTemplate firstNext = first == mine ? mineNext : roasterNext;
+			Assert.True(run.StepUntil(() => first.Template.ID == firstNext.ID && first.Status == 0));
+			Assert.Equal(jewels - price, player.Jewels);
+			Assert.Equal(player.BuilderCapacity - 1, player.BusyBuilderCount);
+			Assert.Equal(0, Building(GoldVaultType).Status);
+
+			// The other from its context menu, at the price the menu shows.
+			BuildingState second = first == mine ? roaster : mine;
+			BuildingTemplate secondNext = first == mine ? roasterNext : mineNext;
+			jewels = player.Jewels;
+			Select(run, second);
+			price = int.Parse(Context().ForceFinishCost.text);
+			Click(run, Context().ButtonForceFinish);
+			Assert.True(run.StepUntil(() => second.Template.ID == secondNext.ID && second.Status == 0));
+			Assert.Equal(jewels - price, player.Jewels);
+			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(0, player.BusyBuilderCount);
+			Assert.Null(BuildingActivityTimer.GetBuildingConstructionTimer(second));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void CancelAConstructionAndAnUpgrade()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			int count = player.BuildingStates.Count;
+			int busy = player.BusyBuilderCount;
+			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
+			int chicken = player.Chicken;
+
+			Select(run, mine);
+			Click(run, Context().ButtonCancelUpgrade);
+			AbortConfirmScreen abort = Window<AbortConfirmScreen>();
+			int refund = mine.Template.BuildCost / 2;
+			Assert.Equal(refund + " " + Currencies.GetLocalization(GameResource.Chicken), abort.amountTextMesh.text);
+			Click(run, abort.confirmButton);
+
+			Assert.True(run.StepUntil(() => player.BuildingStates.Count == count));
+			Assert.Equal(chicken + refund, player.Chicken);
+			Assert.Equal(HumanReadable.StringOfInt(player.Chicken), IngameUi.ActiveInstance.chickenText.text);
+			Assert.Equal(busy, player.BusyBuilderCount);
+			run.Step();
+			Assert.False(mine.BuildingObject);
+
+			// A cancelled upgrade: half the next level's cost back, the building idle at its level.
+			BuildingState roaster = Building(ChickenRoasterType);
+			BuildingTemplate template = roaster.Template;
+			Click(run, OpenUpgrade(run, roaster).regularBtn);
+			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(roaster) != null));
+			int gold = player.Gold;
+			Select(run, roaster);
+			Click(run, Context().ButtonCancelUpgrade);
+			Click(run, Window<AbortConfirmScreen>().confirmButton);
+			Assert.True(run.StepUntil(() => roaster.Status == 0));
+			Assert.Equal(gold + TemplateDB.GetNextLevelBuildingTemplate(template).BuildCost / 2, player.Gold);
+			Assert.Same(template, roaster.Template);
+			Assert.Equal(busy, player.BusyBuilderCount);
+			Assert.Null(BuildingActivityTimer.GetBuildingConstructionTimer(roaster));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void CollectWhatAGeneratorProduced()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			BuildingState mine = Building(GoldMineType);
+			Assert.True(mine.ResourceAmount > 0);
+			int gold = player.Gold;
+
+			Tap(run, OnBuilding(mine));
+			Assert.True(run.StepUntil(() => player.Gold > gold));
+			Assert.Equal(HumanReadable.StringOfInt(player.Gold), IngameUi.ActiveInstance.coinsText.text);
+			Assert.Equal(player.Gold, player.ComputeResourceStorageAmount(GameResource.Gold));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void RemoveAnObstacle()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			BuildingState palm = Building(PalmTreeType);
+			int gold = player.Gold;
+			int jewels = player.Jewels;
+
+			Select(run, palm);
+			Click(run, Context().ButtonObstacle);
+			InfoScreenEnv window = Window<InfoScreenEnv>();
+			Assert.Equal(palm.Template.Name, window.titleText.text);
+			Assert.Equal(palm.Template.BuildCost.ToString(), window.amountText.text);
+			Click(run, window.confirmButton);
+
+			Assert.True(run.StepUntil(() => !player.BuildingStates.Contains(palm)));
+			Assert.Equal(gold - palm.Template.BuildCost, player.Gold);
+			Assert.Equal(jewels + palm.Template.ResourceCapacity, player.Jewels);
+			Assert.True(run.StepUntil(() => !palm.BuildingObject, 5));
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void HireWorkersForAGenerator()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			BuildingState roaster = Building(ChickenRoasterType);
+			int workers = roaster.Workers;
+			int gold = player.Gold;
+			AgentTemplate worker = TemplateDB.GetAgentTemplateByID(SpecialIDsTable.ActiveInstance.WorkerTemplateID);
+
+			Select(run, roaster);
+			Click(run, Context().ButtonHireWorker);
+			WindowHireWorker window = Window<WindowHireWorker>();
+			int missing = roaster.Template.Slots - workers;
+			Assert.Equal(workers + "/" + roaster.Template.Slots + " " + LocalizationDB.GetStringForID(60), window.fillstateText.text);
+			Assert.Equal((worker.TrainingCost * missing).ToString(), window.multibuttonAmountText.text);
+			Click(run, window.addMultiBtn);
+
+			Assert.True(run.StepUntil(() => roaster.Workers == roaster.Template.Slots));
+			Assert.Equal(gold - worker.TrainingCost * missing, player.Gold);
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void BuyMissingResourcesAndTheRefusalWhenJewelsAreTooFew()
+	{
+		using (GameRun run = Start())
+		{
+			UserState player = GameState.PlayerState;
+			BuildingState hut = player.HomeBaseState;
+			BuildingTemplate next = TemplateDB.GetNextLevelBuildingTemplate(hut.Template);
+			int shortfall = next.BuildCost - player.Gold;
+			Assert.True(shortfall > 0);
+			int jewels = player.Jewels;
+
+			// The price the player can't pay: no upgrade is sent, the missing gold is offered.
+			Click(run, OpenUpgrade(run, hut).regularBtn);
+			BuyResourceScreen buy = Window<BuyResourceScreen>();
+			Assert.Equal(HumanReadable.StringOfInt(shortfall) + " " + Currencies.GetLocalization(GameResource.Gold), buy.resAmountText.text);
+			Assert.DoesNotContain(run.ServerLog, line => line.Contains("<- ServerCmdBuildingUpgrade"));
+			int price = int.Parse(buy.costText.text);
+			Click(run, buy.buyResBtn);
+			// From the threshold on, the spend is confirmed first.
+			Click(run, Window<ConfirmScreen>().confirmButton);
+			Assert.True(run.StepUntil(() => player.Gold == next.BuildCost));
+			Assert.Equal(jewels - price, player.Jewels);
+			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(0, hut.Status);
+
+			// Instantly, the upgrade costs more jewels than are left: the jump to the jewel shop.
+			// The upgrade window stayed open.
+			UpgradeBuildingScreen upgrade = Window<UpgradeBuildingScreen>();
+			Assert.True(int.Parse(upgrade.forceCurrencyAmount.text) > player.Jewels);
+			Click(run, upgrade.instantBtn);
+			Click(run, Window<ForceConfirmScreen>().confirmBtn);
+			ConfirmScreen lack = Window<ConfirmScreen>();
+			Assert.Equal(LocalizationDB.GetStringForID(199), lack.descTextMesh.text);
+			Click(run, lack.confirmButton);
+			ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
+			Assert.True(shop.gameObject.activeSelf);
+			Assert.Equal(4, Private<int>(shop, "shopTabId"));
+			Assert.DoesNotContain(run.ServerLog, line => line.Contains("<- ServerCmdBuildingUpgrade"));
+			Assert.Equal(jewels - price, player.Jewels);
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void TheInfoScreenOfABuilding()
+	{
+		using (GameRun run = Start())
+		{
+			BuildingState tower = Building(ArcherTowerType);
+			Select(run, tower);
+			Click(run, Context().ButtonInfo);
+			InfoScreen info = Window<InfoScreen>();
+			Assert.Equal(tower.Template.Name + " " + LocalizationDB.GetStringForID(2) + " " + tower.Template.Level, info.titleText.text);
+			Assert.Equal(tower.Template.Description, info.descriptionText.text);
+			Assert.Equal(tower.Template.Health.ToString(), info.statvalue1Text.text);
+			Click(run, info.closeBtn);
+			Assert.Empty(EngineHost.FindObjectsOfType<InfoScreen>());
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	//----------------------------------------------------------------------------------------
+	// Helpers
+	//----------------------------------------------------------------------------------------
+
+	/// <summary>
+	/// Opens the shop, buys the type's card, places the building with a press and release over the
+	/// cell and confirms it in the context menu.
+	/// </summary>
+	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
+	{
+		Click(run, IngameUi.ActiveInstance.shopBtn);
+		Click(run, Card(typeID).buyBtn);
+		BuildingState raised = BuildModeUI.ActiveInstance.Selection;
+		Assert.NotNull(raised);
+		Assert.Equal(-1, raised.InstanceID);
+		Tap(run, CellCentre(cellX, cellZ, raised.Template.Size));
+		Click(run, Context().ButtonBuildConfirm);
+		run.Step(2);
+		return raised;
+	}
+
+	/// <summary>The start, and the news shown at login closed.</summary>
+	private static GameRun Start()
+	{
+		GameRun run = new GameRun();
+		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
+		{
+			Click(run, news.CloseButton);
+		}
+		Assert.Equal(0, WindowManager.numOpenWindows);
+		Assert.True(BuildModeUI.ActiveInstance.enabled);
+		return run;
+	}
+
+	private static BuildingState Building(int typeID)
+	{
+		return GameState.PlayerState.BuildingStates.First(b => b.Template.TypeID == typeID);
+	}
+
+	private static ShopCard Card(int typeID)
+	{
+		return EngineHost.FindObjectsOfType<ShopCard>().First(c => CardTemplate(c).TypeID == typeID);
+	}
+
+	/// <summary>The one open window of the type.</summary>
+	private static T Window<T>() where T : Component
+	{
+		return Assert.Single(EngineHost.FindObjectsOfType<T>());
+	}
+
+	/// <summary>Taps the building: it is selected and its context menu shown.</summary>
+	private static void Select(GameRun run, BuildingState building)
+	{
+		Tap(run, OnBuilding(building));
+		Assert.Same(building, BuildModeUI.ActiveInstance.Selection);
+		Assert.True(PrefabLibrary.ActiveInstance.ContextBuilding.activeSelf);
+	}
+
+	private static UpgradeBuildingScreen OpenUpgrade(GameRun run, BuildingState building)
+	{
+		Select(run, building);
+		Click(run, Context().ButtonUpgradeBuilding);
+		return Window<UpgradeBuildingScreen>();
+	}
+
+	private static BuildingTemplate CardTemplate(ShopCard card)
+	{
+		return Private<BuildingTemplate>(card, "template");
+	}
+
+	/// <summary>A private field's value: what a screen shows without a label for it.</summary>
+	private static T Private<T>(object owner, string field)
+	{
+		return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+	}
+
+	private static ContextBuildings Context()
+	{
+		return PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
+	}
+
+	/// <summary>
+	/// A ground point on the building, off its centre (the screen's centre, where the host's HUD
+	/// buttons lie, when the building is the camera's focus).
+	/// </summary>
+	private static Vector3 OnBuilding(BuildingState building)
+	{
+		return building.BuildingObject.transform.position + OffCentre;
+	}
+
+	/// <summary>The ground point at the centre of a footprint whose lower-left cell is given.</summary>
+	private static Vector3 CellCentre(int cellX, int cellZ, int size)
+	{
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		return new Vector3(first + cellX + size * 0.5f, 0f, first + cellZ + size * 0.5f);
+	}
+
+	/// <summary>Clicks a button and lets a frame pass.</summary>
+	private static void Click(GameRun run, tk2dUIItem button)
+	{
+		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
+		button.SimulateClick();
+		run.Step();
+	}
+
+	/// <summary>Presses and releases the pointer over a ground point.</summary>
+	private static void Tap(GameRun run, Vector3 ground)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton(LeftClick);
+		run.Step();
+		Input.ReleaseButton(LeftClick);
+		run.Step();
+	}
+}
