@@ -137,6 +137,8 @@ public class VillageTests
 			Assert.Equal(price.ToString(), confirm.costText.text);
 			Click(run, confirm.confirmBtn);
 			Assert.True(run.StepUntil(() => roaster.Template.ID == next.ID && roaster.Status == 0));
+			// The next level's building stands in the old one's place.
+			Assert.StartsWith(next.Name + " Level " + next.Level + " ", roaster.BuildingObject.name);
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
 			Assert.Equal(busy + 1, player.BusyBuilderCount);
@@ -246,6 +248,7 @@ public class VillageTests
 			Assert.True(run.StepUntil(() => player.Gold > gold));
 			Assert.Equal(HumanReadable.StringOfInt(player.Gold), IngameUi.ActiveInstance.coinsText.text);
 			Assert.Equal(player.Gold, player.ComputeResourceStorageAmount(GameResource.Gold));
+			Assert.Equal(0, mine.ResourceAmount);
 			Assert.Empty(EngineHost.Errors);
 		}
 	}
@@ -296,6 +299,8 @@ public class VillageTests
 
 			Assert.True(run.StepUntil(() => roaster.Workers == roaster.Template.Slots));
 			Assert.Equal(gold - worker.TrainingCost * missing, player.Gold);
+			run.Step();
+			Assert.Equal(roaster.Workers, roaster.BuildingObject.GetComponentsInChildren<WorkerMover>().Length);
 			Assert.Empty(EngineHost.Errors);
 		}
 	}
