@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -37,7 +36,7 @@ public class VillageTests
 			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
 			Assert.Contains(run.ServerLog, line => line.Contains("<- ServerCmdBuildingBuy"));
 			Assert.Equal(count + 1, player.BuildingStates.Count);
-			Assert.Equal(FreeCellZ * 40 + FreeCellX, mine.CellIndex);
+			Assert.Equal(FreeCellZ * (int)Grid.ActiveInstance.CellCountX + FreeCellX, mine.CellIndex);
 			Assert.Equal(1, mine.Status);
 			Assert.Equal(busy + 1, player.BusyBuilderCount);
 			Assert.NotNull(BuildingActivityTimer.GetBuildingConstructionTimer(mine));
@@ -99,7 +98,7 @@ public class VillageTests
 			Input.ReleaseButton(LeftClick);
 			run.Step();
 
-			int cell = FreeCellZ * 40 + FreeCellX;
+			int cell = FreeCellZ * (int)Grid.ActiveInstance.CellCountX + FreeCellX;
 			Assert.True(run.StepUntil(() => tower.CellIndex == cell));
 			Assert.Equal(cell, Grid.ActiveInstance.GetCellID(tower));
 			Assert.Empty(EngineHost.Errors);
@@ -406,9 +405,11 @@ public class VillageTests
 		return GameState.PlayerState.BuildingStates.First(b => b.Template.TypeID == typeID);
 	}
 
+	/// <summary>The shop card of the type's first level, by its title.</summary>
 	private static ShopCard Card(int typeID)
 	{
-		return EngineHost.FindObjectsOfType<ShopCard>().First(c => CardTemplate(c).TypeID == typeID);
+		string title = TemplateDB.GetBuildingTemplateByType(typeID, 1).Name;
+		return EngineHost.FindObjectsOfType<ShopCard>().Single(c => c.titleText.text == title);
 	}
 
 	/// <summary>The one open window of the type.</summary>
@@ -430,11 +431,6 @@ public class VillageTests
 		Select(run, building);
 		Click(run, Context().ButtonUpgradeBuilding);
 		return Window<UpgradeBuildingScreen>();
-	}
-
-	private static BuildingTemplate CardTemplate(ShopCard card)
-	{
-		return Private<BuildingTemplate>(card, "template");
 	}
 
 	/// <summary>A private field's value: what a screen shows without a label for it.</summary>
