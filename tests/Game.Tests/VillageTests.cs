@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -146,41 +147,41 @@ public class VillageTests
 	}
 
 	[Fact]
-	public void FinishUpgradesNowWithJewels()
+	public void FinishAConstructionAndAnUpgradeNowWithJewels()
 	{
 		using (GameRun run = Start())
 		{
 			UserState player = GameState.PlayerState;
 			BuildingState mine = Building(GoldMineType);
-			BuildingState roaster = Building(ChickenRoasterType);
 			BuildingTemplate mineNext = TemplateDB.GetNextLevelBuildingTemplate(mine.Template);
-			BuildingTemplate roasterNext = TemplateDB.GetNextLevelBuildingTemplate(roaster.Template);
 			Click(run, OpenUpgrade(run, mine).regularBtn);
-			Click(run, OpenUpgrade(run, roaster).regularBtn);
-			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(roaster) != null));
+			BuildingState built = PlaceFromShop(run, ChickenRoasterType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(mine) != null
+				&& BuildingActivityTimer.GetBuildingConstructionTimer(built) != null));
 			Assert.Equal(player.BuilderCapacity, player.BusyBuilderCount);
+			Dictionary<BuildingState, int> finished = new Dictionary<BuildingState, int>();
+			finished[mine] = mineNext.ID;
+			finished[built] = built.Template.ID;
 
-			// Every builder busy: a third upgrade offers to finish the shortest one now.
+			// Every builder busy: a third upgrade offers to finish the shortest activity now.
 			int jewels = player.Jewels;
 			Click(run, OpenUpgrade(run, Building(GoldVaultType)).regularBtn);
 			ForceConfirmScreen force = Window<ForceConfirmScreen>();
 			BuildingState first = BuildingActivityTimer.GetShortestActiveConstructionTimer().Building;
 			int price = int.Parse(force.costText.text);
 			Click(run, force.confirmBtn);
-			BuildingTemplate firstNext = first == mine ? mineNext : roasterNext;
-			Assert.True(run.StepUntil(() => first.Template.ID == firstNext.ID && first.Status == 0));
+			Assert.True(run.StepUntil(() => first.Template.ID == finished[first] && first.Status == 0));
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Equal(player.BuilderCapacity - 1, player.BusyBuilderCount);
 			Assert.Equal(0, Building(GoldVaultType).Status);
 
 			// The other from its context menu, at the price the menu shows.
-			BuildingState second = first == mine ? roaster : mine;
-			BuildingTemplate secondNext = first == mine ? roasterNext : mineNext;
+			BuildingState second = first == mine ? built : mine;
 			jewels = player.Jewels;
 			Select(run, second);
 			price = int.Parse(Context().ForceFinishCost.text);
 			Click(run, Context().ButtonForceFinish);
-			Assert.True(run.StepUntil(() => second.Template.ID == secondNext.ID && second.Status == 0));
+			Assert.True(run.StepUntil(() => second.Template.ID == finished[second] && second.Status == 0));
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
 			Assert.Equal(0, player.BusyBuilderCount);
