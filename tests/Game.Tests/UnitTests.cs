@@ -10,6 +10,7 @@ using Xunit;
 public class UnitTests
 {
 	private const int GruntTypeID = 1;
+	private const int PistoleraTypeID = 2;
 
 	[Fact]
 	public void HiredUnitTrainsAndWalksToTheShip()
@@ -43,6 +44,71 @@ public class UnitTests
 			ShipSlotCounter counter = EngineHost.FindObjectsOfType<ShipSlotCounter>().Single();
 			Assert.Equal((onShip + 1).ToString(), counter.countText.text);
 			Assert.Equal(player.OccupiedShipSpace / (float)player.ShipCapacity, counter.bar.Value);
+		}
+	}
+
+	[Fact]
+	public void TrainingFinishesNowWithJewels()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			HireScreen hire = OpenHireScreen(run);
+			HireQueue queue = Tavern().HireQueue;
+			Click(Card(hire, PistoleraTypeID).AgentButton);
+			Click(Card(hire, PistoleraTypeID).AgentButton);
+			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
+			run.Step(2);
+			Assert.True(hire.instantButton.gameObject.activeSelf);
+			int cost = int.Parse(hire.instantButtonAmount.text);
+			Assert.Equal(queue.ComputeInstantHireCost(), cost);
+			int jewels = player.Jewels;
+			Click(hire.instantButton);
+			run.Step();
+			ForceConfirmScreen confirm = EngineHost.FindObjectsOfType<ForceConfirmScreen>().SingleOrDefault();
+			if (confirm != null)
+			{
+				Assert.Equal(cost.ToString(), confirm.costText.text);
+				Click(confirm.confirmBtn);
+			}
+			// UnitBuyListForce, then UnitBuyDone for each: both board the ship at once.
+			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 0, 5));
+			Assert.Equal(jewels - cost, player.Jewels);
+			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Equal(2, player.BattleAgentStates.Count(agent => agent.Template.TypeID == PistoleraTypeID) - 3);
+		}
+	}
+
+	[Fact]
+	public void UnitInTrainingIsCancelledOnlyWhileEnoughTimeRemains()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			HireScreen hire = OpenHireScreen(run);
+			HireQueue queue = Tavern().HireQueue;
+			Click(Card(hire, PistoleraTypeID).AgentButton);
+			Click(Card(hire, GruntTypeID).AgentButton);
+			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
+			run.Step(40);
+			int chicken = player.Chicken;
+			SmallAgentCard[] cards = QueueCards(hire);
+			Assert.Equal(2, cards.Length);
+			// The grunt's own training lasts 3 s, no more than MinimumCancelSeconds: the
+			// confirmation closes without cancelling it.
+			Click(cards[1].CancelButton);
+			Click(EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
+			run.Step(30);
+			Assert.Equal(2, queue.AgentStates.Count);
+
+			Assert.True(cards[0].CancelButton.gameObject.activeSelf);
+			Click(cards[0].CancelButton);
+			AbortConfirmScreen abort = EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single();
+			Click(abort.confirmButton);
+			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 1));
+			Assert.Equal(GruntTypeID, queue.AgentStates[0].Template.TypeID);
+			Assert.Equal(chicken + 20, player.Chicken);
+			Assert.Single(QueueCards(HireScreen.ActiveInstance));
 		}
 	}
 
@@ -80,6 +146,11 @@ public class UnitTests
 		run.Step();
 		Assert.NotNull(HireScreen.ActiveInstance);
 		return HireScreen.ActiveInstance;
+	}
+
+	private static SmallAgentCard[] QueueCards(HireScreen hire)
+	{
+		return hire.scrollableAreaQueue.contentContainer.GetComponentsInChildren<SmallAgentCard>();
 	}
 
 	private static BuildingState Tavern()
