@@ -112,6 +112,110 @@ public class UnitTests
 		}
 	}
 
+	[Fact]
+	public void UnitTypeUpgradeStartsInTheCampAndIsCancelled()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			AgentUpgrade grunts = player.GetAgentUpgrade(GruntTypeID);
+			AgentTemplate next = TemplateDB.GetNextLevelAgentTemplate(grunts.Template);
+			int chicken = player.Chicken;
+			UpgradeAgentsScreen screen = OpenUpgradeScreen(run);
+			Click(UpgradeCard(screen, GruntTypeID).AgentButton);
+			Assert.Equal(next.UpgradeCost.ToString(), screen.upgradeAmountText.text);
+			Click(screen.upgradeButton);
+			Assert.True(run.StepUntil(() => grunts.WaitSeconds > 0));
+			Assert.Equal(4, grunts.Status);
+			Assert.Equal(chicken - next.UpgradeCost, player.Chicken);
+			Assert.NotNull(BuildingActivityTimer.GetAgentUpgradeTimer());
+
+			// Cancelled: half the cost comes back and the type stays at its level.
+			screen = OpenUpgradeScreen(run);
+			Assert.True(screen.cancelUpgradeButton.gameObject.activeSelf);
+			Click(screen.cancelUpgradeButton);
+			run.Step();
+			Click(EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
+			Assert.True(run.StepUntil(() => grunts.Status == 0));
+			Assert.Equal(chicken - next.UpgradeCost + next.UpgradeCost / 2, player.Chicken);
+			Assert.Null(BuildingActivityTimer.GetAgentUpgradeTimer());
+			Assert.Equal(1, grunts.Template.Level);
+		}
+	}
+
+	[Fact]
+	public void UnitTypeUpgradeFinishesNowAndTheNextLevelIsHired()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			AgentUpgrade grunts = player.GetAgentUpgrade(GruntTypeID);
+			AgentTemplate next = TemplateDB.GetNextLevelAgentTemplate(grunts.Template);
+			UpgradeAgentsScreen screen = OpenUpgradeScreen(run);
+			Click(UpgradeCard(screen, GruntTypeID).AgentButton);
+			Click(screen.upgradeButton);
+			Assert.True(run.StepUntil(() => grunts.WaitSeconds > 0));
+
+			// Finished now with jewels (UnitUpgradeForce), then UnitUpgradeDone and the
+			// UnitUpgradeComplete push: the type takes the next level's template.
+			int jewels = player.Jewels;
+			screen = OpenUpgradeScreen(run);
+			run.Step();
+			int cost = int.Parse(screen.instantAmountText.text);
+			Click(screen.instantUpgradeButton);
+			run.Step();
+			Click(EngineHost.FindObjectsOfType<ForceConfirmScreen>().Single().confirmBtn);
+			Assert.True(run.StepUntil(() => grunts.Template == next));
+			Assert.Equal(0, grunts.Status);
+			Assert.Equal(jewels - cost, player.Jewels);
+
+			// From then on the tavern hires the next level.
+			HireScreen hire = OpenHireScreen(run);
+			AgentCard card = Card(hire, GruntTypeID);
+			Assert.Equal(next.TrainingCost.ToString(), card.costTextMesh.text);
+			Click(card.AgentButton);
+			Assert.True(run.StepUntil(() => Tavern().HireQueue.AgentStates.Count == 1 && Tavern().HireQueue.AgentStates[0].InstanceID > 0));
+			Assert.Equal(next, Tavern().HireQueue.AgentStates[0].Template);
+		}
+	}
+
+	[Fact]
+	public void InfoScreensOfAUnitAndOfTheShip()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			HireScreen hire = OpenHireScreen(run);
+			AgentTemplate grunt = player.GetAgentUpgrade(GruntTypeID).Template;
+			Click(Card(hire, GruntTypeID).InfoButton);
+			run.Step();
+			InfoScreenAgent unit = EngineHost.FindObjectsOfType<InfoScreenAgent>().Single();
+			Assert.StartsWith(grunt.Name + " ", unit.titleText.text);
+			Assert.EndsWith(" 1", unit.titleText.text);
+			Assert.Equal(grunt.Health.ToString(), unit.HPText.text);
+			Assert.Equal(grunt.TrainingCost.ToString(), unit.costsText.text);
+			Assert.Equal(grunt.Size.ToString(), unit.slotsText.text);
+			Assert.Equal("10", unit.DPStext.text);
+			Click(unit.closeBtn);
+			Click(hire.exitButton);
+			run.Step();
+
+			// The ship: from the slot counter on the HUD, its load and crew by type.
+			Click(EngineHost.FindObjectsOfType<ShipSlotCounter>().Single().button);
+			run.Step();
+			InfoScreenShip ship = EngineHost.FindObjectsOfType<InfoScreenShip>().Single();
+			Assert.StartsWith(player.ShipState.Template.Name + " ", ship.titleText.text);
+			Assert.StartsWith(player.OccupiedShipSpace + "/" + player.ShipCapacity + " ", ship.fillStateText.text);
+			Assert.StartsWith(player.BattleAgentStates.Count + " ", ship.unitCountText.text);
+			SmallAgentCard[] crew = ship.scrollableAreaQueue.contentContainer.GetComponentsInChildren<SmallAgentCard>();
+			Assert.Equal(new[] { "5", "3" }, crew.Select(card => card.CountText.text));
+			Click(ship.closeBtn);
+			run.Step();
+			Assert.Empty(EngineHost.FindObjectsOfType<InfoScreenShip>());
+			Assert.True(BuildModeUI.ActiveInstance.enabled);
+		}
+	}
+
 	//----------------------------------------------------------------------------------------
 	// Helpers
 	//----------------------------------------------------------------------------------------
@@ -158,6 +262,18 @@ public class UnitTests
 		return GameState.PlayerState.BuildingStates.First(state => state.Template.Name == "Tavern");
 	}
 
+	private static UpgradeAgentsScreen OpenUpgradeScreen(GameRun run)
+	{
+		Click(Select(run, GameState.PlayerState.CampState).ButtonUpgradeAgent);
+		run.Step();
+		return EngineHost.FindObjectsOfType<UpgradeAgentsScreen>().Single();
+	}
+
+	private static AgentUpgradeCard UpgradeCard(UpgradeAgentsScreen screen, int typeID)
+	{
+		return screen.scrollableArea.contentContainer.GetComponentsInChildren<AgentUpgradeCard>().First(card => CardTemplate(card, "nextLevelTemplate").TypeID == typeID);
+	}
+
 	private static AgentCard Card(HireScreen hire, int typeID)
 	{
 		return hire.Cards.Select(card => card.GetComponent<AgentCard>()).First(card => card.IconSprite != null && CardType(card) == typeID);
@@ -165,6 +281,12 @@ public class UnitTests
 
 	private static int CardType(AgentCard card)
 	{
-		return ((AgentTemplate)typeof(AgentCard).GetField("template", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(card)).TypeID;
+		return CardTemplate(card, "template").TypeID;
+	}
+
+	/// <summary>The template a card shows (the cards keep it to themselves).</summary>
+	private static AgentTemplate CardTemplate(Component card, string field)
+	{
+		return (AgentTemplate)card.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(card);
 	}
 }
