@@ -11,6 +11,9 @@ public class UnitTests
 {
 	private const int GruntTypeID = 1;
 	private const int PistoleraTypeID = 2;
+	private const int CannonTypeID = 7;
+	private const int TavernType = 16;
+	private const int FoundryType = 22;
 
 	[Fact]
 	public void HiredUnitTrainsAndWalksToTheShip()
@@ -20,7 +23,7 @@ public class UnitTests
 			UserState player = GameState.PlayerState;
 			int onShip = player.BattleAgentStates.Count;
 			HireScreen hire = OpenHireScreen(run);
-			Click(Card(hire, GruntTypeID).AgentButton);
+			Click(run, Card(hire, GruntTypeID).AgentButton);
 			HireQueue queue = Tavern().HireQueue;
 			Assert.True(run.StepUntil(() => queue.CurrentAgentState != null && queue.CurrentAgentState.InstanceID > 0));
 			Assert.Single(queue.AgentStates);
@@ -44,6 +47,7 @@ public class UnitTests
 			ShipSlotCounter counter = EngineHost.FindObjectsOfType<ShipSlotCounter>().Single();
 			Assert.Equal((onShip + 1).ToString(), counter.countText.text);
 			Assert.Equal(player.OccupiedShipSpace / (float)player.ShipCapacity, counter.bar.Value);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -53,29 +57,24 @@ public class UnitTests
 		using (GameRun run = new GameRun())
 		{
 			UserState player = GameState.PlayerState;
+			int onShip = player.BattleAgentStates.Count;
 			HireScreen hire = OpenHireScreen(run);
 			HireQueue queue = Tavern().HireQueue;
-			Click(Card(hire, PistoleraTypeID).AgentButton);
-			Click(Card(hire, PistoleraTypeID).AgentButton);
+			Click(run, Card(hire, PistoleraTypeID).AgentButton);
+			Click(run, Card(hire, PistoleraTypeID).AgentButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
 			run.Step(2);
 			Assert.True(hire.instantButton.gameObject.activeSelf);
 			int cost = int.Parse(hire.instantButtonAmount.text);
 			Assert.Equal(queue.ComputeInstantHireCost(), cost);
 			int jewels = player.Jewels;
-			Click(hire.instantButton);
-			run.Step();
-			ForceConfirmScreen confirm = EngineHost.FindObjectsOfType<ForceConfirmScreen>().SingleOrDefault();
-			if (confirm != null)
-			{
-				Assert.Equal(cost.ToString(), confirm.costText.text);
-				Click(confirm.confirmBtn);
-			}
+			FinishNow(run, hire);
 			// UnitBuyListForce, then UnitBuyDone for each: both board the ship at once.
 			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 0, 5));
 			Assert.Equal(jewels - cost, player.Jewels);
 			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
-			Assert.Equal(2, player.BattleAgentStates.Count(agent => agent.Template.TypeID == PistoleraTypeID) - 3);
+			Assert.Equal(onShip + 2, player.BattleAgentStates.Count);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -87,8 +86,8 @@ public class UnitTests
 			UserState player = GameState.PlayerState;
 			HireScreen hire = OpenHireScreen(run);
 			HireQueue queue = Tavern().HireQueue;
-			Click(Card(hire, PistoleraTypeID).AgentButton);
-			Click(Card(hire, GruntTypeID).AgentButton);
+			Click(run, Card(hire, PistoleraTypeID).AgentButton);
+			Click(run, Card(hire, GruntTypeID).AgentButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
 			run.Step(40);
 			int chicken = player.Chicken;
@@ -96,19 +95,20 @@ public class UnitTests
 			Assert.Equal(2, cards.Length);
 			// The grunt's own training lasts 3 s, no more than MinimumCancelSeconds: the
 			// confirmation closes without cancelling it.
-			Click(cards[1].CancelButton);
-			Click(EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
+			Click(run, cards[1].CancelButton);
+			Click(run, EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
 			run.Step(30);
 			Assert.Equal(2, queue.AgentStates.Count);
 
 			Assert.True(cards[0].CancelButton.gameObject.activeSelf);
-			Click(cards[0].CancelButton);
+			Click(run, cards[0].CancelButton);
 			AbortConfirmScreen abort = EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single();
-			Click(abort.confirmButton);
+			Click(run, abort.confirmButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 1));
 			Assert.Equal(GruntTypeID, queue.AgentStates[0].Template.TypeID);
 			Assert.Equal(chicken + 20, player.Chicken);
 			Assert.Single(QueueCards(HireScreen.ActiveInstance));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -122,9 +122,9 @@ public class UnitTests
 			AgentTemplate next = TemplateDB.GetNextLevelAgentTemplate(grunts.Template);
 			int chicken = player.Chicken;
 			UpgradeAgentsScreen screen = OpenUpgradeScreen(run);
-			Click(UpgradeCard(screen, GruntTypeID).AgentButton);
+			Click(run, UpgradeCard(screen, GruntTypeID).AgentButton);
 			Assert.Equal(next.UpgradeCost.ToString(), screen.upgradeAmountText.text);
-			Click(screen.upgradeButton);
+			Click(run, screen.upgradeButton);
 			Assert.True(run.StepUntil(() => grunts.WaitSeconds > 0));
 			Assert.Equal(4, grunts.Status);
 			Assert.Equal(chicken - next.UpgradeCost, player.Chicken);
@@ -133,13 +133,13 @@ public class UnitTests
 			// Cancelled: half the cost comes back and the type stays at its level.
 			screen = OpenUpgradeScreen(run);
 			Assert.True(screen.cancelUpgradeButton.gameObject.activeSelf);
-			Click(screen.cancelUpgradeButton);
-			run.Step();
-			Click(EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
+			Click(run, screen.cancelUpgradeButton);
+			Click(run, EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
 			Assert.True(run.StepUntil(() => grunts.Status == 0));
 			Assert.Equal(chicken - next.UpgradeCost + next.UpgradeCost / 2, player.Chicken);
 			Assert.Null(BuildingActivityTimer.GetAgentUpgradeTimer());
 			Assert.Equal(1, grunts.Template.Level);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -152,8 +152,8 @@ public class UnitTests
 			AgentUpgrade grunts = player.GetAgentUpgrade(GruntTypeID);
 			AgentTemplate next = TemplateDB.GetNextLevelAgentTemplate(grunts.Template);
 			UpgradeAgentsScreen screen = OpenUpgradeScreen(run);
-			Click(UpgradeCard(screen, GruntTypeID).AgentButton);
-			Click(screen.upgradeButton);
+			Click(run, UpgradeCard(screen, GruntTypeID).AgentButton);
+			Click(run, screen.upgradeButton);
 			Assert.True(run.StepUntil(() => grunts.WaitSeconds > 0));
 
 			// Finished now with jewels (UnitUpgradeForce), then UnitUpgradeDone and the
@@ -162,9 +162,8 @@ public class UnitTests
 			screen = OpenUpgradeScreen(run);
 			run.Step();
 			int cost = int.Parse(screen.instantAmountText.text);
-			Click(screen.instantUpgradeButton);
-			run.Step();
-			Click(EngineHost.FindObjectsOfType<ForceConfirmScreen>().Single().confirmBtn);
+			Click(run, screen.instantUpgradeButton);
+			Click(run, EngineHost.FindObjectsOfType<ForceConfirmScreen>().Single().confirmBtn);
 			Assert.True(run.StepUntil(() => grunts.Template == next));
 			Assert.Equal(0, grunts.Status);
 			Assert.Equal(jewels - cost, player.Jewels);
@@ -173,9 +172,10 @@ public class UnitTests
 			HireScreen hire = OpenHireScreen(run);
 			AgentCard card = Card(hire, GruntTypeID);
 			Assert.Equal(next.TrainingCost.ToString(), card.costTextMesh.text);
-			Click(card.AgentButton);
+			Click(run, card.AgentButton);
 			Assert.True(run.StepUntil(() => Tavern().HireQueue.AgentStates.Count == 1 && Tavern().HireQueue.AgentStates[0].InstanceID > 0));
 			Assert.Equal(next, Tavern().HireQueue.AgentStates[0].Template);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -187,32 +187,113 @@ public class UnitTests
 			UserState player = GameState.PlayerState;
 			HireScreen hire = OpenHireScreen(run);
 			AgentTemplate grunt = player.GetAgentUpgrade(GruntTypeID).Template;
-			Click(Card(hire, GruntTypeID).InfoButton);
-			run.Step();
+			Click(run, Card(hire, GruntTypeID).InfoButton);
 			InfoScreenAgent unit = EngineHost.FindObjectsOfType<InfoScreenAgent>().Single();
 			Assert.StartsWith(grunt.Name + " ", unit.titleText.text);
 			Assert.EndsWith(" 1", unit.titleText.text);
 			Assert.Equal(grunt.Health.ToString(), unit.HPText.text);
 			Assert.Equal(grunt.TrainingCost.ToString(), unit.costsText.text);
 			Assert.Equal(grunt.Size.ToString(), unit.slotsText.text);
-			Assert.Equal("10", unit.DPStext.text);
-			Click(unit.closeBtn);
-			Click(hire.exitButton);
-			run.Step();
+			Assert.Equal(Mathf.CeilToInt(1000f * grunt.DamageAmount / grunt.AttackInterval).ToString(), unit.DPStext.text);
+			Click(run, unit.closeBtn);
+			Click(run, hire.exitButton);
 
 			// The ship: from the slot counter on the HUD, its load and crew by type.
-			Click(EngineHost.FindObjectsOfType<ShipSlotCounter>().Single().button);
-			run.Step();
+			Click(run, EngineHost.FindObjectsOfType<ShipSlotCounter>().Single().button);
 			InfoScreenShip ship = EngineHost.FindObjectsOfType<InfoScreenShip>().Single();
 			Assert.StartsWith(player.ShipState.Template.Name + " ", ship.titleText.text);
 			Assert.StartsWith(player.OccupiedShipSpace + "/" + player.ShipCapacity + " ", ship.fillStateText.text);
 			Assert.StartsWith(player.BattleAgentStates.Count + " ", ship.unitCountText.text);
 			SmallAgentCard[] crew = ship.scrollableAreaQueue.contentContainer.GetComponentsInChildren<SmallAgentCard>();
-			Assert.Equal(new[] { "5", "3" }, crew.Select(card => card.CountText.text));
-			Click(ship.closeBtn);
-			run.Step();
+			Assert.Equal(player.BattleAgentStates.GroupBy(agent => agent.Template.TypeID).OrderBy(type => type.Key).Select(type => type.Count().ToString()),
+				crew.Select(card => card.CountText.text));
+			Click(run, ship.closeBtn);
 			Assert.Empty(EngineHost.FindObjectsOfType<InfoScreenShip>());
 			Assert.True(BuildModeUI.ActiveInstance.enabled);
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void HiringStopsAtAFullQueueAndAFullShip()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			HireScreen hire = OpenHireScreen(run);
+			HireQueue queue = Tavern().HireQueue;
+			AgentCard grunt = Card(hire, GruntTypeID);
+			for (int i = 0; i < queue.Capacity; i++)
+			{
+				Click(run, grunt.AgentButton);
+			}
+			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
+			Assert.True(hire.buildingFullIndicator.activeSelf);
+			// The queue is full: the next hire is refused with a message and nothing is sent.
+			int chicken = player.Chicken;
+			Click(run, grunt.AgentButton);
+			run.Step(30);
+			Assert.Equal(queue.Capacity, queue.AgentStates.Count);
+			Assert.Equal(chicken, player.Chicken);
+			string refusal = LocalizationDB.GetStringForID(213).Replace("[X]", player.GetAgentUpgrade(GruntTypeID).Template.Name);
+			Assert.Contains(EngineHost.FindObjectsOfType<OnscreenMessage>(), message => message.texMesh.text == refusal);
+
+			// All of them board at once; two more fill the ship and the third has no room: only
+			// the two that fit are finished now, and the third waits in the queue.
+			FinishNow(run, hire);
+			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 0, 5));
+			int free = player.ShipCapacity - player.OccupiedShipSpace;
+			hire = OpenHireScreen(run);
+			for (int i = 0; i <= free; i++)
+			{
+				Click(run, Card(hire, GruntTypeID).AgentButton);
+			}
+			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
+			Assert.Equal(free, queue.ComputeMaxHireCount());
+			FinishNow(run, hire);
+			Assert.True(run.StepUntil(() => player.OccupiedShipSpace == player.ShipCapacity, 5));
+			hire = OpenHireScreen(run);
+			run.Step(2);
+			Assert.Single(queue.AgentStates);
+			Assert.True(hire.shipFullIndicator.activeSelf);
+			Assert.True(hire.UnitNotFitIndicator.activeSelf);
+			Assert.False(hire.instantButton.gameObject.activeSelf);
+			Assert.Empty(EngineHost.Errors);
+		}
+	}
+
+	[Fact]
+	public void CannonballsStopAtTheProjectileCap()
+	{
+		using (GameRun run = new GameRun())
+		{
+			UserState player = GameState.PlayerState;
+			BuildingState foundry = PlaceFromShop(run, FoundryType, 2, 30);
+			Assert.True(run.StepUntil(() => foundry.InstanceID > 0 && foundry.Status == 1));
+			Click(run, Select(run, foundry).ButtonForceFinish);
+			foreach (ForceConfirmScreen confirm in EngineHost.FindObjectsOfType<ForceConfirmScreen>())
+			{
+				Click(run, confirm.confirmBtn);
+			}
+			Assert.True(run.StepUntil(() => foundry.Status == 0, 5));
+
+			Click(run, Select(run, foundry).ButtonHireAgent);
+			HireScreen hire = HireScreen.ActiveInstance;
+			for (int i = 0; i < GameConfiguration.ProjectileCapacity; i++)
+			{
+				Click(run, Card(hire, CannonTypeID).AgentButton);
+			}
+			Assert.True(run.StepUntil(() => foundry.HireQueue.AgentStates.All(agent => agent.InstanceID > 0)));
+			Assert.Equal(GameConfiguration.ProjectileCapacity, player.ProjecileWeaponCount);
+			// At the cap the card is shown locked; a hire says why and sends nothing.
+			int gold = player.Gold;
+			Click(run, Card(hire, CannonTypeID).AgentButton);
+			run.Step(30);
+			Assert.True(hire.unavailableBox.activeSelf);
+			Assert.Equal(LocalizationDB.GetStringForID(98), hire.unavailableText.text);
+			Assert.Equal(GameConfiguration.ProjectileCapacity, foundry.HireQueue.AgentStates.Count);
+			Assert.Equal(gold, player.Gold);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -220,25 +301,38 @@ public class UnitTests
 	// Helpers
 	//----------------------------------------------------------------------------------------
 
-	/// <summary>Raises the button's click as a tap on it would, and steps a frame.</summary>
-	private static void Click(tk2dUIItem button)
+	/// <summary>Clicks a shown button as a tap on it would, and lets a frame pass.</summary>
+	private static void Click(GameRun run, tk2dUIItem button)
 	{
+		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
 		button.SimulateClick();
+		run.Step();
+	}
+
+	/// <summary>Closes the news shown at login.</summary>
+	private static void CloseNews(GameRun run)
+	{
+		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
+		{
+			Click(run, news.CloseButton);
+		}
+	}
+
+	/// <summary>Presses and releases the pointer over a ground point.</summary>
+	private static void Tap(GameRun run, Vector3 ground)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton("Left Click");
+		run.Step();
+		Input.ReleaseButton("Left Click");
+		run.Step();
 	}
 
 	/// <summary>Taps the building on the island (press, release) so its context menu opens.</summary>
 	private static ContextBuildings Select(GameRun run, BuildingState building)
 	{
-		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
-		{
-			Click(news.CloseButton);
-			run.Step();
-		}
-		Input.mousePosition = Camera.main.WorldToScreenPoint(building.BuildingObject.transform.position);
-		Input.PressButton("Left Click");
-		run.Step();
-		Input.ReleaseButton("Left Click");
-		run.Step();
+		CloseNews(run);
+		Tap(run, building.BuildingObject.transform.position);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(context.gameObject.activeSelf);
 		return context;
@@ -246,8 +340,7 @@ public class UnitTests
 
 	private static HireScreen OpenHireScreen(GameRun run)
 	{
-		Click(Select(run, Tavern()).ButtonHireAgent);
-		run.Step();
+		Click(run, Select(run, Tavern()).ButtonHireAgent);
 		Assert.NotNull(HireScreen.ActiveInstance);
 		return HireScreen.ActiveInstance;
 	}
@@ -259,34 +352,63 @@ public class UnitTests
 
 	private static BuildingState Tavern()
 	{
-		return GameState.PlayerState.BuildingStates.First(state => state.Template.Name == "Tavern");
+		return GameState.PlayerState.BuildingStates.First(state => state.Template.TypeID == TavernType);
+	}
+
+	/// <summary>
+	/// Opens the shop, buys the type's card, places the building with a tap over the cell (its
+	/// lower-left cell given) and confirms it in the context menu.
+	/// </summary>
+	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
+	{
+		CloseNews(run);
+		Click(run, IngameUi.ActiveInstance.shopBtn);
+		Click(run, IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>().tab3Btn);
+		Click(run, EngineHost.FindObjectsOfType<ShopCard>().First(card => Private<BuildingTemplate>(card, "template").TypeID == typeID).buyBtn);
+		BuildingState raised = BuildModeUI.ActiveInstance.Selection;
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		float half = raised.Template.Size * 0.5f;
+		Tap(run, new Vector3(first + cellX + half, 0f, first + cellZ + half));
+		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
+		run.Step(2);
+		return raised;
+	}
+
+	/// <summary>
+	/// Finishes the training now with the hire screen's instant button, confirming the price when
+	/// the confirmation asks for it.
+	/// </summary>
+	private static void FinishNow(GameRun run, HireScreen hire)
+	{
+		string cost = hire.instantButtonAmount.text;
+		Click(run, hire.instantButton);
+		ForceConfirmScreen confirm = EngineHost.FindObjectsOfType<ForceConfirmScreen>().SingleOrDefault();
+		if (confirm != null)
+		{
+			Assert.Equal(cost, confirm.costText.text);
+			Click(run, confirm.confirmBtn);
+		}
 	}
 
 	private static UpgradeAgentsScreen OpenUpgradeScreen(GameRun run)
 	{
-		Click(Select(run, GameState.PlayerState.CampState).ButtonUpgradeAgent);
-		run.Step();
+		Click(run, Select(run, GameState.PlayerState.CampState).ButtonUpgradeAgent);
 		return EngineHost.FindObjectsOfType<UpgradeAgentsScreen>().Single();
 	}
 
 	private static AgentUpgradeCard UpgradeCard(UpgradeAgentsScreen screen, int typeID)
 	{
-		return screen.scrollableArea.contentContainer.GetComponentsInChildren<AgentUpgradeCard>().First(card => CardTemplate(card, "nextLevelTemplate").TypeID == typeID);
+		return screen.scrollableArea.contentContainer.GetComponentsInChildren<AgentUpgradeCard>().First(card => Private<AgentTemplate>(card, "nextLevelTemplate").TypeID == typeID);
 	}
 
 	private static AgentCard Card(HireScreen hire, int typeID)
 	{
-		return hire.Cards.Select(card => card.GetComponent<AgentCard>()).First(card => card.IconSprite != null && CardType(card) == typeID);
+		return hire.Cards.Select(card => card.GetComponent<AgentCard>()).First(card => Private<AgentTemplate>(card, "template").TypeID == typeID);
 	}
 
-	private static int CardType(AgentCard card)
+	/// <summary>A private field's value: the template a card shows without a label for it.</summary>
+	private static T Private<T>(object owner, string field)
 	{
-		return CardTemplate(card, "template").TypeID;
-	}
-
-	/// <summary>The template a card shows (the cards keep it to themselves).</summary>
-	private static AgentTemplate CardTemplate(Component card, string field)
-	{
-		return (AgentTemplate)card.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(card);
+		return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
 	}
 }
