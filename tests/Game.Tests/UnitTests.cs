@@ -22,6 +22,7 @@ public class UnitTests
 		{
 			UserState player = GameState.PlayerState;
 			int onShip = player.BattleAgentStates.Count;
+			int xp = player.ExperiencePoints;
 			HireScreen hire = OpenHireScreen(run);
 			Click(run, Card(hire, GruntTypeID).AgentButton);
 			HireQueue queue = Tavern().HireQueue;
@@ -40,10 +41,10 @@ public class UnitTests
 			Assert.True(run.StepUntil(() => player.BattleAgentStates.Contains(grunt), 8));
 			Assert.Empty(queue.AgentStates);
 			Assert.True(run.StepUntil(() => grunt.AgentObject != null, 3));
+			Assert.True(player.ExperiencePoints > xp);
+			Assert.True(Sent(run, "UnitBuyDone") > 0);
 			Vector3 ship = player.ShipState.BuildingObject.transform.position;
-			float start = Vector3.Distance(grunt.AgentObject.transform.position, ship);
-			run.Step(30);
-			Assert.True(Vector3.Distance(grunt.AgentObject.transform.position, ship) < start);
+			Assert.True(run.StepUntil(() => Vector3.Distance(grunt.AgentObject.transform.position, ship) < player.ShipState.Template.Size, 10));
 			ShipSlotCounter counter = EngineHost.FindObjectsOfType<ShipSlotCounter>().Single();
 			Assert.Equal((onShip + 1).ToString(), counter.countText.text);
 			Assert.Equal(player.OccupiedShipSpace / (float)player.ShipCapacity, counter.bar.Value);
@@ -74,6 +75,7 @@ public class UnitTests
 			Assert.Equal(jewels - cost, player.Jewels);
 			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
 			Assert.Equal(onShip + 2, player.BattleAgentStates.Count);
+			Assert.Equal(1, Sent(run, "UnitBuyListForce"));
 			Assert.Empty(EngineHost.Errors);
 		}
 	}
@@ -97,7 +99,7 @@ public class UnitTests
 			// confirmation closes without cancelling it.
 			Click(run, cards[1].CancelButton);
 			Click(run, EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
-			run.Step(30);
+			Assert.Equal(0, Sent(run, "UnitBuyCancel"));
 			Assert.Equal(2, queue.AgentStates.Count);
 
 			Assert.True(cards[0].CancelButton.gameObject.activeSelf);
@@ -108,6 +110,7 @@ public class UnitTests
 			Assert.Equal(GruntTypeID, queue.AgentStates[0].Template.TypeID);
 			Assert.Equal(chicken + 20, player.Chicken);
 			Assert.Single(QueueCards(HireScreen.ActiveInstance));
+			Assert.Equal(1, Sent(run, "UnitBuyCancel"));
 			Assert.Empty(EngineHost.Errors);
 		}
 	}
@@ -139,6 +142,7 @@ public class UnitTests
 			Assert.Equal(chicken - next.UpgradeCost + next.UpgradeCost / 2, player.Chicken);
 			Assert.Null(BuildingActivityTimer.GetAgentUpgradeTimer());
 			Assert.Equal(1, grunts.Template.Level);
+			Assert.Equal(1, Sent(run, "UnitUpgradeCancel"));
 			Assert.Empty(EngineHost.Errors);
 		}
 	}
@@ -167,6 +171,10 @@ public class UnitTests
 			Assert.True(run.StepUntil(() => grunts.Template == next));
 			Assert.Equal(0, grunts.Status);
 			Assert.Equal(jewels - cost, player.Jewels);
+			string done = LocalizationDB.GetStringForID(101).Replace("[AGENT]", next.Name).Replace("[LEVEL]", next.Level.ToString());
+			Assert.Contains(EngineHost.FindObjectsOfType<OnscreenMessage>(), message => message.texMesh.text == done);
+			Assert.Equal(1, Sent(run, "UnitUpgradeForce"));
+			Assert.Equal(1, Sent(run, "UnitUpgradeDone"));
 
 			// From then on the tavern hires the next level.
 			HireScreen hire = OpenHireScreen(run);
@@ -232,7 +240,7 @@ public class UnitTests
 			// The queue is full: the next hire is refused with a message and nothing is sent.
 			int chicken = player.Chicken;
 			Click(run, grunt.AgentButton);
-			run.Step(30);
+			Assert.Equal(queue.Capacity, Sent(run, "UnitBuy"));
 			Assert.Equal(queue.Capacity, queue.AgentStates.Count);
 			Assert.Equal(chicken, player.Chicken);
 			string refusal = LocalizationDB.GetStringForID(213).Replace("[X]", player.GetAgentUpgrade(GruntTypeID).Template.Name);
@@ -288,7 +296,7 @@ public class UnitTests
 			// At the cap the card is shown locked; a hire says why and sends nothing.
 			int gold = player.Gold;
 			Click(run, Card(hire, CannonTypeID).AgentButton);
-			run.Step(30);
+			Assert.Equal(GameConfiguration.ProjectileCapacity, Sent(run, "UnitBuy"));
 			Assert.True(hire.unavailableBox.activeSelf);
 			Assert.Equal(LocalizationDB.GetStringForID(98), hire.unavailableText.text);
 			Assert.Equal(GameConfiguration.ProjectileCapacity, foundry.HireQueue.AgentStates.Count);
@@ -307,6 +315,13 @@ public class UnitTests
 		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
 		button.SimulateClick();
 		run.Step();
+	}
+
+	/// <summary>How many of the command the server stand-in has received (its log is a moment late).</summary>
+	private static int Sent(GameRun run, string command)
+	{
+		run.Step(10);
+		return run.ServerLog.Count(line => line.StartsWith("<- ServerCmd" + command + " "));
 	}
 
 	/// <summary>Closes the news shown at login.</summary>
