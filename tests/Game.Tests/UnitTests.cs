@@ -108,7 +108,8 @@ public class UnitTests
 			Click(run, abort.confirmButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 1));
 			Assert.Equal(GruntTypeID, queue.AgentStates[0].Template.TypeID);
-			Assert.Equal(chicken + 20, player.Chicken);
+			// Half the training cost comes back.
+			Assert.Equal(chicken + player.GetAgentUpgrade(PistoleraTypeID).Template.TrainingCost / 2, player.Chicken);
 			Assert.Single(QueueCards(HireScreen.ActiveInstance));
 			Assert.Equal(1, Sent(run, "UnitBuyCancel"));
 			Assert.Empty(EngineHost.Errors);
