@@ -296,6 +296,12 @@ public class AccountTests
 			// The player does what the character and the hand ask, a moment after each other.
 			bool done = run.StepUntil(() =>
 			{
+				// Out of battle the game keeps to the clock, as the tutorial's timed steps expect the
+				// server's replies within them.
+				if (GameState.ActiveMode != GameState.BATTLEMODE)
+				{
+					System.Threading.Thread.Sleep(15);
+				}
 				if (player.TutorialLevel != lastLevel)
 				{
 					lastLevel = player.TutorialLevel;
@@ -341,7 +347,7 @@ public class AccountTests
 					}
 				}
 				return false;
-			}, 20);
+			}, 150);
 			Assert.True(done, "The tutorial stopped at level " + player.TutorialLevel + ".");
 			Assert.False(Tutorial.isActive);
 			// Every level on the way was booked by the server: 1, 2, 3, 4, 8, 9, 10, 11, 99.
