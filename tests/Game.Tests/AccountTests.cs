@@ -11,7 +11,6 @@ using Xunit;
 /// </summary>
 public class AccountTests
 {
-	private const string LeftClick = "Left Click";
 
 	// The static data of data/: the Master Builder achievement, the building types (the palisade is
 	// built at once; the tutorial builds the other four) and a free cell of the start island.
@@ -90,7 +89,7 @@ public class AccountTests
 			UserState player = GameState.PlayerState;
 			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
 			ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
-			Click(run, context.ButtonForceFinish);
+			run.Click(context.ButtonForceFinish);
 			ForceConfirmScreen confirm = Window<ForceConfirmScreen>();
 			Assert.Equal(1, mine.Status);
 			confirm.exitBtn.SimulateClick();
@@ -101,8 +100,8 @@ public class AccountTests
 			options.jewelConfirmSlider.Value = 1f;
 			options.closeBtn.SimulateClick();
 			int jewels = player.Jewels;
-			Tap(run, CellCentre(mine, FreeCellX, FreeCellZ));
-			Click(run, context.ButtonForceFinish);
+			run.Tap(CellCentre(mine, FreeCellX, FreeCellZ));
+			run.Click(context.ButtonForceFinish);
 			Assert.Null(Window<ForceConfirmScreen>(false));
 			Assert.True(run.StepUntil(() => mine.Status == 0));
 			Assert.True(player.Jewels < jewels);
@@ -221,9 +220,9 @@ public class AccountTests
 			Assert.True(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
 
 			int jewels = player.Jewels;
-			Click(run, IngameUi.ActiveInstance.achievementsBtn);
+			run.Click(IngameUi.ActiveInstance.achievementsBtn);
 			AchievementCard card = EngineHost.FindObjectsOfType<AchievementCard>().First(c => c.titleText.text == builder.Name);
-			Click(run, card.claimButton);
+			run.Click(card.claimButton);
 			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.CLAIMEDLOOT));
 			Assert.Equal(jewels + builder.StageLootJewels[0], player.Jewels);
 			Assert.Equal(2, builder.Stage);
@@ -238,7 +237,7 @@ public class AccountTests
 		{
 			UserState player = GameState.PlayerState;
 			int jewels = player.Jewels;
-			Click(run, IngameUi.ActiveInstance.AddJewelsBtn);
+			run.Click(IngameUi.ActiveInstance.AddJewelsBtn);
 			JewelPackCard[] packs = null;
 			Assert.True(run.StepUntil(() => (packs = EngineHost.FindObjectsOfType<JewelPackCard>()).Length == 3));
 			JewelPackCard biggest = packs.Single(p => p.jewelAmountText.text.StartsWith("2500 "));
@@ -246,7 +245,7 @@ public class AccountTests
 			Assert.False(ShieldIcon.ActiveInstance.activeShield.activeSelf);
 
 			// The store answers unpaid: nothing is booked and the player is told.
-			Click(run, biggest.buyBtn);
+			run.Click(biggest.buyBtn);
 			Assert.True(Told(LocalizationDB.GetStringForID(359)));
 			Assert.Null(ScreenMuter.ActiveInstance);
 			Assert.False(PlayerPrefs.HasKey("MB_PendingPayment"));
@@ -256,7 +255,7 @@ public class AccountTests
 			Unibiller.SetPaidForTests(true);
 			try
 			{
-				Click(run, biggest.buyBtn);
+				run.Click(biggest.buyBtn);
 				Assert.True(PlayerPrefs.HasKey("MB_PendingPayment"));
 				Assert.True(run.StepUntil(() => player.Jewels == jewels + 2500 && player.Bonus_Baumeister == 2));
 				Assert.True(run.StepUntil(() => !PlayerPrefs.HasKey("MB_PendingPayment")));
@@ -332,7 +331,7 @@ public class AccountTests
 							card.ClickTarget.SimulateClick();
 							for (int i = 0; i < 3; i++)
 							{
-								Tap(run, spot.transform.position);
+								run.Tap(spot.transform.position);
 							}
 						}
 						Assert.NotEmpty(BattleManager.ActiveInstance.GetFightingOffensiveAgentStates());
@@ -372,22 +371,22 @@ public class AccountTests
 	/// </summary>
 	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
 	{
-		Click(run, IngameUi.ActiveInstance.shopBtn);
+		run.Click(IngameUi.ActiveInstance.shopBtn);
 		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
 		ShopCard card = null;
 		foreach (tk2dUIItem tab in new[] { shop.tab1Btn, shop.tab2Btn, shop.tab3Btn })
 		{
-			Click(run, tab);
+			run.Click(tab);
 			card = EngineHost.FindObjectsOfType<ShopCard>().FirstOrDefault(c => CardTemplate(c).TypeID == typeID);
 			if (card != null)
 			{
 				break;
 			}
 		}
-		Click(run, card.buyBtn);
+		run.Click(card.buyBtn);
 		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
-		Tap(run, CellCentre(placed, cellX, cellZ));
-		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
+		run.Tap(CellCentre(placed, cellX, cellZ));
+		run.Click(PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
 		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
 		return placed;
 	}
@@ -404,23 +403,7 @@ public class AccountTests
 		return (BuildingTemplate)typeof(ShopCard).GetField("template", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
 	}
 
-	/// <summary>Presses and releases the pointer over a ground point.</summary>
-	private static void Tap(GameRun run, Vector3 ground)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
-		Input.PressButton(LeftClick);
-		run.Step();
-		Input.ReleaseButton(LeftClick);
-		run.Step();
-	}
 
-	/// <summary>Clicks a shown button and lets a frame pass.</summary>
-	private static void Click(GameRun run, tk2dUIItem button)
-	{
-		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
-		button.SimulateClick();
-		run.Step();
-	}
 
 	/// <summary>Whether an onscreen message shows the text.</summary>
 	private static bool Told(string message)

@@ -107,6 +107,36 @@ public sealed class GameRun : IDisposable
 		server.Dispose();
 	}
 
+	/// <summary>
+	/// Presses the pointer over a point of the world for the given frames and releases it, as a
+	/// user's tap.
+	/// </summary>
+	public void Tap(Vector3 ground, int pressedFrames = 1, int releasedFrames = 1)
+	{
+		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
+		Input.PressButton("Left Click");
+		Step(pressedFrames);
+		Input.ReleaseButton("Left Click");
+		Step(releasedFrames);
+	}
+
+	/// <summary>Clicks a shown button and lets a frame pass.</summary>
+	public void Click(tk2dUIItem button)
+	{
+		Xunit.Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
+		button.SimulateClick();
+		Step();
+	}
+
+	/// <summary>Closes the news shown at login.</summary>
+	public void CloseNews()
+	{
+		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
+		{
+			Click(news.CloseButton);
+		}
+	}
+
 	public void Dispose()
 	{
 		StopServer();

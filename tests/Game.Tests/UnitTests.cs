@@ -24,7 +24,7 @@ public class UnitTests
 			int onShip = player.BattleAgentStates.Count;
 			int xp = player.ExperiencePoints;
 			HireScreen hire = OpenHireScreen(run);
-			Click(run, Card(hire, GruntTypeID).AgentButton);
+			run.Click(Card(hire, GruntTypeID).AgentButton);
 			HireQueue queue = Tavern().HireQueue;
 			Assert.True(run.StepUntil(() => queue.CurrentAgentState != null && queue.CurrentAgentState.InstanceID > 0));
 			Assert.Single(queue.AgentStates);
@@ -61,8 +61,8 @@ public class UnitTests
 			int onShip = player.BattleAgentStates.Count;
 			HireScreen hire = OpenHireScreen(run);
 			HireQueue queue = Tavern().HireQueue;
-			Click(run, Card(hire, PistoleraTypeID).AgentButton);
-			Click(run, Card(hire, PistoleraTypeID).AgentButton);
+			run.Click(Card(hire, PistoleraTypeID).AgentButton);
+			run.Click(Card(hire, PistoleraTypeID).AgentButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
 			run.Step(2);
 			Assert.True(hire.instantButton.gameObject.activeSelf);
@@ -88,8 +88,8 @@ public class UnitTests
 			UserState player = GameState.PlayerState;
 			HireScreen hire = OpenHireScreen(run);
 			HireQueue queue = Tavern().HireQueue;
-			Click(run, Card(hire, PistoleraTypeID).AgentButton);
-			Click(run, Card(hire, GruntTypeID).AgentButton);
+			run.Click(Card(hire, PistoleraTypeID).AgentButton);
+			run.Click(Card(hire, GruntTypeID).AgentButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
 			run.Step(40);
 			int chicken = player.Chicken;
@@ -97,15 +97,15 @@ public class UnitTests
 			Assert.Equal(2, cards.Length);
 			// The grunt's own training lasts 3 s, no more than MinimumCancelSeconds: the
 			// confirmation closes without cancelling it.
-			Click(run, cards[1].CancelButton);
-			Click(run, EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
+			run.Click(cards[1].CancelButton);
+			run.Click(EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
 			Assert.Equal(0, Sent(run, "UnitBuyCancel"));
 			Assert.Equal(2, queue.AgentStates.Count);
 
 			Assert.True(cards[0].CancelButton.gameObject.activeSelf);
-			Click(run, cards[0].CancelButton);
+			run.Click(cards[0].CancelButton);
 			AbortConfirmScreen abort = EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single();
-			Click(run, abort.confirmButton);
+			run.Click(abort.confirmButton);
 			Assert.True(run.StepUntil(() => queue.AgentStates.Count == 1));
 			Assert.Equal(GruntTypeID, queue.AgentStates[0].Template.TypeID);
 			// Half the training cost comes back.
@@ -126,9 +126,9 @@ public class UnitTests
 			AgentTemplate next = TemplateDB.GetNextLevelAgentTemplate(grunts.Template);
 			int chicken = player.Chicken;
 			UpgradeAgentsScreen screen = OpenUpgradeScreen(run);
-			Click(run, UpgradeCard(screen, GruntTypeID).AgentButton);
+			run.Click(UpgradeCard(screen, GruntTypeID).AgentButton);
 			Assert.Equal(next.UpgradeCost.ToString(), screen.upgradeAmountText.text);
-			Click(run, screen.upgradeButton);
+			run.Click(screen.upgradeButton);
 			Assert.True(run.StepUntil(() => grunts.WaitSeconds > 0));
 			Assert.Equal(4, grunts.Status);
 			Assert.Equal(chicken - next.UpgradeCost, player.Chicken);
@@ -137,8 +137,8 @@ public class UnitTests
 			// Cancelled: half the cost comes back and the type stays at its level.
 			screen = OpenUpgradeScreen(run);
 			Assert.True(screen.cancelUpgradeButton.gameObject.activeSelf);
-			Click(run, screen.cancelUpgradeButton);
-			Click(run, EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
+			run.Click(screen.cancelUpgradeButton);
+			run.Click(EngineHost.FindObjectsOfType<AbortConfirmScreen>().Single().confirmButton);
 			Assert.True(run.StepUntil(() => grunts.Status == 0));
 			Assert.Equal(chicken - next.UpgradeCost + next.UpgradeCost / 2, player.Chicken);
 			Assert.Null(BuildingActivityTimer.GetAgentUpgradeTimer());
@@ -157,8 +157,8 @@ public class UnitTests
 			AgentUpgrade grunts = player.GetAgentUpgrade(GruntTypeID);
 			AgentTemplate next = TemplateDB.GetNextLevelAgentTemplate(grunts.Template);
 			UpgradeAgentsScreen screen = OpenUpgradeScreen(run);
-			Click(run, UpgradeCard(screen, GruntTypeID).AgentButton);
-			Click(run, screen.upgradeButton);
+			run.Click(UpgradeCard(screen, GruntTypeID).AgentButton);
+			run.Click(screen.upgradeButton);
 			Assert.True(run.StepUntil(() => grunts.WaitSeconds > 0));
 
 			// Finished now with jewels (UnitUpgradeForce), then UnitUpgradeDone and the
@@ -167,8 +167,8 @@ public class UnitTests
 			screen = OpenUpgradeScreen(run);
 			run.Step();
 			int cost = int.Parse(screen.instantAmountText.text);
-			Click(run, screen.instantUpgradeButton);
-			Click(run, EngineHost.FindObjectsOfType<ForceConfirmScreen>().Single().confirmBtn);
+			run.Click(screen.instantUpgradeButton);
+			run.Click(EngineHost.FindObjectsOfType<ForceConfirmScreen>().Single().confirmBtn);
 			Assert.True(run.StepUntil(() => grunts.Template == next));
 			Assert.Equal(0, grunts.Status);
 			Assert.Equal(jewels - cost, player.Jewels);
@@ -181,7 +181,7 @@ public class UnitTests
 			HireScreen hire = OpenHireScreen(run);
 			AgentCard card = Card(hire, GruntTypeID);
 			Assert.Equal(next.TrainingCost.ToString(), card.costTextMesh.text);
-			Click(run, card.AgentButton);
+			run.Click(card.AgentButton);
 			Assert.True(run.StepUntil(() => Tavern().HireQueue.AgentStates.Count == 1 && Tavern().HireQueue.AgentStates[0].InstanceID > 0));
 			Assert.Equal(next, Tavern().HireQueue.AgentStates[0].Template);
 			Assert.Empty(EngineHost.Errors);
@@ -196,7 +196,7 @@ public class UnitTests
 			UserState player = GameState.PlayerState;
 			HireScreen hire = OpenHireScreen(run);
 			AgentTemplate grunt = player.GetAgentUpgrade(GruntTypeID).Template;
-			Click(run, Card(hire, GruntTypeID).InfoButton);
+			run.Click(Card(hire, GruntTypeID).InfoButton);
 			InfoScreenAgent unit = EngineHost.FindObjectsOfType<InfoScreenAgent>().Single();
 			Assert.StartsWith(grunt.Name + " ", unit.titleText.text);
 			Assert.EndsWith(" 1", unit.titleText.text);
@@ -204,11 +204,11 @@ public class UnitTests
 			Assert.Equal(grunt.TrainingCost.ToString(), unit.costsText.text);
 			Assert.Equal(grunt.Size.ToString(), unit.slotsText.text);
 			Assert.Equal(Mathf.CeilToInt(1000f * grunt.DamageAmount / grunt.AttackInterval).ToString(), unit.DPStext.text);
-			Click(run, unit.closeBtn);
-			Click(run, hire.exitButton);
+			run.Click(unit.closeBtn);
+			run.Click(hire.exitButton);
 
 			// The ship: from the slot counter on the HUD, its load and crew by type.
-			Click(run, EngineHost.FindObjectsOfType<ShipSlotCounter>().Single().button);
+			run.Click(EngineHost.FindObjectsOfType<ShipSlotCounter>().Single().button);
 			InfoScreenShip ship = EngineHost.FindObjectsOfType<InfoScreenShip>().Single();
 			Assert.StartsWith(player.ShipState.Template.Name + " ", ship.titleText.text);
 			Assert.StartsWith(player.OccupiedShipSpace + "/" + player.ShipCapacity + " ", ship.fillStateText.text);
@@ -216,7 +216,7 @@ public class UnitTests
 			SmallAgentCard[] crew = ship.scrollableAreaQueue.contentContainer.GetComponentsInChildren<SmallAgentCard>();
 			Assert.Equal(player.BattleAgentStates.GroupBy(agent => agent.Template.TypeID).OrderBy(type => type.Key).Select(type => type.Count().ToString()),
 				crew.Select(card => card.CountText.text));
-			Click(run, ship.closeBtn);
+			run.Click(ship.closeBtn);
 			Assert.Empty(EngineHost.FindObjectsOfType<InfoScreenShip>());
 			Assert.True(BuildModeUI.ActiveInstance.enabled);
 			Assert.Empty(EngineHost.Errors);
@@ -234,13 +234,13 @@ public class UnitTests
 			AgentCard grunt = Card(hire, GruntTypeID);
 			for (int i = 0; i < queue.Capacity; i++)
 			{
-				Click(run, grunt.AgentButton);
+				run.Click(grunt.AgentButton);
 			}
 			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
 			Assert.True(hire.buildingFullIndicator.activeSelf);
 			// The queue is full: the next hire is refused with a message and nothing is sent.
 			int chicken = player.Chicken;
-			Click(run, grunt.AgentButton);
+			run.Click(grunt.AgentButton);
 			Assert.Equal(queue.Capacity, Sent(run, "UnitBuy"));
 			Assert.Equal(queue.Capacity, queue.AgentStates.Count);
 			Assert.Equal(chicken, player.Chicken);
@@ -255,7 +255,7 @@ public class UnitTests
 			hire = OpenHireScreen(run);
 			for (int i = 0; i <= free; i++)
 			{
-				Click(run, Card(hire, GruntTypeID).AgentButton);
+				run.Click(Card(hire, GruntTypeID).AgentButton);
 			}
 			Assert.True(run.StepUntil(() => queue.AgentStates.All(agent => agent.InstanceID > 0)));
 			Assert.Equal(free, queue.ComputeMaxHireCount());
@@ -279,24 +279,24 @@ public class UnitTests
 			UserState player = GameState.PlayerState;
 			BuildingState foundry = PlaceFromShop(run, FoundryType, 2, 30);
 			Assert.True(run.StepUntil(() => foundry.InstanceID > 0 && foundry.Status == 1));
-			Click(run, Select(run, foundry).ButtonForceFinish);
+			run.Click(Select(run, foundry).ButtonForceFinish);
 			foreach (ForceConfirmScreen confirm in EngineHost.FindObjectsOfType<ForceConfirmScreen>())
 			{
-				Click(run, confirm.confirmBtn);
+				run.Click(confirm.confirmBtn);
 			}
 			Assert.True(run.StepUntil(() => foundry.Status == 0, 5));
 
-			Click(run, Select(run, foundry).ButtonHireAgent);
+			run.Click(Select(run, foundry).ButtonHireAgent);
 			HireScreen hire = HireScreen.ActiveInstance;
 			for (int i = 0; i < GameConfiguration.ProjectileCapacity; i++)
 			{
-				Click(run, Card(hire, CannonTypeID).AgentButton);
+				run.Click(Card(hire, CannonTypeID).AgentButton);
 			}
 			Assert.True(run.StepUntil(() => foundry.HireQueue.AgentStates.All(agent => agent.InstanceID > 0)));
 			Assert.Equal(GameConfiguration.ProjectileCapacity, player.ProjecileWeaponCount);
 			// At the cap the card is shown locked; a hire says why and sends nothing.
 			int gold = player.Gold;
-			Click(run, Card(hire, CannonTypeID).AgentButton);
+			run.Click(Card(hire, CannonTypeID).AgentButton);
 			Assert.Equal(GameConfiguration.ProjectileCapacity, Sent(run, "UnitBuy"));
 			Assert.True(hire.unavailableBox.activeSelf);
 			Assert.Equal(LocalizationDB.GetStringForID(98), hire.unavailableText.text);
@@ -310,13 +310,6 @@ public class UnitTests
 	// Helpers
 	//----------------------------------------------------------------------------------------
 
-	/// <summary>Clicks a shown button as a tap on it would, and lets a frame pass.</summary>
-	private static void Click(GameRun run, tk2dUIItem button)
-	{
-		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
-		button.SimulateClick();
-		run.Step();
-	}
 
 	/// <summary>How many of the command the server stand-in has received (its log is a moment late).</summary>
 	private static int Sent(GameRun run, string command)
@@ -325,30 +318,13 @@ public class UnitTests
 		return run.ServerLog.Count(line => line.StartsWith("<- ServerCmd" + command + " "));
 	}
 
-	/// <summary>Closes the news shown at login.</summary>
-	private static void CloseNews(GameRun run)
-	{
-		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
-		{
-			Click(run, news.CloseButton);
-		}
-	}
 
-	/// <summary>Presses and releases the pointer over a ground point.</summary>
-	private static void Tap(GameRun run, Vector3 ground)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
-		Input.PressButton("Left Click");
-		run.Step();
-		Input.ReleaseButton("Left Click");
-		run.Step();
-	}
 
 	/// <summary>Taps the building on the island (press, release) so its context menu opens.</summary>
 	private static ContextBuildings Select(GameRun run, BuildingState building)
 	{
-		CloseNews(run);
-		Tap(run, building.BuildingObject.transform.position);
+		run.CloseNews();
+		run.Tap(building.BuildingObject.transform.position);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(context.gameObject.activeSelf);
 		return context;
@@ -356,7 +332,7 @@ public class UnitTests
 
 	private static HireScreen OpenHireScreen(GameRun run)
 	{
-		Click(run, Select(run, Tavern()).ButtonHireAgent);
+		run.Click(Select(run, Tavern()).ButtonHireAgent);
 		Assert.NotNull(HireScreen.ActiveInstance);
 		return HireScreen.ActiveInstance;
 	}
@@ -377,15 +353,15 @@ public class UnitTests
 	/// </summary>
 	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
 	{
-		CloseNews(run);
-		Click(run, IngameUi.ActiveInstance.shopBtn);
-		Click(run, IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>().tab3Btn);
-		Click(run, EngineHost.FindObjectsOfType<ShopCard>().First(card => Private<BuildingTemplate>(card, "template").TypeID == typeID).buyBtn);
+		run.CloseNews();
+		run.Click(IngameUi.ActiveInstance.shopBtn);
+		run.Click(IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>().tab3Btn);
+		run.Click(EngineHost.FindObjectsOfType<ShopCard>().First(card => Private<BuildingTemplate>(card, "template").TypeID == typeID).buyBtn);
 		BuildingState raised = BuildModeUI.ActiveInstance.Selection;
 		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
 		float half = raised.Template.Size * 0.5f;
-		Tap(run, new Vector3(first + cellX + half, 0f, first + cellZ + half));
-		Click(run, PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
+		run.Tap(new Vector3(first + cellX + half, 0f, first + cellZ + half));
+		run.Click(PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
 		run.Step(2);
 		return raised;
 	}
@@ -397,18 +373,18 @@ public class UnitTests
 	private static void FinishNow(GameRun run, HireScreen hire)
 	{
 		string cost = hire.instantButtonAmount.text;
-		Click(run, hire.instantButton);
+		run.Click(hire.instantButton);
 		ForceConfirmScreen confirm = EngineHost.FindObjectsOfType<ForceConfirmScreen>().SingleOrDefault();
 		if (confirm != null)
 		{
 			Assert.Equal(cost, confirm.costText.text);
-			Click(run, confirm.confirmBtn);
+			run.Click(confirm.confirmBtn);
 		}
 	}
 
 	private static UpgradeAgentsScreen OpenUpgradeScreen(GameRun run)
 	{
-		Click(run, Select(run, GameState.PlayerState.CampState).ButtonUpgradeAgent);
+		run.Click(Select(run, GameState.PlayerState.CampState).ButtonUpgradeAgent);
 		return EngineHost.FindObjectsOfType<UpgradeAgentsScreen>().Single();
 	}
 

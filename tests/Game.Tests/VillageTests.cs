@@ -65,11 +65,11 @@ public class VillageTests
 			int count = player.BuildingStates.Count;
 			BuildingState tower = Building(ArcherTowerType);
 
-			Click(run, IngameUi.ActiveInstance.shopBtn);
-			Click(run, Card(GoldMineType).buyBtn);
+			run.Click(IngameUi.ActiveInstance.shopBtn);
+			run.Click(Card(GoldMineType).buyBtn);
 			BuildingState raised = BuildModeUI.ActiveInstance.Selection;
 			Assert.Equal(busy + 1, player.BusyBuilderCount);
-			Tap(run, OnBuilding(tower));
+			run.Tap(OnBuilding(tower));
 			run.Step(5);
 
 			// Released over the tower: the raise is cancelled, the building gone, the builder free.
@@ -120,7 +120,7 @@ public class VillageTests
 			UpgradeBuildingScreen screen = OpenUpgrade(run, mine);
 			BuildingTemplate next = TemplateDB.GetNextLevelBuildingTemplate(mine.Template);
 			Assert.Equal(HumanReadable.StringOfInt(next.BuildCost), screen.regularCurrencyAmount.text);
-			Click(run, screen.regularBtn);
+			run.Click(screen.regularBtn);
 			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(mine) != null));
 			Assert.Equal(2, mine.Status);
 			Assert.Equal(busy + 1, player.BusyBuilderCount);
@@ -132,10 +132,10 @@ public class VillageTests
 			next = TemplateDB.GetNextLevelBuildingTemplate(roaster.Template);
 			screen = OpenUpgrade(run, roaster);
 			int price = int.Parse(screen.forceCurrencyAmount.text);
-			Click(run, screen.instantBtn);
+			run.Click(screen.instantBtn);
 			ForceConfirmScreen confirm = Window<ForceConfirmScreen>();
 			Assert.Equal(price.ToString(), confirm.costText.text);
-			Click(run, confirm.confirmBtn);
+			run.Click(confirm.confirmBtn);
 			Assert.True(run.StepUntil(() => roaster.Template.ID == next.ID && roaster.Status == 0));
 			// The next level's building stands in the old one's place.
 			Assert.StartsWith(next.Name + " Level " + next.Level + " ", roaster.BuildingObject.name);
@@ -154,7 +154,7 @@ public class VillageTests
 			UserState player = GameState.PlayerState;
 			BuildingState mine = Building(GoldMineType);
 			BuildingTemplate mineNext = TemplateDB.GetNextLevelBuildingTemplate(mine.Template);
-			Click(run, OpenUpgrade(run, mine).regularBtn);
+			run.Click(OpenUpgrade(run, mine).regularBtn);
 			BuildingState built = PlaceFromShop(run, ChickenRoasterType, FreeCellX, FreeCellZ);
 			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(mine) != null
 				&& BuildingActivityTimer.GetBuildingConstructionTimer(built) != null));
@@ -165,11 +165,11 @@ public class VillageTests
 
 			// Every builder busy: a third upgrade offers to finish the shortest activity now.
 			int jewels = player.Jewels;
-			Click(run, OpenUpgrade(run, Building(GoldVaultType)).regularBtn);
+			run.Click(OpenUpgrade(run, Building(GoldVaultType)).regularBtn);
 			ForceConfirmScreen force = Window<ForceConfirmScreen>();
 			BuildingState first = BuildingActivityTimer.GetShortestActiveConstructionTimer().Building;
 			int price = int.Parse(force.costText.text);
-			Click(run, force.confirmBtn);
+			run.Click(force.confirmBtn);
 			Assert.True(run.StepUntil(() => first.Template.ID == finished[first] && first.Status == 0));
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Equal(player.BuilderCapacity - 1, player.BusyBuilderCount);
@@ -180,7 +180,7 @@ public class VillageTests
 			jewels = player.Jewels;
 			Select(run, second);
 			price = int.Parse(Context().ForceFinishCost.text);
-			Click(run, Context().ButtonForceFinish);
+			run.Click(Context().ButtonForceFinish);
 			Assert.True(run.StepUntil(() => second.Template.ID == finished[second] && second.Status == 0));
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
@@ -203,11 +203,11 @@ public class VillageTests
 			int chicken = player.Chicken;
 
 			Select(run, mine);
-			Click(run, Context().ButtonCancelUpgrade);
+			run.Click(Context().ButtonCancelUpgrade);
 			AbortConfirmScreen abort = Window<AbortConfirmScreen>();
 			int refund = mine.Template.BuildCost / 2;
 			Assert.Equal(refund + " " + Currencies.GetLocalization(GameResource.Chicken), abort.amountTextMesh.text);
-			Click(run, abort.confirmButton);
+			run.Click(abort.confirmButton);
 
 			Assert.True(run.StepUntil(() => player.BuildingStates.Count == count));
 			Assert.Equal(chicken + refund, player.Chicken);
@@ -219,12 +219,12 @@ public class VillageTests
 			// A cancelled upgrade: half the next level's cost back, the building idle at its level.
 			BuildingState roaster = Building(ChickenRoasterType);
 			BuildingTemplate template = roaster.Template;
-			Click(run, OpenUpgrade(run, roaster).regularBtn);
+			run.Click(OpenUpgrade(run, roaster).regularBtn);
 			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(roaster) != null));
 			int gold = player.Gold;
 			Select(run, roaster);
-			Click(run, Context().ButtonCancelUpgrade);
-			Click(run, Window<AbortConfirmScreen>().confirmButton);
+			run.Click(Context().ButtonCancelUpgrade);
+			run.Click(Window<AbortConfirmScreen>().confirmButton);
 			Assert.True(run.StepUntil(() => roaster.Status == 0));
 			Assert.Equal(gold + TemplateDB.GetNextLevelBuildingTemplate(template).BuildCost / 2, player.Gold);
 			Assert.Same(template, roaster.Template);
@@ -244,7 +244,7 @@ public class VillageTests
 			Assert.True(mine.ResourceAmount > 0);
 			int gold = player.Gold;
 
-			Tap(run, OnBuilding(mine));
+			run.Tap(OnBuilding(mine));
 			Assert.True(run.StepUntil(() => player.Gold > gold));
 			Assert.Equal(HumanReadable.StringOfInt(player.Gold), IngameUi.ActiveInstance.coinsText.text);
 			Assert.Equal(player.Gold, player.ComputeResourceStorageAmount(GameResource.Gold));
@@ -264,11 +264,11 @@ public class VillageTests
 			int jewels = player.Jewels;
 
 			Select(run, palm);
-			Click(run, Context().ButtonObstacle);
+			run.Click(Context().ButtonObstacle);
 			InfoScreenEnv window = Window<InfoScreenEnv>();
 			Assert.Equal(palm.Template.Name, window.titleText.text);
 			Assert.Equal(palm.Template.BuildCost.ToString(), window.amountText.text);
-			Click(run, window.confirmButton);
+			run.Click(window.confirmButton);
 
 			Assert.True(run.StepUntil(() => !player.BuildingStates.Contains(palm)));
 			Assert.Equal(gold - palm.Template.BuildCost, player.Gold);
@@ -290,12 +290,12 @@ public class VillageTests
 			AgentTemplate worker = TemplateDB.GetAgentTemplateByID(SpecialIDsTable.ActiveInstance.WorkerTemplateID);
 
 			Select(run, roaster);
-			Click(run, Context().ButtonHireWorker);
+			run.Click(Context().ButtonHireWorker);
 			WindowHireWorker window = Window<WindowHireWorker>();
 			int missing = roaster.Template.Slots - workers;
 			Assert.Equal(workers + "/" + roaster.Template.Slots + " " + LocalizationDB.GetStringForID(60), window.fillstateText.text);
 			Assert.Equal((worker.TrainingCost * missing).ToString(), window.multibuttonAmountText.text);
-			Click(run, window.addMultiBtn);
+			run.Click(window.addMultiBtn);
 
 			Assert.True(run.StepUntil(() => roaster.Workers == roaster.Template.Slots));
 			Assert.Equal(gold - worker.TrainingCost * missing, player.Gold);
@@ -318,14 +318,14 @@ public class VillageTests
 			int jewels = player.Jewels;
 
 			// The price the player can't pay: no upgrade is sent, the missing gold is offered.
-			Click(run, OpenUpgrade(run, hut).regularBtn);
+			run.Click(OpenUpgrade(run, hut).regularBtn);
 			BuyResourceScreen buy = Window<BuyResourceScreen>();
 			Assert.Equal(HumanReadable.StringOfInt(shortfall) + " " + Currencies.GetLocalization(GameResource.Gold), buy.resAmountText.text);
 			Assert.DoesNotContain(run.ServerLog, line => line.Contains("<- ServerCmdBuildingUpgrade"));
 			int price = int.Parse(buy.costText.text);
-			Click(run, buy.buyResBtn);
+			run.Click(buy.buyResBtn);
 			// From the threshold on, the spend is confirmed first.
-			Click(run, Window<ConfirmScreen>().confirmButton);
+			run.Click(Window<ConfirmScreen>().confirmButton);
 			Assert.True(run.StepUntil(() => player.Gold == next.BuildCost));
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Equal(player.Jewels.ToString(), IngameUi.ActiveInstance.gemsText.text);
@@ -335,11 +335,11 @@ public class VillageTests
 			// The upgrade window stayed open.
 			UpgradeBuildingScreen upgrade = Window<UpgradeBuildingScreen>();
 			Assert.True(int.Parse(upgrade.forceCurrencyAmount.text) > player.Jewels);
-			Click(run, upgrade.instantBtn);
-			Click(run, Window<ForceConfirmScreen>().confirmBtn);
+			run.Click(upgrade.instantBtn);
+			run.Click(Window<ForceConfirmScreen>().confirmBtn);
 			ConfirmScreen lack = Window<ConfirmScreen>();
 			Assert.Equal(LocalizationDB.GetStringForID(199), lack.descTextMesh.text);
-			Click(run, lack.confirmButton);
+			run.Click(lack.confirmButton);
 			ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
 			Assert.True(shop.gameObject.activeSelf);
 			Assert.Equal(4, Private<int>(shop, "shopTabId"));
@@ -356,12 +356,12 @@ public class VillageTests
 		{
 			BuildingState tower = Building(ArcherTowerType);
 			Select(run, tower);
-			Click(run, Context().ButtonInfo);
+			run.Click(Context().ButtonInfo);
 			InfoScreen info = Window<InfoScreen>();
 			Assert.Equal(tower.Template.Name + " " + LocalizationDB.GetStringForID(2) + " " + tower.Template.Level, info.titleText.text);
 			Assert.Equal(tower.Template.Description, info.descriptionText.text);
 			Assert.Equal(tower.Template.Health.ToString(), info.statvalue1Text.text);
-			Click(run, info.closeBtn);
+			run.Click(info.closeBtn);
 			Assert.Empty(EngineHost.FindObjectsOfType<InfoScreen>());
 			Assert.Empty(EngineHost.Errors);
 		}
@@ -377,13 +377,13 @@ public class VillageTests
 	/// </summary>
 	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
 	{
-		Click(run, IngameUi.ActiveInstance.shopBtn);
-		Click(run, Card(typeID).buyBtn);
+		run.Click(IngameUi.ActiveInstance.shopBtn);
+		run.Click(Card(typeID).buyBtn);
 		BuildingState raised = BuildModeUI.ActiveInstance.Selection;
 		Assert.NotNull(raised);
 		Assert.Equal(-1, raised.InstanceID);
-		Tap(run, CellCentre(cellX, cellZ, raised.Template.Size));
-		Click(run, Context().ButtonBuildConfirm);
+		run.Tap(CellCentre(cellX, cellZ, raised.Template.Size));
+		run.Click(Context().ButtonBuildConfirm);
 		run.Step(2);
 		return raised;
 	}
@@ -394,7 +394,7 @@ public class VillageTests
 		GameRun run = new GameRun();
 		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
 		{
-			Click(run, news.CloseButton);
+			run.Click(news.CloseButton);
 		}
 		Assert.Equal(0, WindowManager.numOpenWindows);
 		Assert.True(BuildModeUI.ActiveInstance.enabled);
@@ -422,7 +422,7 @@ public class VillageTests
 	/// <summary>Taps the building: it is selected and its context menu shown.</summary>
 	private static void Select(GameRun run, BuildingState building)
 	{
-		Tap(run, OnBuilding(building));
+		run.Tap(OnBuilding(building));
 		Assert.Same(building, BuildModeUI.ActiveInstance.Selection);
 		Assert.True(PrefabLibrary.ActiveInstance.ContextBuilding.activeSelf);
 	}
@@ -430,7 +430,7 @@ public class VillageTests
 	private static UpgradeBuildingScreen OpenUpgrade(GameRun run, BuildingState building)
 	{
 		Select(run, building);
-		Click(run, Context().ButtonUpgradeBuilding);
+		run.Click(Context().ButtonUpgradeBuilding);
 		return Window<UpgradeBuildingScreen>();
 	}
 
@@ -461,21 +461,5 @@ public class VillageTests
 		return new Vector3(first + cellX + size * 0.5f, 0f, first + cellZ + size * 0.5f);
 	}
 
-	/// <summary>Clicks a button and lets a frame pass.</summary>
-	private static void Click(GameRun run, tk2dUIItem button)
-	{
-		Assert.True(button.gameObject.activeInHierarchy, button.name + " is not shown.");
-		button.SimulateClick();
-		run.Step();
-	}
 
-	/// <summary>Presses and releases the pointer over a ground point.</summary>
-	private static void Tap(GameRun run, Vector3 ground)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(ground);
-		Input.PressButton(LeftClick);
-		run.Step();
-		Input.ReleaseButton(LeftClick);
-		run.Step();
-	}
 }

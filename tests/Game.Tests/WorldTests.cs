@@ -66,7 +66,7 @@ public class WorldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			CloseNews(run);
+			run.CloseNews();
 			IngameUi.ActiveInstance.leaderboardBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => LeaderboardScreen.ActiveInstance != null && LeaderboardScreen.Cards.Count > 0));
 			LeaderboardCard card = LeaderboardScreen.Cards.Select(c => c.GetComponent<LeaderboardCard>())
@@ -97,7 +97,7 @@ public class WorldTests
 			System.Diagnostics.Stopwatch clock = System.Diagnostics.Stopwatch.StartNew();
 			run.StepUntil(() => clock.Elapsed.TotalSeconds > 2 && island.ResourceAmount > 0);
 			int gold = GameState.PlayerState.Gold;
-			Tap(run, island.transform.position);
+			run.Tap(island.transform.position, 3, 2);
 			Assert.True(run.StepUntil(() => GameState.PlayerState.Gold > gold));
 			Assert.Equal(0, island.ResourceAmount);
 		}
@@ -130,7 +130,7 @@ public class WorldTests
 
 			// Back on the first device the push tells of the attack once the news is closed.
 			SwitchDevice(run, FirstDevice);
-			CloseNews(run);
+			run.CloseNews();
 			Assert.True(run.StepUntil(() => !string.IsNullOrEmpty(BattleMessenger.ActiveInstance.EventText.text)));
 			Assert.Equal(gold - lootGold, GameState.PlayerState.Gold);
 
@@ -153,7 +153,7 @@ public class WorldTests
 			int[] destroyed = Destroyed;
 			Assert.NotEmpty(destroyed);
 			SwitchDevice(run, FirstDevice);
-			CloseNews(run);
+			run.CloseNews();
 			IngameUi.ActiveInstance.attackHistoryBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => EngineHost.FindObjectsOfType<BattleLogCard>().Length > 0));
 			EngineHost.FindObjectsOfType<BattleLogCard>().Single().detailsButton.SimulateClick();
@@ -229,7 +229,7 @@ public class WorldTests
 	{
 		OpenWorldMap(run);
 		IslandWorldMap island = WorldMap.ActiveInstance.Islands.Single(i => i.OwnerName == "Morgan Flint");
-		Tap(run, island.transform.position);
+		run.Tap(island.transform.position, 3, 2);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(context.ButtonChangeEnemy.gameObject.activeSelf);
 		context.ButtonChangeEnemy.SimulateClick();
@@ -249,7 +249,7 @@ public class WorldTests
 	/// <summary>Taps the island on the map and clicks scout.</summary>
 	private static void Scout(GameRun run, IslandWorldMap island)
 	{
-		Tap(run, island.transform.position);
+		run.Tap(island.transform.position, 3, 2);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(context.ButtonScout.gameObject.activeSelf);
 		context.ButtonScout.SimulateClick();
@@ -273,7 +273,7 @@ public class WorldTests
 			run.Step();
 			while (BattleManager.ActiveInstance.GetOffensiveAgentCount(card.TypeID) > 0 && i < 20)
 			{
-				Tap(run, center + new Vector3(-22f, 0f, -10f + i++));
+				run.Tap(center + new Vector3(-22f, 0f, -10f + i++), 3, 2);
 			}
 		}
 		BattleManager battle = BattleManager.ActiveInstance;
@@ -292,28 +292,10 @@ public class WorldTests
 	/// <summary>Clicks the travel button in build mode and waits for the overview.</summary>
 	private static void OpenWorldMap(GameRun run)
 	{
-		CloseNews(run);
+		run.CloseNews();
 		IngameUi.ActiveInstance.travelBtn.SimulateClick();
 		Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.EXPLOREMODE && !ExploreModeUI.selectionBlocked));
 	}
 
-	/// <summary>Closes the day's news the start shows, as a user does first.</summary>
-	private static void CloseNews(GameRun run)
-	{
-		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
-		{
-			news.CloseButton.SimulateClick();
-		}
-		run.Step();
-	}
 
-	/// <summary>Presses the pointer over a point of the world for a few frames and releases it.</summary>
-	private static void Tap(GameRun run, Vector3 world)
-	{
-		Input.mousePosition = Camera.main.WorldToScreenPoint(world);
-		Input.PressButton("Left Click");
-		run.Step(3);
-		Input.ReleaseButton("Left Click");
-		run.Step(2);
-	}
 }
