@@ -25,8 +25,13 @@ public class StartTests
 			Assert.Equal(player.Jewels.ToString(), hud.gemsText.text);
 			Assert.Equal(HumanReadable.StringOfInt(player.Gold), hud.coinsText.text);
 			Assert.Equal(HumanReadable.StringOfInt(player.Chicken), hud.chickenText.text);
-			// The level shown is the one the experience points give.
-			Assert.Equal(UserState.CalculateLevel(player.ExperiencePoints), player.Level);
+			// The level the HUD shows follows the experience points, as the replies add them:
+			// ExperienceToLevelScale 100 needs 100 points for level 2 and 400 for level 3.
+			Assert.Equal("1", hud.levelText.text);
+			player.ExperiencePoints = 399;
+			Assert.Equal("2", hud.levelText.text);
+			player.ExperiencePoints = 400;
+			Assert.Equal("3", hud.levelText.text);
 		}
 	}
 
