@@ -74,6 +74,7 @@ public class LoginScreen : MonoBehaviour
 		CommandProcessor.Initialize();
 		GameState.Initialize();
 		SessionStrings.Initialize();
+		MessageManager.Initialize();
 		Session.RequestID();
 
 		string address = ValueStore.ReadString(ServerAddressKey);

@@ -56,6 +56,16 @@ public class MessageManager : MonoBehaviour {
     {
         get { return outBox; }
     }
+    /// <summary>
+    /// Empties the mail of an earlier session: each login brings the whole inbox and outbox again.
+    /// </summary>
+    public static void Initialize()
+    {
+        inBox.Clear();
+        outBox.Clear();
+        adminMessages = null;
+    }
+
     public static MessageManager ActiveInstance
     {
         get { return MessageManager.activeInstance; }
