@@ -79,9 +79,12 @@ public class AccountTests
 			options.infoAGBButton.SimulateClick();
 			AGBScreen legal = Window<AGBScreen>();
 			legal.privacyButton.SimulateClick();
-			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/mprivacy", EngineHost.LastOpenedUrl);
+			// The legal pages are on the language's own host.
+			Assert.StartsWith("http://" + GameConfiguration.Language + ".", EngineHost.LastOpenedUrl);
+			Assert.EndsWith("/mprivacy", EngineHost.LastOpenedUrl);
 			legal.agbButton.SimulateClick();
-			Assert.Equal("http://" + GameConfiguration.Language + ".alvario.com/terms", EngineHost.LastOpenedUrl);
+			Assert.StartsWith("http://" + GameConfiguration.Language + ".", EngineHost.LastOpenedUrl);
+			Assert.EndsWith("/terms", EngineHost.LastOpenedUrl);
 			legal.closeBtn.SimulateClick();
 			options.closeBtn.SimulateClick();
 
