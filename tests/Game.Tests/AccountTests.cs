@@ -282,9 +282,8 @@ public class AccountTests
 	[Fact]
 	public void TutorialRunsANewPlayerFromItsFirstStepToItsEnd()
 	{
-		// A fresh island whose player starts at tutorial level 0; keep-alives each second, since the
-		// battle's game time runs faster than the server's clock.
-		using (GameRun run = new GameRun("--start", "tutorialStart", "--keepalive", "1"))
+		// A fresh island whose player starts at tutorial level 0.
+		using (GameRun run = new GameRun("--start", "tutorialStart"))
 		{
 			UserState player = GameState.PlayerState;
 			Assert.Equal(0, player.TutorialLevel);

@@ -23,6 +23,10 @@ public sealed class GameRun : IDisposable
 	/// <summary>Extra arguments of the server stand-in, e.g. "--start", "tutorialStart".</summary>
 	private readonly string[] serverArgs;
 
+	/// <summary>
+	/// The game's clock runs ahead of the server's in a test, so the server sends its keep-alives
+	/// every second: the client never goes the timeout without word from it.
+	/// </summary>
 	public GameRun(params string[] serverArgs)
 	{
 		this.serverArgs = serverArgs;
@@ -81,7 +85,7 @@ public sealed class GameRun : IDisposable
 		}
 		ProcessStartInfo start = new ProcessStartInfo("dotnet");
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
-		foreach (string arg in new[] { "--port", port.ToString(), "--http-port", httpPort.ToString(), "--data", Path.Combine(root, "data") }.Concat(serverArgs))
+		foreach (string arg in new[] { "--port", port.ToString(), "--http-port", httpPort.ToString(), "--data", Path.Combine(root, "data"), "--keepalive", "1" }.Concat(serverArgs))
 		{
 			start.ArgumentList.Add(arg);
 		}
