@@ -1,3 +1,4 @@
+using System.Collections.ObjectModel;
 using Kernys.Bson;
 
 namespace UnityBSONClient
@@ -19,6 +20,39 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
+		}
+
+		/// <summary>
+		/// Decodes a DAO sent under a key; null when the key is absent.
+		/// </summary>
+		protected static T DecodeDAO<T>(BSONValue value) where T : BaseDAO, new()
+		{
+			if (value.isNone)
+			{
+				return null;
+			}
+			T dao = new T();
+			dao.decode(value);
+			return dao;
+		}
+
+		/// <summary>
+		/// Decodes each element of an array into its own DAO, in array order; null when the key is
+		/// absent.
+		/// </summary>
+		protected static Collection<T> DecodeList<T>(BSONValue value) where T : BaseDAO, new()
+		{
+			if (value.isNone)
+			{
+				return null;
+			}
+			Collection<T> list = new Collection<T>();
+			BSONArray array = (BSONArray)value;
+			for (int i = 0; i < array.Count; i++)
+			{
+				list.Add(DecodeDAO<T>(array[i]));
+			}
+			return list;
 		}
 	}
 }

@@ -17,11 +17,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["status"].isNone)
-			{
-				this.status = new AchievementStatusDAO();
-				this.status.decode(obj["status"]);
-			}
+			this.status = DecodeDAO<AchievementStatusDAO>(obj["status"]);
 		}
 	}
 }

@@ -18,17 +18,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["storageBuildings"].isNone)
-			{
-				this.storageBuildings = new Collection<BuildingDAO>();
-				BSONArray storageBuildingsArray = (BSONArray)obj["storageBuildings"];
-				for (int i = 0; i < storageBuildingsArray.Count; i++)
-				{
-					BuildingDAO dao = new BuildingDAO();
-					dao.decode(storageBuildingsArray[i]);
-					this.storageBuildings.Add(dao);
-				}
-			}
+			this.storageBuildings = DecodeList<BuildingDAO>(obj["storageBuildings"]);
 		}
 	}
 }

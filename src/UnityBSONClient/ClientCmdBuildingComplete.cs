@@ -20,11 +20,7 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.xp = obj["xp"].int32Value;
-			if (!obj["building"].isNone)
-			{
-				this.building = new BuildingDAO();
-				this.building.decode(obj["building"]);
-			}
+			this.building = DecodeDAO<BuildingDAO>(obj["building"]);
 		}
 	}
 }

@@ -19,11 +19,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["building"].isNone)
-			{
-				this.building = new BuildingDAO();
-				this.building.decode(obj["building"]);
-			}
+			this.building = DecodeDAO<BuildingDAO>(obj["building"]);
 			this.leftTime = obj["leftTime"].int32Value;
 		}
 	}

@@ -22,16 +22,8 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
-			if (!obj["building"].isNone)
-			{
-				this.building = new BuildingDAO();
-				this.building.decode(obj["building"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
+			this.building = DecodeDAO<BuildingDAO>(obj["building"]);
 		}
 	}
 }

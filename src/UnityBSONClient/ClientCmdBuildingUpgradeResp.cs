@@ -25,27 +25,9 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
-			if (!obj["storageBuildings"].isNone)
-			{
-				this.storageBuildings = new Collection<BuildingDAO>();
-				BSONArray storageBuildingsArray = (BSONArray)obj["storageBuildings"];
-				for (int i = 0; i < storageBuildingsArray.Count; i++)
-				{
-					BuildingDAO dao = new BuildingDAO();
-					dao.decode(storageBuildingsArray[i]);
-					this.storageBuildings.Add(dao);
-				}
-			}
-			if (!obj["building"].isNone)
-			{
-				this.building = new BuildingDAO();
-				this.building.decode(obj["building"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
+			this.storageBuildings = DecodeList<BuildingDAO>(obj["storageBuildings"]);
+			this.building = DecodeDAO<BuildingDAO>(obj["building"]);
 		}
 	}
 }

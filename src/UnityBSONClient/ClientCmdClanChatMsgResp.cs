@@ -19,17 +19,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["chatMsgs"].isNone)
-			{
-				this.chatMsgs = new Collection<ClanChatMsgDAO>();
-				BSONArray chatMsgsArray = (BSONArray)obj["chatMsgs"];
-				for (int i = 0; i < chatMsgsArray.Count; i++)
-				{
-					ClanChatMsgDAO dao = new ClanChatMsgDAO();
-					dao.decode(chatMsgsArray[i]);
-					this.chatMsgs.Add(dao);
-				}
-			}
+			this.chatMsgs = DecodeList<ClanChatMsgDAO>(obj["chatMsgs"]);
 		}
 	}
 }

@@ -23,23 +23,9 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["clan"].isNone)
-			{
-				this.clan = new ClanDAO();
-				this.clan.decode(obj["clan"]);
-			}
+			this.clan = DecodeDAO<ClanDAO>(obj["clan"]);
 			// The storages come under "buildings" here, not "storageBuildings".
-			if (!obj["buildings"].isNone)
-			{
-				this.buildings = new Collection<BuildingDAO>();
-				BSONArray buildingsArray = (BSONArray)obj["buildings"];
-				for (int i = 0; i < buildingsArray.Count; i++)
-				{
-					BuildingDAO dao = new BuildingDAO();
-					dao.decode(buildingsArray[i]);
-					this.buildings.Add(dao);
-				}
-			}
+			this.buildings = DecodeList<BuildingDAO>(obj["buildings"]);
 		}
 	}
 }

@@ -20,11 +20,7 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["clan"].isNone)
-			{
-				this.clan = new ClanDAO();
-				this.clan.decode(obj["clan"]);
-			}
+			this.clan = DecodeDAO<ClanDAO>(obj["clan"]);
 		}
 	}
 }

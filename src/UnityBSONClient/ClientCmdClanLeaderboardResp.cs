@@ -22,17 +22,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["leaderboard"].isNone)
-			{
-				this.leaderboard = new Collection<ClanLeaderboardDAO>();
-				BSONArray leaderboardArray = (BSONArray)obj["leaderboard"];
-				for (int i = 0; i < leaderboardArray.Count; i++)
-				{
-					ClanLeaderboardDAO dao = new ClanLeaderboardDAO();
-					dao.decode(leaderboardArray[i]);
-					this.leaderboard.Add(dao);
-				}
-			}
+			this.leaderboard = DecodeList<ClanLeaderboardDAO>(obj["leaderboard"]);
 			this.currentPage = obj["currentPage"].int32Value;
 			this.totalPages = obj["totalPages"].int32Value;
 		}

@@ -18,17 +18,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["members"].isNone)
-			{
-				this.members = new Collection<ClanMemberDAO>();
-				BSONArray membersArray = (BSONArray)obj["members"];
-				for (int i = 0; i < membersArray.Count; i++)
-				{
-					ClanMemberDAO dao = new ClanMemberDAO();
-					dao.decode(membersArray[i]);
-					this.members.Add(dao);
-				}
-			}
+			this.members = DecodeList<ClanMemberDAO>(obj["members"]);
 		}
 	}
 }

@@ -20,11 +20,7 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["member"].isNone)
-			{
-				this.member = new ClanMemberDAO();
-				this.member.decode(obj["member"]);
-			}
+			this.member = DecodeDAO<ClanMemberDAO>(obj["member"]);
 		}
 	}
 }

@@ -20,28 +20,8 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["battleMsgs"].isNone)
-			{
-				this.battleMsgs = new Collection<BattleMsgDAO>();
-				BSONArray battleMsgsArray = (BSONArray)obj["battleMsgs"];
-				for (int i = 0; i < battleMsgsArray.Count; i++)
-				{
-					BattleMsgDAO dao = new BattleMsgDAO();
-					dao.decode(battleMsgsArray[i]);
-					this.battleMsgs.Add(dao);
-				}
-			}
-			if (!obj["occupiedIslands"].isNone)
-			{
-				this.occupiedIslands = new Collection<WorldMapIslandDAO>();
-				BSONArray occupiedIslandsArray = (BSONArray)obj["occupiedIslands"];
-				for (int i = 0; i < occupiedIslandsArray.Count; i++)
-				{
-					WorldMapIslandDAO dao = new WorldMapIslandDAO();
-					dao.decode(occupiedIslandsArray[i]);
-					this.occupiedIslands.Add(dao);
-				}
-			}
+			this.battleMsgs = DecodeList<BattleMsgDAO>(obj["battleMsgs"]);
+			this.occupiedIslands = DecodeList<WorldMapIslandDAO>(obj["occupiedIslands"]);
 		}
 	}
 }

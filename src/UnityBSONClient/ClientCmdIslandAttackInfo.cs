@@ -25,45 +25,11 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
 			// The key is the field's name, not "battleMsgs" as in the history reply.
-			if (!obj["battleMessages"].isNone)
-			{
-				this.battleMessages = new Collection<BattleMsgDAO>();
-				BSONArray battleMessagesArray = (BSONArray)obj["battleMessages"];
-				for (int i = 0; i < battleMessagesArray.Count; i++)
-				{
-					BattleMsgDAO dao = new BattleMsgDAO();
-					dao.decode(battleMessagesArray[i]);
-					this.battleMessages.Add(dao);
-				}
-			}
-			if (!obj["occupiedIslands"].isNone)
-			{
-				this.occupiedIslands = new Collection<WorldMapIslandDAO>();
-				BSONArray occupiedIslandsArray = (BSONArray)obj["occupiedIslands"];
-				for (int i = 0; i < occupiedIslandsArray.Count; i++)
-				{
-					WorldMapIslandDAO dao = new WorldMapIslandDAO();
-					dao.decode(occupiedIslandsArray[i]);
-					this.occupiedIslands.Add(dao);
-				}
-			}
-			if (!obj["buildings"].isNone)
-			{
-				this.buildings = new Collection<BuildingDAO>();
-				BSONArray buildingsArray = (BSONArray)obj["buildings"];
-				for (int i = 0; i < buildingsArray.Count; i++)
-				{
-					BuildingDAO dao = new BuildingDAO();
-					dao.decode(buildingsArray[i]);
-					this.buildings.Add(dao);
-				}
-			}
+			this.battleMessages = DecodeList<BattleMsgDAO>(obj["battleMessages"]);
+			this.occupiedIslands = DecodeList<WorldMapIslandDAO>(obj["occupiedIslands"]);
+			this.buildings = DecodeList<BuildingDAO>(obj["buildings"]);
 		}
 	}
 }

@@ -33,11 +33,7 @@ namespace UnityBSONClient
 			this.meta = obj["meta"].stringValue;
 			this.battleRef = obj["battleRef"].int32Value;
 			this.seed = obj["seed"].int32Value;
-			if (!obj["island"].isNone)
-			{
-				this.island = new IslandDAO();
-				this.island.decode(obj["island"]);
-			}
+			this.island = DecodeDAO<IslandDAO>(obj["island"]);
 			this.replayBuildingTable = DecodeTable(obj["replayBuildingTable"]);
 			this.replayOffensiveUnitTable = DecodeTable(obj["replayOffensiveUnitTable"]);
 			this.replayDefensiveUnitTable = DecodeTable(obj["replayDefensiveUnitTable"]);

@@ -19,17 +19,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["islands"].isNone)
-			{
-				this.islands = new Collection<WorldMapIslandDAO>();
-				BSONArray islandsArray = (BSONArray)obj["islands"];
-				for (int i = 0; i < islandsArray.Count; i++)
-				{
-					WorldMapIslandDAO dao = new WorldMapIslandDAO();
-					dao.decode(islandsArray[i]);
-					this.islands.Add(dao);
-				}
-			}
+			this.islands = DecodeList<WorldMapIslandDAO>(obj["islands"]);
 		}
 	}
 }

@@ -22,16 +22,8 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["island"].isNone)
-			{
-				this.island = new IslandDAO();
-				this.island.decode(obj["island"]);
-			}
-			if (!obj["loot"].isNone)
-			{
-				this.loot = new LootDAO();
-				this.loot.decode(obj["loot"]);
-			}
+			this.island = DecodeDAO<IslandDAO>(obj["island"]);
+			this.loot = DecodeDAO<LootDAO>(obj["loot"]);
 			this.isScout = obj["isScout"].boolValue;
 		}
 	}

@@ -30,48 +30,24 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["user"].isNone)
-			{
-				this.user = new UserDAO();
-				this.user.decode(obj["user"]);
-			}
-			if (!obj["island"].isNone)
-			{
-				this.island = new IslandDAO();
-				this.island.decode(obj["island"]);
-			}
-			this.units = DecodeList<UnitDAO>(obj["units"]);
-			this.unitUpgrades = DecodeList<UnitUpgradeDAO>(obj["unitUpgrades"]);
-			this.achievements = DecodeList<AchievementStatusDAO>(obj["achievements"]);
-			this.bonus = DecodeList<PaymentBonusDAO>(obj["bonus"]);
-			this.inbox = DecodeList<MessageDAO>(obj["inbox"]);
-			this.outbox = DecodeList<MessageDAO>(obj["outbox"]);
-			this.adminMsgs = DecodeList<AdminMsgDAO>(obj["adminMsgs"]);
-			if (!obj["clan"].isNone)
-			{
-				this.clan = new ClanDAO();
-				this.clan.decode(obj["clan"]);
-			}
+			this.user = DecodeDAO<UserDAO>(obj["user"]);
+			this.island = DecodeDAO<IslandDAO>(obj["island"]);
+			this.units = DecodeListOrEmpty<UnitDAO>(obj["units"]);
+			this.unitUpgrades = DecodeListOrEmpty<UnitUpgradeDAO>(obj["unitUpgrades"]);
+			this.achievements = DecodeListOrEmpty<AchievementStatusDAO>(obj["achievements"]);
+			this.bonus = DecodeListOrEmpty<PaymentBonusDAO>(obj["bonus"]);
+			this.inbox = DecodeListOrEmpty<MessageDAO>(obj["inbox"]);
+			this.outbox = DecodeListOrEmpty<MessageDAO>(obj["outbox"]);
+			this.adminMsgs = DecodeListOrEmpty<AdminMsgDAO>(obj["adminMsgs"]);
+			this.clan = DecodeDAO<ClanDAO>(obj["clan"]);
 		}
 
 		/// <summary>
-		/// Decodes each element of an array in order; a missing key gives an empty collection.
+		/// The collections of the login are read as empty when the server sent none.
 		/// </summary>
-		private static Collection<T> DecodeList<T>(BSONValue value) where T : BaseDAO, new()
+		private static Collection<T> DecodeListOrEmpty<T>(BSONValue value) where T : BaseDAO, new()
 		{
-			Collection<T> list = new Collection<T>();
-			if (value.isNone)
-			{
-				return list;
-			}
-			BSONArray array = (BSONArray)value;
-			for (int i = 0; i < array.Count; i++)
-			{
-				T dao = new T();
-				dao.decode(array[i]);
-				list.Add(dao);
-			}
-			return list;
+			return DecodeList<T>(value) ?? new Collection<T>();
 		}
 	}
 }

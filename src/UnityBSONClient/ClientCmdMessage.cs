@@ -20,28 +20,8 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["inbox"].isNone)
-			{
-				this.inbox = new Collection<MessageDAO>();
-				BSONArray inboxArray = (BSONArray)obj["inbox"];
-				for (int i = 0; i < inboxArray.Count; i++)
-				{
-					MessageDAO dao = new MessageDAO();
-					dao.decode(inboxArray[i]);
-					this.inbox.Add(dao);
-				}
-			}
-			if (!obj["outbox"].isNone)
-			{
-				this.outbox = new Collection<MessageDAO>();
-				BSONArray outboxArray = (BSONArray)obj["outbox"];
-				for (int i = 0; i < outboxArray.Count; i++)
-				{
-					MessageDAO dao = new MessageDAO();
-					dao.decode(outboxArray[i]);
-					this.outbox.Add(dao);
-				}
-			}
+			this.inbox = DecodeList<MessageDAO>(obj["inbox"]);
+			this.outbox = DecodeList<MessageDAO>(obj["outbox"]);
 		}
 	}
 }

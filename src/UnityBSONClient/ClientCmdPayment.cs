@@ -19,11 +19,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
 			this.jewels = obj["jewels"].int32Value;
 		}
 	}

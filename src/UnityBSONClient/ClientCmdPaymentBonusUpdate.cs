@@ -18,17 +18,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["bonus"].isNone)
-			{
-				this.bonus = new Collection<PaymentBonusDAO>();
-				BSONArray bonusArray = (BSONArray)obj["bonus"];
-				for (int i = 0; i < bonusArray.Count; i++)
-				{
-					PaymentBonusDAO dao = new PaymentBonusDAO();
-					dao.decode(bonusArray[i]);
-					this.bonus.Add(dao);
-				}
-			}
+			this.bonus = DecodeList<PaymentBonusDAO>(obj["bonus"]);
 		}
 	}
 }

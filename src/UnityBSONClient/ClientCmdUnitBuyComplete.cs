@@ -20,11 +20,7 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.xp = obj["xp"].int32Value;
-			if (!obj["unit"].isNone)
-			{
-				this.unit = new UnitDAO();
-				this.unit.decode(obj["unit"]);
-			}
+			this.unit = DecodeDAO<UnitDAO>(obj["unit"]);
 		}
 	}
 }

@@ -19,11 +19,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["unit"].isNone)
-			{
-				this.unit = new UnitDAO();
-				this.unit.decode(obj["unit"]);
-			}
+			this.unit = DecodeDAO<UnitDAO>(obj["unit"]);
 			this.leftTime = obj["leftTime"].int32Value;
 		}
 	}

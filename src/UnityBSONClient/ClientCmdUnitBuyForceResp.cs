@@ -22,16 +22,8 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
-			if (!obj["unit"].isNone)
-			{
-				this.unit = new UnitDAO();
-				this.unit.decode(obj["unit"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
+			this.unit = DecodeDAO<UnitDAO>(obj["unit"]);
 		}
 	}
 }

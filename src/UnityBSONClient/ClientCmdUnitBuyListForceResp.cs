@@ -23,22 +23,8 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
-			if (!obj["units"].isNone)
-			{
-				this.units = new Collection<UnitDAO>();
-				BSONArray unitsArray = (BSONArray)obj["units"];
-				for (int i = 0; i < unitsArray.Count; i++)
-				{
-					UnitDAO dao = new UnitDAO();
-					dao.decode(unitsArray[i]);
-					this.units.Add(dao);
-				}
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
+			this.units = DecodeList<UnitDAO>(obj["units"]);
 		}
 	}
 }

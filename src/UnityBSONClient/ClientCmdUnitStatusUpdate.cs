@@ -18,17 +18,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["units"].isNone)
-			{
-				this.units = new Collection<UnitDAO>();
-				BSONArray unitsArray = (BSONArray)obj["units"];
-				for (int i = 0; i < unitsArray.Count; i++)
-				{
-					UnitDAO dao = new UnitDAO();
-					dao.decode(unitsArray[i]);
-					this.units.Add(dao);
-				}
-			}
+			this.units = DecodeList<UnitDAO>(obj["units"]);
 		}
 	}
 }

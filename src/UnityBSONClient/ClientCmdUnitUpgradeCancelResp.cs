@@ -22,22 +22,8 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
-			if (!obj["storageBuildings"].isNone)
-			{
-				this.storageBuildings = new Collection<BuildingDAO>();
-				BSONArray storageBuildingsArray = (BSONArray)obj["storageBuildings"];
-				for (int i = 0; i < storageBuildingsArray.Count; i++)
-				{
-					BuildingDAO dao = new BuildingDAO();
-					dao.decode(storageBuildingsArray[i]);
-					this.storageBuildings.Add(dao);
-				}
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
+			this.storageBuildings = DecodeList<BuildingDAO>(obj["storageBuildings"]);
 			this.unitTypeId = obj["unitTypeId"].int32Value;
 		}
 	}

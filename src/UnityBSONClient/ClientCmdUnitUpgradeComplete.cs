@@ -21,11 +21,7 @@ namespace UnityBSONClient
 			this.meta = obj["meta"].stringValue;
 			this.xp = obj["xp"].int32Value;
 			// The key is the field's name as its caller spells it.
-			if (!obj["unitUprade"].isNone)
-			{
-				this.unitUprade = new UnitUpgradeDAO();
-				this.unitUprade.decode(obj["unitUprade"]);
-			}
+			this.unitUprade = DecodeDAO<UnitUpgradeDAO>(obj["unitUprade"]);
 		}
 	}
 }

@@ -23,11 +23,7 @@ namespace UnityBSONClient
 			this.meta = obj["meta"].stringValue;
 			this.xp = obj["xp"].int32Value;
 			// The key is the field's name, not "unitUpgrade" as in the other upgrade replies.
-			if (!obj["upgradeUnit"].isNone)
-			{
-				this.upgradeUnit = new UnitUpgradeDAO();
-				this.upgradeUnit.decode(obj["upgradeUnit"]);
-			}
+			this.upgradeUnit = DecodeDAO<UnitUpgradeDAO>(obj["upgradeUnit"]);
 			this.leftTime = obj["leftTime"].int32Value;
 		}
 	}

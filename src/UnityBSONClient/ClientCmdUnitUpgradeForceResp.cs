@@ -24,17 +24,9 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
 			this.xp = obj["xp"].int32Value;
-			if (!obj["unitUpgrade"].isNone)
-			{
-				this.unitUpgrade = new UnitUpgradeDAO();
-				this.unitUpgrade.decode(obj["unitUpgrade"]);
-			}
+			this.unitUpgrade = DecodeDAO<UnitUpgradeDAO>(obj["unitUpgrade"]);
 		}
 	}
 }

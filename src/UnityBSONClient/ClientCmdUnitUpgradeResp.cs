@@ -25,27 +25,9 @@ namespace UnityBSONClient
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
 			this.errorCode = obj["errorCode"].int32Value;
-			if (!obj["credit"].isNone)
-			{
-				this.credit = new CreditDAO();
-				this.credit.decode(obj["credit"]);
-			}
-			if (!obj["storageBuildings"].isNone)
-			{
-				this.storageBuildings = new Collection<BuildingDAO>();
-				BSONArray storageBuildingsArray = (BSONArray)obj["storageBuildings"];
-				for (int i = 0; i < storageBuildingsArray.Count; i++)
-				{
-					BuildingDAO dao = new BuildingDAO();
-					dao.decode(storageBuildingsArray[i]);
-					this.storageBuildings.Add(dao);
-				}
-			}
-			if (!obj["unitUpgrade"].isNone)
-			{
-				this.unitUpgrade = new UnitUpgradeDAO();
-				this.unitUpgrade.decode(obj["unitUpgrade"]);
-			}
+			this.credit = DecodeDAO<CreditDAO>(obj["credit"]);
+			this.storageBuildings = DecodeList<BuildingDAO>(obj["storageBuildings"]);
+			this.unitUpgrade = DecodeDAO<UnitUpgradeDAO>(obj["unitUpgrade"]);
 		}
 	}
 }

@@ -17,11 +17,7 @@ namespace UnityBSONClient
 		{
 			this.id = obj["id"].int32Value;
 			this.meta = obj["meta"].stringValue;
-			if (!obj["userInfo"].isNone)
-			{
-				this.userInfo = new UserInfoDAO();
-				this.userInfo.decode(obj["userInfo"]);
-			}
+			this.userInfo = DecodeDAO<UserInfoDAO>(obj["userInfo"]);
 		}
 	}
 }
