@@ -395,15 +395,7 @@ public class BattleModeUI : MonoBehaviour
 
 		foreach (BuildingDAO buildingDAO in response.island.buildings)
 		{
-			BuildingState buildingState = new BuildingState();
-			buildingState.InstanceID = buildingDAO.id;
-			buildingState.CellIndex = buildingDAO.position;
-			buildingState.Status = buildingDAO.status;
-			buildingState.Workers = buildingDAO.workers;
-			buildingState.ResourceAmount = buildingDAO.storage;
-			buildingState.ResourceCollectionCooldown = 0;
-			buildingState.WaitSeconds = buildingDAO.upgradeTimer;
-			buildingState.Template = TemplateDB.GetBuildingTemplateByID(buildingDAO.buildingRef);
+			BuildingState buildingState = BuildingState.FromDAO(buildingDAO);
 			opponentState.AddBuildingState(buildingState);
 			if (buildingState.Template.ResourceGenerationPerHour > 0)
 			{

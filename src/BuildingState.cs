@@ -66,4 +66,21 @@ public class BuildingState
 	/// The hire queue of a building that trains agents; null for other buildings.
 	/// </summary>
 	public HireQueue HireQueue;
+
+	/// <summary>
+	/// A building as the server reports it: no collection cooldown yet, and no scene objects.
+	/// </summary>
+	public static BuildingState FromDAO(UnityBSONClient.BuildingDAO buildingDAO)
+	{
+		BuildingState buildingState = new BuildingState();
+		buildingState.InstanceID = buildingDAO.id;
+		buildingState.CellIndex = buildingDAO.position;
+		buildingState.Status = buildingDAO.status;
+		buildingState.Workers = buildingDAO.workers;
+		buildingState.ResourceAmount = buildingDAO.storage;
+		buildingState.ResourceCollectionCooldown = 0;
+		buildingState.WaitSeconds = buildingDAO.upgradeTimer;
+		buildingState.Template = TemplateDB.GetBuildingTemplateByID(buildingDAO.buildingRef);
+		return buildingState;
+	}
 }

@@ -1071,17 +1071,9 @@ public class IngameUi : MonoBehaviour {
 		
 		foreach(BuildingDAO buildingDAO in visitCommand.island.buildings)
 		{
-			BuildingState buildingState = new BuildingState();
-			buildingState.InstanceID = buildingDAO.id;
-			buildingState.CellIndex = buildingDAO.position;
-			buildingState.Status = buildingDAO.status;
-			buildingState.Workers = buildingDAO.workers;
-			buildingState.ResourceAmount = buildingDAO.storage;
 			// Opponent buildings start with no collection cooldown, and resource producers have
 			// their timers stopped, so a foreign island never ticks resources locally.
-			buildingState.ResourceCollectionCooldown = 0;
-			buildingState.WaitSeconds = buildingDAO.upgradeTimer;
-			buildingState.Template = TemplateDB.GetBuildingTemplateByID(buildingDAO.buildingRef);
+			BuildingState buildingState = BuildingState.FromDAO(buildingDAO);
 			opponentState.AddBuildingState(buildingState);
 			if(buildingState.Template.ResourceGenerationPerHour > 0)
 			{

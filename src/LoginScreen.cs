@@ -155,16 +155,8 @@ public class LoginScreen : MonoBehaviour
 
 		foreach (BuildingDAO buildingDAO in response.island.buildings)
 		{
-			BuildingState buildingState = new BuildingState();
-			buildingState.InstanceID = buildingDAO.id;
-			buildingState.CellIndex = buildingDAO.position;
-			buildingState.Status = buildingDAO.status;
-			buildingState.Workers = buildingDAO.workers;
-			buildingState.ResourceAmount = buildingDAO.storage;
-			buildingState.ResourceCollectionCooldown = 0;
-			buildingState.WaitSeconds = buildingDAO.upgradeTimer;
+			BuildingState buildingState = BuildingState.FromDAO(buildingDAO);
 			buildingState.HasUpgradeBonus = buildingDAO.bonus;
-			buildingState.Template = TemplateDB.GetBuildingTemplateByID(buildingDAO.buildingRef);
 			player.AddBuildingState(buildingState);
 		}
 
