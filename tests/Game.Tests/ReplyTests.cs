@@ -23,6 +23,22 @@ public class ReplyTests
 		return new CmdManager().decodeBSON(SimpleBSON.Load(SimpleBSON.Dump(reply)));
 	}
 
+	/// <summary>A building record as the server sends it.</summary>
+	public static BSONObject Building(int id, int templateID, int position, int status, int timer, bool bonus)
+	{
+		BSONObject building = new BSONObject();
+		building["id"] = id;
+		building["buildingRef"] = templateID;
+		building["position"] = position;
+		building["status"] = status;
+		building["upgradeTimer"] = timer;
+		building["workers"] = 0;
+		building["storage"] = 0;
+		building["workerTimer"] = 0;
+		building["bonus"] = bonus;
+		return building;
+	}
+
 	private static BSONObject Credit()
 	{
 		BSONObject credit = new BSONObject();
@@ -47,17 +63,7 @@ public class ReplyTests
 		BSONObject accepted = Reply("ClientCmdBuildingBuyResp");
 		accepted["errorCode"] = -1;
 		accepted["credit"] = Credit();
-		BSONObject building = new BSONObject();
-		building["id"] = 9;
-		building["buildingRef"] = 101;
-		building["position"] = 55;
-		building["status"] = 1;
-		building["upgradeTimer"] = 30;
-		building["workers"] = 0;
-		building["storage"] = 0;
-		building["workerTimer"] = 0;
-		building["bonus"] = true;
-		accepted["building"] = building;
+		accepted["building"] = Building(9, 101, 55, 1, 30, true);
 		ClientCmdBuildingBuyResp present = (ClientCmdBuildingBuyResp)Decode(accepted);
 		Assert.Equal(-1, present.errorCode);
 		Assert.Equal(55, present.building.position);
