@@ -24,10 +24,6 @@ namespace Server
 					case "ServerCmdKeepAliveResp": return;
 					case "ServerCmdLogin": Login(s, r); return;
 					case "ServerCmdLoginMobile": LoginMobile(s, r); return;
-					case "ServerCmdUserCreate": UserCreate(s, r); return;
-					case "ServerCmdGetInfo":
-						s.Reply(r, "ClientCmdGetInfoResp", new BsonDocument("info", "Game server stand-in"));
-						return;
 				}
 				if (s.User == null)
 				{
@@ -52,7 +48,6 @@ namespace Server
 					case "ServerCmdBuildingUpgradeCancel": BuildingUpgradeCancel(s, r, u); return;
 					case "ServerCmdBuildingDone": BuildingDone(s, r, u); return;
 					case "ServerCmdBuildingForce": BuildingForce(s, r, u); return;
-					case "ServerCmdBuildingForceInfo": BuildingForceInfo(s, r, u); return;
 					case "ServerCmdBuildingGrab": BuildingGrab(s, r, u); return;
 					case "ServerCmdBuildingObstacleRemove": ObstacleRemove(s, r, u); return;
 					case "ServerCmdResourceBuy": ResourceBuy(s, r, u); return;
@@ -70,7 +65,6 @@ namespace Server
 					case "ServerCmdUnitShipKill": UnitShipKill(s, r, u); return;
 
 					case "ServerCmdIslandOverview": IslandOverview(s, r, u); return;
-					case "ServerCmdIslandIncOverview": IslandOverview(s, r, u); return;
 					case "ServerCmdIslandGrab": IslandGrab(s, r, u); return;
 					case "ServerCmdIslandNewEnemy": IslandNewEnemy(s, r, u); return;
 					case "ServerCmdIslandVisit": IslandVisit(s, r, u); return;
@@ -185,7 +179,7 @@ namespace Server
 
 		/// <summary>
 		/// ServerCmdLogin {name, isPortal, serverId}: logs in the user of that name; an unknown name is answered
-		/// errorCode 0, and the client then sends ServerCmdUserCreate.
+		/// errorCode 0.
 		/// </summary>
 		static void Login(Session s, BsonDocument r)
 		{
@@ -222,23 +216,8 @@ namespace Server
 		}
 
 		/// <summary>
-		/// ServerCmdUserCreate {name, language, portalId, serverRef}: errorCode 1 if the name is empty or taken.
-		/// </summary>
-		static void UserCreate(Session s, BsonDocument r)
-		{
-			string name = Str(r, "name").Trim();
-			if (name.Length == 0 || State.FindByName(name) != null)
-			{
-				s.Reply(r, "ClientCmdLoginResp", new BsonDocument("errorCode", 1));
-				return;
-			}
-			CompleteLogin(s, r, State.CreateUser(name, Str(r, "language")));
-		}
-
-		/// <summary>
-		/// The reply to Login, LoginMobile and UserCreate, ClientCmdLoginResp. Keys:
-		///   errorCode     i32  -1 ok; 0 unknown name (send ServerCmdUserCreate); 1 name empty or taken. On an error
-		///                      nothing else is sent.
+		/// The reply to Login and LoginMobile, ClientCmdLoginResp. Keys:
+		///   errorCode     i32  -1 ok; 0 unknown name. On an error nothing else is sent.
 		///   user          UserDAO  {id, pid, serverRef, name, nickname, level, xp, jewels, skulls, tutorialLevel,
 		///                      isShield, lastLogin i64, lastLogout i64, jakeLvl}
 		///   island        IslandDAO  the own island: {snapshotRef, userRef, gorillaRef, buildings: [BuildingDAO]};
@@ -253,7 +232,6 @@ namespace Server
 		///   inbox, outbox [MessageDAO]
 		///   adminMsgs     [AdminMsgDAO]  the news
 		///   clan          ClanDAO with creator and members; only when the user is in a clan
-		///   islands       [WorldMapIslandDAO]  the world map, one per static island in island order (islandRef 1..N)
 		/// Timers that ran out while the user was away are finished first; their experience is in user.xp.
 		/// After the reply come the pushes: ClientCmdClanChatMsgResp (chat backlog) and ClientCmdClanMemberOnline
 		/// when in a clan, ClientCmdIslandAttackInfo when the user was attacked while away.
@@ -306,11 +284,6 @@ namespace Server
 					outbox.Add(State.MessageDao(message));
 				}
 			}
-			BsonArray islands = new BsonArray();
-			foreach (MapIsland island in user.Map)
-			{
-				islands.Add(State.MapIslandDao(user, island));
-			}
 			BsonDocument reply = new BsonDocument
 			{
 				{ "errorCode", -1 },
@@ -331,7 +304,6 @@ namespace Server
 			{
 				reply["clan"] = State.ClanDao(State.Clans[user.ClanId]);
 			}
-			reply["islands"] = islands;
 			s.Reply(r, "ClientCmdLoginResp", reply);
 			Console.WriteLine("   logged in " + user.Name + " (" + user.Id + ")");
 

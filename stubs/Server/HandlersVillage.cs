@@ -296,15 +296,6 @@ namespace Server
 			});
 		}
 
-		static void BuildingForceInfo(Session s, BsonDocument r, User u)
-		{
-			Building building = State.FindBuilding(u, Int(r, "userBuildingId"));
-			s.Reply(r, "ClientCmdBuildingForceInfoResp", new BsonDocument
-			{
-				{ "userBuildingId", Int(r, "userBuildingId") }, { "jewels", building != null && building.Status != 0 ? ForcePrice(building) : 0 }
-			});
-		}
-
 		/// <summary>
 		/// Moves what a generator produced into the storages (jewels to the user), as much as fits.
 		/// </summary>

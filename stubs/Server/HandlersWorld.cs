@@ -11,8 +11,7 @@ namespace Server
 	public static partial class Handlers
 	{
 		/// <summary>
-		/// ClientCmdIslandOverviewResp {islands: [WorldMapIslandDAO]}, one per static island in island order; also
-		/// the answer to ServerCmdIslandIncOverview.
+		/// ClientCmdIslandOverviewResp {islands: [WorldMapIslandDAO]}, one per static island in island order.
 		/// </summary>
 		static void IslandOverview(Session s, BsonDocument r, User u)
 		{
@@ -456,9 +455,9 @@ namespace Server
 		}
 
 		/// <summary>
-		/// ClientCmdIslandAttackReplayResp {errorCode, battleRef, seed, attackerRef, defenderRef, island: the
-		/// snapshot fought on, and the replay tables and replayEventData as the attacker sent them}; errorCode 0 with
-		/// battleRef, seed 0 and empty replayEventData for a battle without replay.
+		/// ClientCmdIslandAttackReplayResp {battleRef, seed, island: the snapshot fought on, and the replay tables and
+		/// replayEventData as the attacker sent them}; battleRef, seed 0 and empty replayEventData, without island,
+		/// for a battle without replay.
 		/// </summary>
 		static void IslandAttackReplay(Session s, BsonDocument r, User u)
 		{
@@ -467,14 +466,13 @@ namespace Server
 			{
 				s.Reply(r, "ClientCmdIslandAttackReplayResp", new BsonDocument
 				{
-					{ "errorCode", 0 }, { "battleRef", Int(r, "battleRef") }, { "seed", 0 }, { "replayEventData", new BsonBinaryData(new byte[0]) }
+					{ "battleRef", Int(r, "battleRef") }, { "seed", 0 }, { "replayEventData", new BsonBinaryData(new byte[0]) }
 				});
 				return;
 			}
 			BsonDocument reply = new BsonDocument
 			{
-				{ "errorCode", -1 }, { "battleRef", battle.Id }, { "seed", battle.Seed }, { "attackerRef", battle.AttackerId },
-				{ "defenderRef", battle.DefenderId }, { "island", State.IslandDao(State.Snapshots[battle.SnapshotId]) }
+				{ "battleRef", battle.Id }, { "seed", battle.Seed }, { "island", State.IslandDao(State.Snapshots[battle.SnapshotId]) }
 			};
 			reply.AddRange(battle.Replay);
 			s.Reply(r, "ClientCmdIslandAttackReplayResp", reply);
