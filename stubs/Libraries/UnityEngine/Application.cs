@@ -35,7 +35,6 @@ namespace UnityEngine
 		public static void ExternalCall(string functionName, params object[] args)
 		{
 			Debug.Log("Application.ExternalCall: " + functionName + "(" + string.Join(", ", args ?? new object[0]) + ")");
-			EngineHost.LastExternalCall = functionName;
 		}
 
 		public static void OpenURL(string url)

@@ -51,9 +51,6 @@ namespace UnityEngine
 		/// <summary>The last URL given to Application.OpenURL.</summary>
 		public static string LastOpenedUrl { get; internal set; }
 
-		/// <summary>The function name of the last Application.ExternalCall.</summary>
-		public static string LastExternalCall { get; internal set; }
-
 		/// <summary>Application.Quit was called; the host should stop stepping.</summary>
 		public static bool QuitRequested { get; internal set; }
 
@@ -201,7 +198,6 @@ namespace UnityEngine
 			s_InFrame = false;
 			s_EndOfFramePhase = false;
 			LastOpenedUrl = null;
-			LastExternalCall = null;
 			QuitRequested = false;
 			LoadedLevelName = null;
 			Time.Reset();

@@ -1,6 +1,6 @@
 // Stands in for the Unity engine (UnityEngine), headless: Input. Nothing is read from a device; whoever drives the
-// run sets the state between frames (mousePosition, PressButton/ReleaseButton, ReleaseKey, SetTouches). A press or
-// release shows as GetButtonDown/GetButtonUp/GetKeyUp during the next frame only; a held button stays held.
+// run sets the state between frames (mousePosition, PressButton/ReleaseButton). A press or release shows as
+// GetButtonDown/GetButtonUp during the next frame only; a held button stays held. No touch and no key comes.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -10,8 +10,7 @@ namespace UnityEngine
 		static readonly HashSet<string> s_Held = new HashSet<string>();
 		static readonly HashSet<string> s_Down = new HashSet<string>();
 		static readonly HashSet<string> s_Up = new HashSet<string>();
-		static readonly HashSet<KeyCode> s_KeysUp = new HashSet<KeyCode>();
-		static Touch[] s_Touches = new Touch[0];
+		static readonly Touch[] s_Touches = new Touch[0];
 
 		/// <summary>The pointer in screen pixels, (0,0) at the bottom left; set by the driver.</summary>
 		public static Vector3 mousePosition { get; set; }
@@ -40,7 +39,7 @@ namespace UnityEngine
 
 		public static bool GetKeyUp(KeyCode key)
 		{
-			return s_KeysUp.Contains(key);
+			return false;
 		}
 
 		/// <summary>Presses the virtual button (e.g. "Left Click"): down for the next frame, held until released.</summary>
@@ -57,48 +56,25 @@ namespace UnityEngine
 				s_Up.Add(buttonName);
 		}
 
-		/// <summary>The key was released: GetKeyUp is true for the next frame.</summary>
-		public static void ReleaseKey(KeyCode key)
-		{
-			s_KeysUp.Add(key);
-		}
-
-		/// <summary>The touches of the coming frames (none by default).</summary>
-		public static void SetTouches(params Touch[] touches)
-		{
-			s_Touches = touches ?? new Touch[0];
-		}
-
 		internal static void EndFrame()
 		{
 			s_Down.Clear();
 			s_Up.Clear();
-			s_KeysUp.Clear();
 		}
 
 		internal static void Reset()
 		{
 			EndFrame();
 			s_Held.Clear();
-			s_Touches = new Touch[0];
 			mousePosition = Vector3.zero;
 		}
 	}
 
 	public struct Touch
 	{
-		readonly Vector2 m_Position;
-		readonly TouchPhase m_Phase;
+		public Vector2 position { get; }
 
-		public Touch(Vector2 position, TouchPhase phase)
-		{
-			m_Position = position;
-			m_Phase = phase;
-		}
-
-		public Vector2 position { get { return m_Position; } }
-
-		public TouchPhase phase { get { return m_Phase; } }
+		public TouchPhase phase { get; }
 	}
 
 	public enum TouchPhase

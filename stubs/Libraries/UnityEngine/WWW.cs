@@ -1,9 +1,7 @@
 // Stands in for the Unity engine (UnityEngine), headless: WWW downloads a URL over HTTP(S) with System.Net.Http
-// (or posts a WWWForm to it), or reads a file:// URL, on a background task; a coroutine can yield it to wait until
-// it is done.
+// (or posts a WWWForm to it) on a background task; a coroutine can yield it to wait until it is done.
 using System;
 using System.Collections.Generic;
-using System.IO;
 using System.Net.Http;
 using System.Text;
 using System.Threading.Tasks;
@@ -34,22 +32,15 @@ namespace UnityEngine
 			try
 			{
 				Uri uri = new Uri(url);
-				if (uri.IsFile)
+				Task<HttpResponseMessage> request = form == null
+					? s_Client.GetAsync(uri)
+					: s_Client.PostAsync(uri, new FormUrlEncodedContent(form.m_Fields));
+				using (HttpResponseMessage response = await request.ConfigureAwait(false))
 				{
-					m_Bytes = File.ReadAllBytes(uri.LocalPath);
-				}
-				else
-				{
-					Task<HttpResponseMessage> request = form == null
-						? s_Client.GetAsync(uri)
-						: s_Client.PostAsync(uri, new FormUrlEncodedContent(form.m_Fields));
-					using (HttpResponseMessage response = await request.ConfigureAwait(false))
-					{
-						if (response.IsSuccessStatusCode)
-							m_Bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
-						else
-							m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
-					}
+					if (response.IsSuccessStatusCode)
+						m_Bytes = await response.Content.ReadAsByteArrayAsync().ConfigureAwait(false);
+					else
+						m_Error = (int)response.StatusCode + " " + response.ReasonPhrase;
 				}
 			}
 			catch (Exception e)
