@@ -13,14 +13,9 @@ namespace UnityBSONClient
 		public string meta;
 
 		/// <summary>
-		/// Reads the "id" and "meta" every server document carries; the subclasses override it to
-		/// read their own fields as well.
+		/// Each subclass reads the "id" and "meta" every server document carries, and its own fields.
 		/// </summary>
-		public virtual void decode(BSONObject obj)
-		{
-			this.id = obj["id"].int32Value;
-			this.meta = obj["meta"].stringValue;
-		}
+		public abstract void decode(BSONObject obj);
 
 		/// <summary>
 		/// Decodes a DAO sent under a key; null when the key is absent.
@@ -38,9 +33,9 @@ namespace UnityBSONClient
 
 		/// <summary>
 		/// Decodes each element of an array into its own DAO, in array order; null when the key is
-		/// absent.
+		/// absent. StaticFileDAO reads its collections with it too.
 		/// </summary>
-		protected static Collection<T> DecodeList<T>(BSONValue value) where T : BaseDAO, new()
+		internal static Collection<T> DecodeList<T>(BSONValue value) where T : BaseDAO, new()
 		{
 			if (value.isNone)
 			{
