@@ -897,7 +897,7 @@ public class BattleManager : MonoBehaviour
 	{
 		if (GameState.ActiveMode != (int)GameState.BUILDMODE
 			&& GameState.ActiveMode != (int)GameState.SCOUTMODE
-			&& GameState.ActiveMode != (int)GameState.BUILDMODE)
+			&& !Tutorial.isActive)
 		{
 			return;
 		}

@@ -65,8 +65,6 @@ public class BattleModeUI : MonoBehaviour
 	private Vector3 lastMousePosition = new Vector3();
 
 	private int selectedTypeID = -1;
-	private float remainingSeconds = 0.0f;
-	private int displayedSeconds = -1;
 	private bool battleEnded = true;
 
 	private List<BuildingState> recordedBuildings = new List<BuildingState>();
@@ -85,14 +83,12 @@ public class BattleModeUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Starts the clock and the recording. Every entity gets its replay index here, except the
+	/// Starts the recording. Every entity gets its replay index here, except the
 	/// defensive units that enter later through RegisterDefensiveAgentForRecording.
 	/// </summary>
 	public void BeginBattle(BuildingState shipState, List<BuildingState> buildingStates, List<AgentState> offensiveAgentStates, List<AgentState> defensiveAgentStates)
 	{
 		battleEnded = false;
-		remainingSeconds = GameConfiguration.BattleDuration;
-		displayedSeconds = -1;
 		selectedTypeID = -1;
 		SwitchToState(State.Idle);
 
@@ -227,7 +223,11 @@ public class BattleModeUI : MonoBehaviour
 	{
 		if (!battleEnded)
 		{
-			UpdateClock();
+			// The battle ends when the clock of the battle HUD, which IngameUi started, has run out.
+			if (BattleTimer.ActiveInstance.RemainingSeconds <= 0.0f)
+			{
+				EndBattle(BattleEndDelayDuration);
+			}
 
 			if (LootCounter != null)
 			{
@@ -242,31 +242,6 @@ public class BattleModeUI : MonoBehaviour
 	{
 		CommandProcessor.RegisterCallback(typeof(ClientCmdIslandAttackDoneResp), AttackDoneCallback);
 		CommandProcessor.RegisterCallback(typeof(ClientCmdIslandAttackReplayResp), ReplayCallback);
-	}
-
-	/// <summary>
-	/// Counts the battle time down in game time and shows the whole seconds left; at zero the
-	/// battle ends.
-	/// </summary>
-	private void UpdateClock()
-	{
-		remainingSeconds -= Time.deltaTime;
-		if (remainingSeconds <= 0.0f)
-		{
-			remainingSeconds = 0.0f;
-		}
-
-		int seconds = Mathf.CeilToInt(remainingSeconds);
-		if (seconds != displayedSeconds)
-		{
-			displayedSeconds = seconds;
-			BattleTimer.ActiveInstance.DisplayCounter(seconds);
-		}
-
-		if (remainingSeconds <= 0.0f)
-		{
-			EndBattle(BattleEndDelayDuration);
-		}
 	}
 
 	/// <summary>

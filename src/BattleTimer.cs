@@ -24,6 +24,14 @@ public class BattleTimer : MonoBehaviour
 
 	private bool counting = false;
 
+	/// <summary>
+	/// The time left, which ends the battle at zero.
+	/// </summary>
+	public float RemainingSeconds
+	{
+		get { return remainingSeconds; }
+	}
+
 	private static BattleTimer activeInstance;
 	public static BattleTimer ActiveInstance
 	{
@@ -49,11 +57,11 @@ public class BattleTimer : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Shows a time without counting it down, e.g. the battle length while scouting.
+	/// Shows a time: a stopped counter keeps it, e.g. the battle length while scouting; a running one
+	/// counts on from it, e.g. the battle's length as the server granted it.
 	/// </summary>
 	public void DisplayCounter(int seconds)
 	{
-		counting = false;
 		SetRemaining(seconds);
 	}
 

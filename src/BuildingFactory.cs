@@ -75,7 +75,7 @@ public class BuildingFactory {
 			// In these modes the wall cut stays single rather than dual, so the navmesh is
 			// actually cut down around the walls.
 			if (GameState.ActiveMode == GameState.BUILDMODE || GameState.ActiveMode == GameState.SCOUTMODE 
-				|| GameState.ActiveMode == GameState.VISITMODE) { // the kepler maze relies on the cutting down of the navmesh
+				|| GameState.ActiveMode == GameState.VISITMODE) {
 				navmeshCut.isDual = false;
 			}
 		} else {
@@ -104,7 +104,7 @@ public class BuildingFactory {
 			healthbarColor = PrefabLibrary.ActiveInstance.ColorHealthbarEnemies;
 		}
 				
-		// Check if we are in build mode or not (must not be for tutorial and andromeda freeplay)
+		// Only in build mode are the buildings the player's own, the defending side.
 		buildingState.BuildingHealth.Initialize(template.Health, healthbarColor, GameState.ActiveMode == GameState.BUILDMODE);
 
 
@@ -227,10 +227,10 @@ public class BuildingFactory {
 		string spriteName = null;
 		
 		float gm_sr = 1f;
-		if(GameState.ActiveMode == GameState.LOOTMODE) {
+		if(GameState.ActiveMode == GameState.VISITMODE) {
 			gm_sr = 0.2f;
 		}
-		// The fill ratio uses only 20% of the capacity in loot mode. For example, 40 units
+		// The fill ratio uses only 20% of the capacity in visit mode. For example, 40 units
 		// with capacity 100 gives 0.4 normally and 2.0 there. A zero capacity yields infinity or
 		// NaN, not an exception.
 		float percFilled = 1f * buildingState.ResourceAmount / (buildingState.Template.ResourceCapacity*gm_sr);

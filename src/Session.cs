@@ -55,7 +55,7 @@ public class Session : MonoBehaviour {
     /// </summary>
     /// <returns>The complete payment URL.</returns>
     public static string GetPaymentUrl() {
-        // Returns "unknown" until paymentUrl is assigned.
+        // "unknown" only until RequestID, which the login screen calls at the start, assigns paymentUrl.
         return paymentUrl;
     }
 
