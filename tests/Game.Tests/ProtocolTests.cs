@@ -46,7 +46,10 @@ public class ProtocolTests
 		BSONObject reply = new BSONObject();
 		reply["id"] = sent["id"].int32Value;
 		reply["meta"] = "ClientCmdBuildingMoveResp";
-		reply["building"] = ReplyTests.Building(42, 5, 17, 0, 0, false);
+		BSONObject building = new BSONObject();
+		building["id"] = 42;
+		building["position"] = 17;
+		reply["building"] = building;
 		byte[] replyBytes = SimpleBSON.Dump(reply);
 		IClientCmd decoded = manager.decodeBSON(SimpleBSON.Load(ByteStreamParser.parseStream(new TrickleStream(replyBytes))));
 		ClientCmdBuildingMoveResp move = Assert.IsType<ClientCmdBuildingMoveResp>(decoded);

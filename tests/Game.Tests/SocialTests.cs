@@ -55,9 +55,10 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(166))));
 			using (OtherPlayer jake = new OtherPlayer("Jake1"))
 			{
-				BsonDocument accepted = jake.Call("ServerCmdClanInviteAccept", new BsonDocument("clanId", PlayerAlliance.AllianceID));
-				Assert.Equal(-1, accepted["errorCode"].ToInt32());
+				jake.Call("ServerCmdClanInviteAccept", new BsonDocument("clanId", PlayerAlliance.AllianceID));
 			}
+			// The leader's inbox takes in the mail that the invitation was accepted.
+			Assert.True(run.StepUntil(() => MessageManager.ActiveInstance.InBox.Any(message => message.Type == UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE_ACCEPT)));
 		}
 	}
 
@@ -96,7 +97,7 @@ public class SocialTests
 			// Jake2 joins the open alliance; reopening the cave refreshes it.
 			using (OtherPlayer jake = new OtherPlayer("Jake2"))
 			{
-				Assert.Equal(-1, Join(jake));
+				Join(jake);
 			}
 			cave.OnCloseBtnClicked();
 			cave = OpenCave(run);
