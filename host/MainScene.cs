@@ -385,8 +385,8 @@ public static partial class Scenes
 
 	/// <summary>
 	/// A building prefab: a child tagged BuildingSprite (BuildingFactory hangs the building on it),
-	/// with the turret and shot position of a shooter, the spawner script of a spawner, the fill
-	/// levels of a storage, the upgrade marker, the scaffolding, and a worker slot per slot.
+	/// with the turret, archer and shot position of a shooter, the spawner script of a spawner,
+	/// the fill levels of a storage, the upgrade marker, the scaffolding, and a worker slot per slot.
 	/// </summary>
 	private static GameObject BuildingPrefab(string name, BuildingTemplate template)
 	{
@@ -411,9 +411,22 @@ public static partial class Scenes
 			TaggedSprite(sprite.transform, "SpriteAnim", "BuildingSpriteAnim");
 			GameObject turret = Child(sprite.transform, "Turret");
 			turret.tag = "Turret";
-			turret.AddComponent<SpritesContainer>().Sprites = new Sprite[0];
+			turret.AddComponent<SpritesContainer>().Sprites = new Sprite[] { new Sprite() };
 			turret.AddComponent<MeshRenderer>();
 			Child(sprite.transform, "FxPosition").tag = "FxPosition";
+			// As ShooterBuilding tells them apart: the archer tower (type 7) has its archer, the
+			// swivel gun turns its turret, the mortar (splash) lobs from the sprite.
+			if (template.TypeID == 7)
+			{
+				GameObject archer = AnimatedModel(sprite);
+				archer.AddComponent<SpriteRenderer>();
+				archer.AddComponent<Archer>();
+			}
+			else if (template.AttackSplashRadius <= 0f)
+			{
+				turret.AddComponent<SpriteRenderer>();
+				turret.AddComponent<Turret>();
+			}
 		}
 		else if (template.Filter.Contains(BuildingFilter.SPAWNER_BIT))
 		{

@@ -178,6 +178,7 @@ public class WorldTests
 			IngameUi.ActiveInstance.travelBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.BUILDMODE));
 			Assert.Equal(1f, Time.timeScale);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -259,7 +260,7 @@ public class WorldTests
 	/// <summary>
 	/// Clicks attack, picks each unit card in turn and drops its units beside the island, then lets
 	/// the battle run until the result screen shows; after the given number of buildings destroyed
-	/// the player leaves the battle with the travel button.
+	/// and a tower's shot the player leaves the battle with the travel button.
 	/// </summary>
 	private static BattleManager Fight(GameRun run, int leaveAfter = int.MaxValue)
 	{
@@ -277,7 +278,11 @@ public class WorldTests
 			}
 		}
 		BattleManager battle = BattleManager.ActiveInstance;
-		Assert.True(run.StepUntil(() => battle.DestroyedBuildings.Count >= leaveAfter || BattleModeUI.ActiveInstance.HasBattleEnded(), 15));
+		// The player leaves only once a tower has shot at the troops (only towers shoot bullets).
+		bool towerFired = false;
+		Assert.True(run.StepUntil(() => (towerFired |= EngineHost.FindObjectsOfType<Bullet>().Length > 0)
+			&& battle.DestroyedBuildings.Count >= leaveAfter || BattleModeUI.ActiveInstance.HasBattleEnded(), 15));
+		Assert.True(towerFired);
 		if (!BattleModeUI.ActiveInstance.HasBattleEnded())
 		{
 			IngameUi.ActiveInstance.travelBtn.SimulateClick();
