@@ -360,7 +360,7 @@ public abstract class BattleAgent : CustomNavAgent
 		{
 			// Hitting on while the target stands in range keeps the interval exact; anything else
 			// goes back to the battle manager. Healers always ask, the wounded change.
-			if (target == null || agentState.Template.DamageAmount < 0
+			if (TargetGone() || agentState.Template.DamageAmount < 0
 				|| BattleManager.IsOutOfRange(agentState.Template.AttackRange + ArrivalTolerance, transform.position, target))
 			{
 				Think();
@@ -432,13 +432,23 @@ public abstract class BattleAgent : CustomNavAgent
 	/// </summary>
 	private bool CanActOnArrival()
 	{
-		if (!aiStarted || goingToShip || !hasTarget || target == null
+		if (!aiStarted || goingToShip || !hasTarget || TargetGone()
 			|| GameState.ActiveMode != GameState.BATTLEMODE || agentState.Template.DamageAmount < 0)
 		{
 			return false;
 		}
 
 		return !BattleManager.IsOutOfRange(agentState.Template.AttackRange + ArrivalTolerance, transform.position, target);
+	}
+
+	/// <summary>
+	/// The target is destroyed, or is a building the battle took off the island in this frame: its
+	/// object goes only at the frame's end.
+	/// </summary>
+	private bool TargetGone()
+	{
+		Building building = target == null ? null : target.GetComponent<Building>();
+		return target == null || (building != null && building.State.BuildingObject == null);
 	}
 
 	private void RequestAction()

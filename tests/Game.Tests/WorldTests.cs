@@ -58,6 +58,7 @@ public class WorldTests
 			result.exitBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.EXPLOREMODE
 				&& run.ServerLog.Any(line => line.Contains("ServerCmdBattleGift"))));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
