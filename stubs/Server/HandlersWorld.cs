@@ -48,7 +48,7 @@ namespace Server
 		}
 
 		/// <summary>
-		/// For ring x EnemyChangeGoldPerRing gold, another player (not one of islandUserRefs if possible) takes the
+		/// For ring x EnemyChangeGoldPerRing gold, another player who holds no island of the user's map takes the
 		/// island: errorCode 0 invalid ring or nobody left, 1 resources.
 		/// </summary>
 		static void IslandNewEnemy(Session s, BsonDocument r, User u)
@@ -60,20 +60,13 @@ namespace Server
 				return;
 			}
 			int ring = Statics.I(Statics.Island(island.IslandRef), "ring");
-			List<int> excluded = Ints(r, "islandUserRefs");
 			List<User> candidates = new List<User>();
-			List<User> fallback = new List<User>();
 			foreach (User other in State.Users.Values)
 			{
-				if (other == u || other.Id == island.OwnerId)
+				if (other != u && !u.Map.Exists(held => held.OwnerId == other.Id))
 				{
-					continue;
+					candidates.Add(other);
 				}
-				(excluded.Contains(other.Id) ? fallback : candidates).Add(other);
-			}
-			if (candidates.Count == 0)
-			{
-				candidates = fallback;
 			}
 			int error = -1;
 			if (ring < 1 || candidates.Count == 0)
@@ -129,8 +122,8 @@ namespace Server
 
 		/// <summary>
 		/// Visits or scouts the island of the snapshot's owner (or of userRef when snapshotRef is -1) as it is now:
-		/// `island` is a new snapshot (home base and ship included), `loot` what an attack could take. Without such
-		/// a user the reply carries no island (refused).
+		/// `island` is a new snapshot (home base and ship included) of the map island islandRef, which an attack on
+		/// it conquers, `loot` what an attack could take. Without such a user the reply carries no island (refused).
 		/// </summary>
 		static void IslandVisit(Session s, BsonDocument r, User u)
 		{
@@ -142,6 +135,7 @@ namespace Server
 			if (target != null)
 			{
 				Snapshot snapshot = State.TakeSnapshot(target);
+				snapshot.IslandRef = Int(r, "islandRef");
 				reply["island"] = State.IslandDao(snapshot);
 				reply["loot"] = MaxLoot(target, snapshot, isScout);
 			}
@@ -196,7 +190,7 @@ namespace Server
 			battle.Protected = State.FindUser(snapshot.UserId).Shield;
 			foreach (MapIsland island in u.Map)
 			{
-				if (battle.IslandRef == 0 && island.OwnerId == snapshot.UserId)
+				if (island.IslandRef == snapshot.IslandRef && island.OwnerId == snapshot.UserId)
 				{
 					battle.IslandRef = island.IslandRef;
 				}

@@ -100,6 +100,8 @@ namespace Server
 	{
 		public int Id;
 		public int UserId;
+		/// <summary>The map island the visit named (0: none).</summary>
+		public int IslandRef;
 		public BsonArray Buildings;
 		public int GorillaRef;
 	}

@@ -105,17 +105,23 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void ChangingTheEnemyOfAnIslandChargesGoldAndShowsTheNewOwner()
+	public void ChangingTheEnemyOfAnIslandChargesGoldAndShowsANewOwnerFromOffTheMap()
 	{
 		using (GameRun run = new GameRun())
 		{
+			// Alone, every other player holds an island of the map already: nothing changes.
+			int firstID = GameState.PlayerState.UserID;
 			int gold = GameState.PlayerState.Gold;
 			IslandWorldMap island = ChangeEnemy(run);
-			int owner = island.OwnerID;
-			Assert.True(run.StepUntil(() => island.OwnerID != owner));
-			Assert.True(island.OwnerID > 0);
-			Assert.NotEqual("Morgan Flint", island.OwnerName);
+			Assert.False(run.StepUntil(() => island.OwnerName != "Morgan Flint" || GameState.PlayerState.Gold != gold, 1));
+
+			// On a second device the first player holds no island of the map.
+			SwitchDevice(run, "second-device");
+			gold = GameState.PlayerState.Gold;
+			island = ChangeEnemy(run);
+			Assert.True(run.StepUntil(() => island.OwnerID == firstID));
 			Assert.Equal(gold - GameConfiguration.EnemyChangeGoldPerRing, GameState.PlayerState.Gold);
+			Assert.Equal(WorldMap.ActiveInstance.Islands.Length, WorldMap.ActiveInstance.Islands.Select(i => i.OwnerID).Distinct().Count());
 		}
 	}
 
