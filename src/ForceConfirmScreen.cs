@@ -209,11 +209,11 @@ public class ForceConfirmScreen : MonoBehaviour
 	
 	/// <summary>
 	/// Refreshes the cost every frame so the price shrinks as the timer runs; the agent upgrade
-	/// takes priority over the other timers.
+	/// takes priority over the other timers (an upgrade bought at once has no timer).
 	/// </summary>
 	void Update() {
 		if (targetAgentUpgrade != null) {
-			if (targetAgentUpgrade.Status == AgentStatus.UPGRADE_QUEUED) {
+			if (targetAgentUpgrade.Status == AgentStatus.UPGRADE_QUEUED && BuildingActivityTimer.GetAgentUpgradeTimer() != null) {
 				int durationLeft = BuildingActivityTimer.GetAgentUpgradeTimer().RemainingSeconds;
 				forceCost = Currencies.GetDiscountedJewels(Currencies.ConvertSecondsToJewels(durationLeft));
 				timerTextMesh.text = MasterTimer.GetDescriptiveTimeString(durationLeft);

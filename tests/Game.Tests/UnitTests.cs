@@ -117,7 +117,7 @@ public class UnitTests
 	}
 
 	[Fact]
-	public void UnitTypeUpgradeStartsInTheCampAndIsCancelled()
+	public void UnitTypeUpgradeStartsInTheCampIsCancelledAndIsBoughtAtOnce()
 	{
 		using (GameRun run = new GameRun())
 		{
@@ -144,6 +144,16 @@ public class UnitTests
 			Assert.Null(BuildingActivityTimer.GetAgentUpgradeTimer());
 			Assert.Equal(1, grunts.Template.Level);
 			Assert.Equal(1, Sent(run, "UnitUpgradeCancel"));
+
+			// Bought at once with jewels: the instant button with no upgrade running.
+			int jewels = player.Jewels;
+			screen = OpenUpgradeScreen(run);
+			run.Click(UpgradeCard(screen, GruntTypeID).AgentButton);
+			int cost = int.Parse(screen.instantAmountText.text);
+			run.Click(screen.instantUpgradeButton);
+			run.Click(EngineHost.FindObjectsOfType<ForceConfirmScreen>().Single().confirmBtn);
+			Assert.True(run.StepUntil(() => grunts.Template == next));
+			Assert.Equal(jewels - cost, player.Jewels);
 			Assert.Empty(EngineHost.Errors);
 		}
 	}
