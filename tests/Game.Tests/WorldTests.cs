@@ -58,6 +58,7 @@ public class WorldTests
 			result.exitBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.EXPLOREMODE
 				&& run.ServerLog.Any(line => line.Contains("ServerCmdBattleGift"))));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -104,17 +105,23 @@ public class WorldTests
 	}
 
 	[Fact]
-	public void ChangingTheEnemyOfAnIslandChargesGoldAndShowsTheNewOwner()
+	public void ChangingTheEnemyOfAnIslandChargesGoldAndShowsANewOwnerFromOffTheMap()
 	{
 		using (GameRun run = new GameRun())
 		{
+			// Alone, every other player holds an island of the map already: nothing changes.
+			int firstID = GameState.PlayerState.UserID;
 			int gold = GameState.PlayerState.Gold;
 			IslandWorldMap island = ChangeEnemy(run);
-			int owner = island.OwnerID;
-			Assert.True(run.StepUntil(() => island.OwnerID != owner));
-			Assert.True(island.OwnerID > 0);
-			Assert.NotEqual("Morgan Flint", island.OwnerName);
+			Assert.False(run.StepUntil(() => island.OwnerName != "Morgan Flint" || GameState.PlayerState.Gold != gold, 1));
+
+			// On a second device the first player holds no island of the map.
+			SwitchDevice(run, "second-device");
+			gold = GameState.PlayerState.Gold;
+			island = ChangeEnemy(run);
+			Assert.True(run.StepUntil(() => island.OwnerID == firstID));
 			Assert.Equal(gold - GameConfiguration.EnemyChangeGoldPerRing, GameState.PlayerState.Gold);
+			Assert.Equal(WorldMap.ActiveInstance.Islands.Length, WorldMap.ActiveInstance.Islands.Select(i => i.OwnerID).Distinct().Count());
 		}
 	}
 
@@ -178,6 +185,7 @@ public class WorldTests
 			IngameUi.ActiveInstance.travelBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => GameState.ActiveMode == GameState.BUILDMODE));
 			Assert.Equal(1f, Time.timeScale);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -259,7 +267,7 @@ public class WorldTests
 	/// <summary>
 	/// Clicks attack, picks each unit card in turn and drops its units beside the island, then lets
 	/// the battle run until the result screen shows; after the given number of buildings destroyed
-	/// the player leaves the battle with the travel button.
+	/// and a tower's shot the player leaves the battle with the travel button.
 	/// </summary>
 	private static BattleManager Fight(GameRun run, int leaveAfter = int.MaxValue)
 	{
@@ -277,7 +285,11 @@ public class WorldTests
 			}
 		}
 		BattleManager battle = BattleManager.ActiveInstance;
-		Assert.True(run.StepUntil(() => battle.DestroyedBuildings.Count >= leaveAfter || BattleModeUI.ActiveInstance.HasBattleEnded(), 15));
+		// The player leaves only once a tower has shot at the troops (only towers shoot bullets).
+		bool towerFired = false;
+		Assert.True(run.StepUntil(() => (towerFired |= EngineHost.FindObjectsOfType<Bullet>().Length > 0)
+			&& battle.DestroyedBuildings.Count >= leaveAfter || BattleModeUI.ActiveInstance.HasBattleEnded(), 15));
+		Assert.True(towerFired);
 		if (!BattleModeUI.ActiveInstance.HasBattleEnded())
 		{
 			IngameUi.ActiveInstance.travelBtn.SimulateClick();
