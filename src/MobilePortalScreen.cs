@@ -235,7 +235,7 @@ public class MobilePortalScreen : MonoBehaviour {
             return false;
         }
         if (this.LoginPassField.Text.Length < 1) {
-            OnscreenMessages.ActiveInstance.Enqueue(LocalizationDB.GetStringForID(344), OnscreenMessages.ActiveInstance.alertColor);
+            OnscreenMessages.ActiveInstance.Enqueue(LocalizationDB.GetStringForID(346), OnscreenMessages.ActiveInstance.alertColor);
             return false;
         }
         return true;
