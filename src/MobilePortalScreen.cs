@@ -59,10 +59,10 @@ public class MobilePortalScreen : MonoBehaviour {
     private Connector oAuthConnector;
 
     private void OnCloseBtnClicked() {
-        CloseWindow();
+        Close();
     }
 
-    public void CloseWindow() {
+    public void Close() {
         WindowManager.closeWin(this.gameObject, Tutorial.isActive);
         gameObject.SetActive(false);
         Destroy(this);

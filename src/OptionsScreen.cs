@@ -135,12 +135,11 @@ public class OptionsScreen : MonoBehaviour {
     /// Sets up the buttons
     /// </summary>
     void OnEnable () {
-        // This is the inverse of ChangeJewelThreshold without the -1 offset, so a stored threshold
-        // of 6 with a max of 11 puts the slider at 0.6, not back at 0.5.
-        float sliderPos = (float)GameSettings.ConfirmJewelSpendThreshold / ((float)GameConfiguration.JewelConfirmMaxValue-1.0f);
+        // The inverse of ChangeJewelThreshold: the middle of the stored threshold's step, so that
+        // its truncation reads the same threshold back (6 with a max of 11 puts the slider at 0.55).
+        float sliderPos = ((float)GameSettings.ConfirmJewelSpendThreshold - 0.5f) / ((float)GameConfiguration.JewelConfirmMaxValue-1.0f);
         jewelConfirmSlider.Value = sliderPos;
-        // Shows the field's value, which is still 1 when the window opens and only changes once
-        // the slider moves, so it can differ from the stored threshold.
+        // Shows the field's value, which the slider's handler has set from the stored threshold.
         jewelValueText.text = JewelConfirmThreshold.ToString();   
 
         // Handlers are added here and removed in OnDisable, one each, so a window that is disabled
