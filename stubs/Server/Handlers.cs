@@ -303,7 +303,7 @@ namespace Server
 				}
 				else if (message.AuthorId == user.Id)
 				{
-					outbox.Add(State.MessageDao(message));
+					outbox.Add(State.MessageDao(message, true));
 				}
 			}
 			BsonArray islands = new BsonArray();

@@ -214,7 +214,7 @@ namespace Server
 		}
 
 		/// <summary>
-		/// errorCode 1 not the leader, 2 minSkulls below 0, 3 invalid status, 4 not in a clan.
+		/// errorCode 1 neither leader nor vice, 2 minSkulls below 0, 3 invalid status, 4 not in a clan.
 		/// </summary>
 		static void ClanStatus(Session s, BsonDocument r, User u)
 		{
@@ -226,7 +226,7 @@ namespace Server
 			{
 				error = 4;
 			}
-			else if (u.ClanRank != 1)
+			else if (u.ClanRank > 2)
 			{
 				error = 1;
 			}
@@ -318,7 +318,7 @@ namespace Server
 		}
 
 		/// <summary>
-		/// A member of the same clan with a lower rank than the requester, who must be leader or vice.
+		/// Another member of the same clan, not its leader; the requester must be leader or vice.
 		/// </summary>
 		static User Subordinate(User u, int memberId)
 		{
@@ -327,7 +327,7 @@ namespace Server
 			{
 				return null;
 			}
-			return u.ClanRank <= 2 && member.ClanRank > u.ClanRank ? member : null;
+			return u.ClanRank <= 2 && member.ClanRank > 1 ? member : null;
 		}
 
 		/// <summary>
@@ -352,12 +352,17 @@ namespace Server
 				member.ClanRank = 0;
 				State.Send(u.Id, member.Id, clan.Id, 2, "");
 				PushClanOnline(clan.Id);
+				if (member.Session != null)
+				{
+					// The member's client takes this as having left.
+					member.Session.Push("ClientCmdClanLeaveResp", new BsonDocument("errorCode", -1));
+				}
 			}
 			s.Reply(r, "ClientCmdClanKickResp", ClanReply(error, clan));
 		}
 
 		/// <summary>
-		/// Sets a lower-ranked member's rank, not above the requester's; a leader naming a new leader becomes vice.
+		/// Sets a member's rank (1 to 5), not above the requester's; a leader naming a new leader becomes vice.
 		/// errorCode 1 not allowed.
 		/// </summary>
 		static void ClanMemberRank(Session s, BsonDocument r, User u)
@@ -365,7 +370,7 @@ namespace Server
 			User member = Subordinate(u, Int(r, "memberId"));
 			int rank = Int(r, "rank");
 			int error = -1;
-			if (member == null || rank < u.ClanRank || rank > 3)
+			if (member == null || rank < u.ClanRank || rank > 5)
 			{
 				error = 1;
 			}
@@ -464,6 +469,11 @@ namespace Server
 			{
 				Enter(applicant, clan);
 				State.Send(u.Id, applicant.Id, clan.Id, 8, "");
+				if (applicant.Session != null)
+				{
+					// The applicant's client takes this as having joined.
+					applicant.Session.Push("ClientCmdClanJoinResp", ClanReply(-1, clan));
+				}
 			}
 			s.Reply(r, "ClientCmdClanRequestAcceptResp", ClanReply(error, clan));
 		}

@@ -989,7 +989,11 @@ namespace Server
 			return dao;
 		}
 
-		public static BsonDocument MessageDao(Message message)
+		/// <summary>
+		/// The mail as a box shows it: the header is the other side's name, the author's in the receiver's inbox and
+		/// the receiver's in the author's outbox.
+		/// </summary>
+		public static BsonDocument MessageDao(Message message, bool outbox = false)
 		{
 			User author = FindUser(message.AuthorId);
 			User receiver = FindUser(message.ReceiverId);
@@ -1006,22 +1010,35 @@ namespace Server
 				dao["clanName"] = Clans[message.ClanId].Name;
 			}
 			dao["msg"] = message.Text;
-			// The client shows the header where the author's name goes (card, message window).
-			dao["header"] = author != null ? author.Name : "";
+			User other = outbox ? receiver : author;
+			dao["header"] = other != null ? other.Name : "";
 			dao["type"] = message.Type;
 			dao["status"] = 0;
 			dao["created"] = message.Created;
 			return dao;
 		}
 
+		/// <summary>What a mail of each type (1 to 9) is about; {0} is the alliance's name.</summary>
+		static readonly string[] MailTopics =
+		{
+			"", "Joined the alliance {0}", "Removed from the alliance {0}", "Invitation to the alliance {0}",
+			"Invitation to {0} declined", "Invitation to {0} accepted", "Request to join {0}", "Request to join {0} declined",
+			"Request to join {0} granted", "Left the alliance {0}"
+		};
+
 		/// <summary>
-		/// Stores a message and delivers it: to the receiver's inbox and the author's outbox, if they are online.
+		/// Stores a message and delivers it: to the receiver's inbox and the author's outbox, if they are online. Without
+		/// a text, the message's text says what it is about.
 		/// </summary>
 		public static void Send(int authorId, int receiverId, int clanId, int type, string text)
 		{
+			if (string.IsNullOrEmpty(text))
+			{
+				text = string.Format(MailTopics[type], Clans.ContainsKey(clanId) ? Clans[clanId].Name : "");
+			}
 			Message message = new Message
 			{
-				Id = NewId(), AuthorId = authorId, ReceiverId = receiverId, ClanId = clanId, Type = type, Text = text ?? "",
+				Id = NewId(), AuthorId = authorId, ReceiverId = receiverId, ClanId = clanId, Type = type, Text = text,
 				Created = Now()
 			};
 			Messages.Add(message);
@@ -1033,7 +1050,7 @@ namespace Server
 			User author = FindUser(authorId);
 			if (author != null && author.Session != null && authorId != receiverId)
 			{
-				author.Session.Push("ClientCmdMessage", new BsonDocument("outbox", new BsonArray { MessageDao(message) }));
+				author.Session.Push("ClientCmdMessage", new BsonDocument("outbox", new BsonArray { MessageDao(message, true) }));
 			}
 		}
 	}
