@@ -194,6 +194,10 @@ public static partial class Scenes
 		achievements.cardPrefab = Card<AchievementCard>(achievements, "AchievementCard");
 		AchievementCard achievementCard = achievements.cardPrefab.GetComponent<AchievementCard>();
 		achievementCard.claimButton = Button(achievementCard.transform, "ClaimButton");
+		// The claim button takes clicks, and shows its background, only once SetUp finds a stage to claim.
+		achievementCard.claimButton.collider.enabled = false;
+		achievementCard.claimbuttonBg = Child<tk2dSlicedSprite>(achievementCard.claimButton.transform, "Background");
+		achievementCard.claimbuttonBg.gameObject.SetActive(false);
 		achievementCard.chest1 = Child<AchievementChest>(achievementCard.transform, "Chest1");
 		achievementCard.chest2 = Child<AchievementChest>(achievementCard.transform, "Chest2");
 		achievementCard.chest3 = Child<AchievementChest>(achievementCard.transform, "Chest3");
@@ -242,6 +246,7 @@ public static partial class Scenes
 		NewsScreen news = Window<NewsScreen>("NewsWindow");
 		news.NewsCardPrefab = Card<AdminMsgCard>(news, "NewsCard");
 		news.NewsCardPrefab.GetComponent<AdminMsgCard>().detailsButton = Button(news.NewsCardPrefab.transform, "DetailsButton");
+		news.NewsCardPrefab.GetComponent<AdminMsgCard>().newsScreen = news;
 		lib.NewsWindowPrefab = news.gameObject;
 
 		UpgradeBuildingScreen upgrade = Window<UpgradeBuildingScreen>("UpgradeWindow");
@@ -705,7 +710,7 @@ public static partial class Scenes
 	{
 		tk2dUILayout layout = Card<AllianceMemberCard>(window, "MemberCard");
 		AllianceMemberCard card = layout.GetComponent<AllianceMemberCard>();
-		card.RankSprites = new tk2dSprite[4];
+		card.RankSprites = new tk2dSprite[5];
 		for (int i = 0; i < card.RankSprites.Length; i++)
 		{
 			card.RankSprites[i] = Child<tk2dSprite>(card.transform, "Rank" + (i + 1));

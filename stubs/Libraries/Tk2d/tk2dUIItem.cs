@@ -20,21 +20,31 @@ public class tk2dUIItem : MonoBehaviour
 	public event Action<tk2dUIItem> OnDownUIItem;
 	public event Action<tk2dUIItem> OnClickUIItem;
 
-	/// <summary>Raises, as a press and release on the item would: OnDown, OnDownUIItem, OnUp, OnClick, OnClickUIItem, then sends the click message.</summary>
+	/// <summary>
+	/// Raises, as a press and release on the item would: OnDown, OnDownUIItem, OnUp, OnClick, OnClickUIItem, then sends
+	/// the click message. A handler's exception is logged as the engine logs it, and ends the click.
+	/// </summary>
 	public void SimulateClick()
 	{
-		if (OnDown != null)
-			OnDown();
-		if (OnDownUIItem != null)
-			OnDownUIItem(this);
-		if (OnUp != null)
-			OnUp();
-		if (OnClick != null)
-			OnClick();
-		if (OnClickUIItem != null)
-			OnClickUIItem(this);
-		if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnClickMethodName))
-			sendMessageTarget.SendMessage(SendMessageOnClickMethodName, SendMessageOptions.DontRequireReceiver);
+		try
+		{
+			if (OnDown != null)
+				OnDown();
+			if (OnDownUIItem != null)
+				OnDownUIItem(this);
+			if (OnUp != null)
+				OnUp();
+			if (OnClick != null)
+				OnClick();
+			if (OnClickUIItem != null)
+				OnClickUIItem(this);
+			if (sendMessageTarget != null && !string.IsNullOrEmpty(SendMessageOnClickMethodName))
+				sendMessageTarget.SendMessage(SendMessageOnClickMethodName, SendMessageOptions.DontRequireReceiver);
+		}
+		catch (Exception e)
+		{
+			EngineHost.LogException(e);
+		}
 	}
 
 	/// <summary>Presses the item and holds it until Release: raises OnDown and OnDownUIItem.</summary>

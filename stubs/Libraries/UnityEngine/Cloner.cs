@@ -3,8 +3,9 @@
 // field values, the way Unity's serialisation carries them: values, strings and Object references are copied
 // (references into the original hierarchy point at their clones), arrays and List<T> are copied with their Object
 // elements remapped the same way, [Serializable] objects are shared, and delegates, [NonSerialized] fields and
-// other runtime objects (dictionaries and the like) keep the clone's own initial value. Awake/OnEnable then run
-// on an active clone.
+// other runtime objects (dictionaries and the like) keep the clone's own initial value. The original's scripts that
+// have not woken get their placeholders first, as a prefab holds its inspector references from the start. Awake/
+// OnEnable then run on an active clone.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -25,6 +26,7 @@ namespace UnityEngine
 			Dictionary<Object, Object> map = new Dictionary<Object, Object>(ReferenceEqualityComparer.Instance);
 			List<Component> sources = new List<Component>();
 			GameObject clone;
+			FillPlaceholders(source);
 			EngineHost.s_Suspended++;
 			try
 			{
@@ -43,6 +45,22 @@ namespace UnityEngine
 			}
 			Lifecycle.Sync(clone, true);
 			return map[original];
+		}
+
+		/// <summary>
+		/// Gives the scripts of the original that have not woken yet the inspector references a prefab holds from the
+		/// start, so that the copies carry them, even a copy that does not wake yet.
+		/// </summary>
+		static void FillPlaceholders(GameObject source)
+		{
+			foreach (Component component in source.m_Components.ToArray())
+			{
+				MonoBehaviour script = component as MonoBehaviour;
+				if (script != null && !script.m_Awoken)
+					Placeholders.Fill(script);
+			}
+			foreach (Transform child in source.transform.m_Children.ToArray())
+				FillPlaceholders(child.gameObject);
 		}
 
 		static GameObject CloneTree(GameObject source, Transform parent, Dictionary<Object, Object> map, List<Component> sources)
