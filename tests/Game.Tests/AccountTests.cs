@@ -44,6 +44,7 @@ public class AccountTests
 			Assert.Equal("Blackbeard", ValueStore.ReadString("user_name"));
 			run.Step(2);
 			Assert.Null(Window<NameChangeScreen>(false));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -100,6 +101,9 @@ public class AccountTests
 			// At the maximum the same spend goes through without asking.
 			IngameUi.ActiveInstance.settingsBtn.SimulateClick();
 			options = Window<OptionsScreen>();
+			// Opening the options keeps the threshold.
+			Assert.Equal(1, GameSettings.ConfirmJewelSpendThreshold);
+			Assert.Equal("1", options.jewelValueText.text);
 			options.jewelConfirmSlider.Value = 1f;
 			options.closeBtn.SimulateClick();
 			int jewels = player.Jewels;
@@ -108,6 +112,7 @@ public class AccountTests
 			Assert.Null(Window<ForceConfirmScreen>(false));
 			Assert.True(run.StepUntil(() => mine.Status == 0));
 			Assert.True(player.Jewels < jewels);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -135,10 +140,13 @@ public class AccountTests
 			portal = OpenPortal();
 			Assert.False(portal.RegisterTab.activeSelf);
 			portal.LoginNameField.Text = "Blackbeard";
+			portal.LoginButton.SimulateClick();
+			Assert.True(Told(LocalizationDB.GetStringForID(346)));
 			portal.LoginPassField.Text = "secret";
 			portal.LoginButton.SimulateClick();
 			Assert.True(run.StepUntil(() => ScreenMuter.ActiveInstance == null));
-			portal.CloseButton.SimulateClick();
+			// The good login closes the window.
+			Assert.False(portal.gameObject.activeSelf);
 			Assert.Equal(portalId, GameState.PlayerState.PortalID);
 			Assert.Equal(name, GameState.PlayerState.Name);
 
@@ -146,6 +154,7 @@ public class AccountTests
 			portal.DeleteButton.SimulateClick();
 			Window<ConfirmScreen>().confirmButton.SimulateClick();
 			Assert.True(run.StepUntil(() => EngineHost.QuitRequested));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -158,6 +167,7 @@ public class AccountTests
 			Application.Quit();
 			Assert.True(run.StepUntil(() => NetworkConnection.IsClosed()));
 			Assert.True(run.StepUntil(() => run.ServerLog.Any(line => line.StartsWith("<- ServerCmdLogout"))));
+			Assert.Empty(EngineHost.Errors);
 		}
 		using (GameRun run = new GameRun())
 		{
@@ -175,6 +185,7 @@ public class AccountTests
 				Assert.True(NetworkConnection.IsClosed());
 				notice.confirmButton.SimulateClick();
 				Assert.True(EngineHost.QuitRequested);
+				Assert.Empty(EngineHost.Errors);
 			}
 		}
 	}
@@ -191,6 +202,9 @@ public class AccountTests
 				NewsScreen news = Window<NewsScreen>();
 				AdminMsgCard card = Assert.Single(EngineHost.FindObjectsOfType<AdminMsgCard>());
 				Assert.Equal("Welcome aboard!", card.HeadlineText.text);
+				// The details button shows the whole message.
+				card.detailsButton.SimulateClick();
+				Assert.Equal("Build up your island, hire a crew and set sail for the islands around you.", card.BodyText.text);
 				news.CloseButton.SimulateClick();
 
 				IngameUi.ActiveInstance.resetBtn.SimulateClick();
@@ -199,6 +213,7 @@ public class AccountTests
 					&& GameState.ActiveMode == GameState.BUILDMODE, 30));
 				news = Window<NewsScreen>(false);
 				Assert.True(news == null || EngineHost.FindObjectsOfType<AdminMsgCard>().Length == 0);
+				Assert.Empty(EngineHost.Errors);
 			}
 		}
 		finally
@@ -225,11 +240,14 @@ public class AccountTests
 			int jewels = player.Jewels;
 			run.Click(IngameUi.ActiveInstance.achievementsBtn);
 			AchievementCard card = EngineHost.FindObjectsOfType<AchievementCard>().First(c => c.titleText.text == builder.Name);
+			// Only the card with a stage to claim takes a click on its claim button.
+			Assert.All(EngineHost.FindObjectsOfType<AchievementCard>(), c => Assert.Equal(c == card, c.claimButton.collider.enabled && c.claimbuttonBg.gameObject.activeSelf));
 			run.Click(card.claimButton);
 			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.CLAIMEDLOOT));
 			Assert.Equal(jewels + builder.StageLootJewels[0], player.Jewels);
 			Assert.Equal(2, builder.Stage);
 			Assert.Equal(HumanReadable.StringOfInt(player.Jewels), IngameUi.ActiveInstance.gemsText.text);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -276,6 +294,7 @@ public class AccountTests
 			Assert.True(shield.activeShield.activeSelf);
 			Assert.Equal("2", BuilderIcon.ActiveInstance.bonusAmount.text);
 			Assert.True(BuilderIcon.ActiveInstance.bonusIcon.activeSelf);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -360,6 +379,7 @@ public class AccountTests
 			Assert.Equal(GameState.BUILDMODE, GameState.ActiveMode);
 			Assert.True(IngameUi.ActiveInstance.PlayerMenu.activeSelf);
 			Assert.True(BuildModeUI.ActiveInstance.enabled);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 

@@ -34,6 +34,7 @@ public class SocialTests
 			board.SearchField.Text = "jake";
 			Assert.True(run.StepUntil(() => Cards<LeaderboardCard>(board).Length == 3));
 			Assert.All(Cards<LeaderboardCard>(board), card => Assert.StartsWith("Jake", card.NameText.text));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -58,6 +59,7 @@ public class SocialTests
 				BsonDocument accepted = jake.Call("ServerCmdClanInviteAccept", new BsonDocument("clanId", PlayerAlliance.AllianceID));
 				Assert.Equal(-1, accepted["errorCode"].ToInt32());
 			}
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -79,6 +81,15 @@ public class SocialTests
 			Assert.Equal("Sea Dogs", details.NameTextMesh.text);
 			Assert.Equal("2", details.MembersTextMesh.text);
 			Assert.Equal(new[] { "Morgan Flint", "Anne Tide" }, Cards<AllianceMemberCard>(details).Select(member => member.NameText.text));
+
+			// The closed leaderboard takes the alliance list that the cave asks for too.
+			details.closeBtn.SimulateClick();
+			board.CloseButton.SimulateClick();
+			AllianceScreen cave = OpenCave(run);
+			Click(cave, "Tab2");
+			Assert.True(run.StepUntil(() => Cards<AllianceCard>(cave).Length == 1));
+			Assert.Equal("Sea Dogs", Cards<AllianceCard>(cave)[0].NameText.text);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -88,7 +99,10 @@ public class SocialTests
 		using (GameRun run = new GameRun())
 		{
 			int gold = GameState.PlayerState.Gold;
-			AllianceScreen cave = CreateAlliance(run, "Iron Gulls", false);
+			AllianceScreen cave = CreateAlliance(run, "sea dogs", false, false);
+			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(121))));
+			cave.OnCloseBtnClicked();
+			cave = CreateAlliance(run, "Iron Gulls", false);
 			Assert.Equal(gold - GameConfiguration.AllianceFoundGold, GameState.PlayerState.Gold);
 			Assert.Equal(HumanReadable.StringOfInt(GameState.PlayerState.Gold), IngameUi.ActiveInstance.coinsText.text);
 			Assert.Equal("Iron Gulls", cave.allianceNameDisplay.text);
@@ -104,16 +118,23 @@ public class SocialTests
 			Click(cave, "Tab2");
 			Assert.Equal(new[] { GameState.PlayerState.Name, "Jake2" }, Cards<AllianceMemberCard>(cave).Select(card => card.NameText.text));
 
-			// Promoted to vice, demoted again, kicked.
+			// Promoted to vice, demoted down to the lowest rank, kicked.
 			Member(cave, "Jake2").DetailsButton.SimulateClick();
 			cave.PromoteMemberBtn.SimulateClick();
 			Assert.True(run.StepUntil(() => Rank("Jake2") == 2));
+			for (int rank = 3; rank <= 5; rank++)
+			{
+				Member(cave, "Jake2").DetailsButton.SimulateClick();
+				cave.DegradeMemberBtn.SimulateClick();
+				Assert.True(run.StepUntil(() => Rank("Jake2") == rank));
+			}
+			// The lowest rank: its sprite shows, and there is no demote button.
+			Assert.True(Member(cave, "Jake2").RankSprites[4].gameObject.activeSelf);
 			Member(cave, "Jake2").DetailsButton.SimulateClick();
-			cave.DegradeMemberBtn.SimulateClick();
-			Assert.True(run.StepUntil(() => Rank("Jake2") == 3));
-			Member(cave, "Jake2").DetailsButton.SimulateClick();
+			Assert.False(cave.DegradeMemberBtn.gameObject.activeSelf);
 			cave.btnKickMember.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 1 && Cards<AllianceMemberCard>(cave).Length == 1));
+			Assert.True(Shown(LocalizationDB.GetStringForID(174).Replace("[NAME]", "Jake2")));
 			// The window has taken in the reply before the user goes on.
 			Assert.True(run.StepUntil(() => PlayerAlliance.LastAction == PlayerAlliance.ActionType.None));
 
@@ -132,6 +153,7 @@ public class SocialTests
 			cave.btnLeaveAlliance.SimulateClick();
 			UnityEngine.Object.FindObjectOfType<ConfirmScreen>().confirmButton.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 0 && cave.allianceNameInput.gameObject.activeSelf));
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -151,8 +173,8 @@ public class SocialTests
 			Assert.True(Shown(LocalizationDB.GetStringForID(144)));
 			details.closeBtn.SimulateClick();
 
-			// No skulls asked any more, but the cave is still at level 1.
-			morgan.Call("ServerCmdClanStatus", new BsonDocument { { "clanStatus", 0 }, { "minSkulls", 0 } });
+			// No skulls asked any more, joining on request, but the cave is still at level 1.
+			morgan.Call("ServerCmdClanStatus", new BsonDocument { { "clanStatus", 1 }, { "minSkulls", 0 } });
 			BuildingState caveState = GameState.PlayerState.AllianceCaveState;
 			BuildingTemplate level2 = caveState.Template;
 			caveState.Template = TemplateDB.GetBuildingTemplateByType(level2.TypeID, 1);
@@ -160,13 +182,17 @@ public class SocialTests
 			details.joinButton.SimulateClick();
 			Assert.True(Shown(LocalizationDB.GetStringForID(130)));
 
-			// At level 2 the open alliance is joined at once.
+			// At level 2 the request goes to the leader; once he grants it, the player is in.
 			caveState.Template = level2;
 			details.joinButton.SimulateClick();
+			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(191))));
+			Assert.Equal(0, PlayerAlliance.AllianceID);
+			morgan.Call("ServerCmdClanRequestAccept", new BsonDocument { { "userId", GameState.PlayerState.UserID }, { "userPid", 0 }, { "userServerRef", 1 } });
 			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 1));
 			Assert.True(Shown(LocalizationDB.GetStringForID(187).Replace("[NAME]", "Sea Dogs")));
 			Assert.True(run.StepUntil(() => cave.allianceNameDisplay.gameObject.activeSelf && cave.allianceNameDisplay.text == "Sea Dogs"));
 			Assert.Equal(3, PlayerAlliance.Members.Count);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -192,6 +218,7 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake2"));
 			message.acceptButton.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 2));
+			Assert.True(Shown(LocalizationDB.GetStringForID(166)));
 			Assert.Contains(PlayerAlliance.Members, member => member.member.name == "Jake2");
 
 			// Jake3 asks too; the player turns him down and he is told so.
@@ -204,6 +231,7 @@ public class SocialTests
 				Assert.True(other.Heard("ClientCmdMessage", push => push.Contains("inbox") && push["inbox"][0]["type"] == UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST_DENY));
 				Assert.Equal(2, PlayerAlliance.Members.Count);
 			}
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -237,6 +265,7 @@ public class SocialTests
 				Join(other);
 				Assert.True(run.StepUntil(() => jakes.isOnline));
 			}
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -252,6 +281,7 @@ public class SocialTests
 			Invite(morgan);
 			Assert.True(run.StepUntil(() => Cards<InOutBoxMessage>(chat.inboxScroller).Length == inbox + 1));
 			Assert.Equal("Morgan Flint", Cards<InOutBoxMessage>(chat.inboxScroller).Last().nameTextMesh.text);
+			Assert.Equal("Invitation to the alliance Sea Dogs", Cards<InOutBoxMessage>(chat.inboxScroller).Last().messageTextMesh.text);
 			// The chat is closed: its icon flashes for the new mail.
 			run.Step(10);
 			Assert.NotEqual(Color.white, chat.chatIcon.color);
@@ -267,6 +297,11 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 1 && Cards<InOutBoxMessage>(chat.outboxScroller).Length == outbox + 1));
 			Assert.Equal(UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE_ACCEPT, MessageManager.ActiveInstance.OutBox.Last().Type);
 			Assert.True(morgan.Heard("ClientCmdMessage", push => push.Contains("inbox") && push["inbox"][0]["type"] == UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE_ACCEPT));
+			// The outbox card names the mail's receiver and what it is about.
+			InOutBoxMessage sent = Cards<InOutBoxMessage>(chat.outboxScroller).Last();
+			Assert.Equal("Morgan Flint", sent.nameTextMesh.text);
+			Assert.Equal("Invitation to Sea Dogs accepted", sent.messageTextMesh.text);
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -369,9 +404,10 @@ public class SocialTests
 	}
 
 	/// <summary>
-	/// Founds an alliance in the cave, open or on request; the cave stays open.
+	/// Founds an alliance in the cave, open or on request; the cave stays open. Unless founded is false, waits until
+	/// the alliance stands.
 	/// </summary>
-	static AllianceScreen CreateAlliance(GameRun run, string name, bool onRequest)
+	static AllianceScreen CreateAlliance(GameRun run, string name, bool onRequest, bool founded = true)
 	{
 		AllianceScreen cave = OpenCave(run);
 		cave.allianceNameInput.Text = name;
@@ -380,7 +416,7 @@ public class SocialTests
 			cave.StatusToggleControl.SimulateClick();
 		}
 		cave.createAllianceBtn.SimulateClick();
-		Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID > 0 && cave.allianceNameDisplay.gameObject.activeSelf));
+		Assert.True(!founded || run.StepUntil(() => PlayerAlliance.AllianceID > 0 && cave.allianceNameDisplay.gameObject.activeSelf));
 		return cave;
 	}
 
