@@ -281,7 +281,7 @@ namespace Server
 				}
 				else if (message.AuthorId == user.Id)
 				{
-					outbox.Add(State.MessageDao(message));
+					outbox.Add(State.MessageDao(message, true));
 				}
 			}
 			BsonDocument reply = new BsonDocument
