@@ -62,7 +62,9 @@ public class BattleTimer : MonoBehaviour
 	/// </summary>
 	public void DisplayCounter(int seconds)
 	{
-		SetRemaining(seconds);
+		remainingSeconds = Mathf.Max(seconds, 0);
+		displayedSeconds = -1;
+		UpdateLabel();
 	}
 
 	/// <summary>
@@ -71,7 +73,7 @@ public class BattleTimer : MonoBehaviour
 	/// </summary>
 	public void StartCounter(int seconds)
 	{
-		SetRemaining(seconds);
+		DisplayCounter(seconds);
 		counting = true;
 	}
 
@@ -106,13 +108,6 @@ public class BattleTimer : MonoBehaviour
 			remainingSeconds = 0.0f;
 			counting = false;
 		}
-		UpdateLabel();
-	}
-
-	private void SetRemaining(int seconds)
-	{
-		remainingSeconds = Mathf.Max(seconds, 0);
-		displayedSeconds = -1;
 		UpdateLabel();
 	}
 

@@ -187,12 +187,10 @@ namespace Server
 			battle.Duration = Statics.IntValue("BattleDuration");
 			battle.Start = State.Now();
 			battle.Protected = State.FindUser(snapshot.UserId).Shield;
-			foreach (MapIsland island in u.Map)
+			MapIsland island = State.FindMapIsland(u, snapshot.IslandRef);
+			if (island != null && island.OwnerId == snapshot.UserId)
 			{
-				if (island.IslandRef == snapshot.IslandRef && island.OwnerId == snapshot.UserId)
-				{
-					battle.IslandRef = island.IslandRef;
-				}
+				battle.IslandRef = island.IslandRef;
 			}
 			State.Battles.Add(battle);
 			reply["battleRef"] = battle.Id;
