@@ -791,19 +791,8 @@ public abstract class BattleAgent : CustomNavAgent
 
 	private static AgentState GetAgentState(GameObject agentObject)
 	{
-		GroundAgent groundAgent = agentObject.GetComponent<GroundAgent>();
-		if (groundAgent != null)
-		{
-			return groundAgent.AgentState;
-		}
-
-		FlyingAgent flyingAgent = agentObject.GetComponent<FlyingAgent>();
-		if (flyingAgent != null)
-		{
-			return flyingAgent.AgentState;
-		}
-
-		return null;
+		BattleAgent agent = agentObject.GetComponent<BattleAgent>();
+		return agent == null ? null : agent.AgentState;
 	}
 
 	/// <summary>

@@ -501,15 +501,10 @@ public class BattleModeUI : MonoBehaviour
 		}
 		else
 		{
-			GroundAgent groundAgent = agentState.AgentObject.GetComponent<GroundAgent>();
-			if (groundAgent != null)
+			BattleAgent battleAgent = agentState.AgentObject.GetComponent<BattleAgent>();
+			if (battleAgent != null)
 			{
-				groundAgent.enabled = false;
-			}
-			FlyingAgent flyingAgent = agentState.AgentObject.GetComponent<FlyingAgent>();
-			if (flyingAgent != null)
-			{
-				flyingAgent.enabled = false;
+				battleAgent.enabled = false;
 			}
 
 			ReplayAgent replayAgent = agentState.AgentObject.AddComponent<ReplayAgent>();
