@@ -33,14 +33,12 @@ namespace Holoville.HOTween
 
 		/// <summary>
 		/// Tweens the named members of target from the given values back to their current ones, then calls
-		/// OnComplete.
+		/// OnComplete: at once, the members end where they are.
 		/// </summary>
 		public static Tweener From(object target, float duration, TweenParms parms)
 		{
 			foreach (TweenParms.Property property in parms.Properties) {
-				object current = GetMember(target, property.Name);
-				SetMember(target, property.Name, EndValue(target, property));
-				SetMember(target, property.Name, current);
+				GetMember(target, property.Name);
 			}
 			parms.Complete();
 			return new Tweener();

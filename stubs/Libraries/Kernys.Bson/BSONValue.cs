@@ -32,12 +32,6 @@ namespace Kernys.Bson
 		private readonly string text;
 		private readonly byte[] bytes;
 
-		/// <summary>A value that holds nothing (isNone); the base of documents and arrays.</summary>
-		protected BSONValue()
-		{
-			kind = Kind.None;
-		}
-
 		internal BSONValue(Kind kind)
 		{
 			this.kind = kind;

@@ -28,12 +28,8 @@ public class tk2dUIItem : MonoBehaviour
 	{
 		try
 		{
-			if (OnDown != null)
-				OnDown();
-			if (OnDownUIItem != null)
-				OnDownUIItem(this);
-			if (OnUp != null)
-				OnUp();
+			Press();
+			Release();
 			if (OnClick != null)
 				OnClick();
 			if (OnClickUIItem != null)

@@ -35,7 +35,6 @@ namespace UnityEngine
 				Transform t = clone.transform;
 				t.localPosition = position ?? source.transform.position;
 				t.localRotation = rotation ?? source.transform.rotation;
-				t.localScale = source.transform.localScale;
 				foreach (Component component in sources)
 					CopyFields(component, (Component)map[component], map);
 			}

@@ -85,13 +85,12 @@ namespace UnityEngine
 		/// <summary>
 		/// Makes a root GameObject a prefab the host keeps: it and its children stay out of the running scene (no
 		/// Awake, OnEnable or Update, not found by lookups, raycasts or Camera.main) while keeping their own active
-		/// state, so an Instantiate of it gives an active clone whose scripts run at once. Best called before
+		/// state, so an Instantiate of it gives an active clone whose scripts run at once. To be called before
 		/// adding components.
 		/// </summary>
 		public static void MakePrefab(GameObject prefab)
 		{
 			prefab.m_IsPrefab = true;
-			Lifecycle.Sync(prefab, true);
 		}
 
 		/// <summary>All components of type T on active scene objects, in creation order.</summary>
@@ -304,7 +303,6 @@ namespace UnityEngine
 				if (go.transform.m_Parent == null && !go.m_DontDestroyOnLoad)
 					Lifecycle.DestroyNow(go);
 			}
-			s_Destroys.RemoveAll(entry => entry.Key.m_Destroyed);
 			LoadedLevelName = name;
 			Time.LevelLoaded();
 			Build(name);
@@ -351,15 +349,6 @@ namespace UnityEngine
 				s_Cameras.Remove((Camera)component);
 			else if (component is Collider)
 				s_Colliders.Remove((Collider)component);
-		}
-
-		internal static void StopCoroutines(MonoBehaviour script)
-		{
-			foreach (Coroutine c in s_Coroutines)
-			{
-				if (ReferenceEquals(c.m_Owner, script))
-					c.m_Done = true;
-			}
 		}
 
 		internal static void LogException(Exception e)

@@ -146,7 +146,7 @@ namespace UnityEngine
 					script.m_EnableCalled = false;
 					Send(script, "OnDisable");
 				}
-				EngineHost.StopCoroutines(script);
+				script.StopAllCoroutines();
 			}
 		}
 
@@ -197,7 +197,7 @@ namespace UnityEngine
 				}
 				if (script.m_Awoken)
 					Send(script, "OnDestroy");
-				EngineHost.StopCoroutines(script);
+				script.StopAllCoroutines();
 				EngineHost.s_Invokes.RemoveAll(e => ReferenceEquals(e.Owner, script));
 			}
 			component.m_Destroyed = true;
