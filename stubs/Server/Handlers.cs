@@ -250,11 +250,6 @@ namespace Server
 			State.SetUpPlayer(user);
 			State.FinishDue(user);
 
-			BsonArray buildings = new BsonArray();
-			foreach (Building building in user.Buildings)
-			{
-				buildings.Add(State.BuildingDao(building));
-			}
 			Snapshot own = State.TakeSnapshot(user);
 			BsonArray units = new BsonArray();
 			foreach (Unit unit in user.Units)
@@ -290,7 +285,7 @@ namespace Server
 				{ "user", State.UserDao(user) },
 				{ "island", new BsonDocument
 					{
-						{ "snapshotRef", own.Id }, { "userRef", user.Id }, { "gorillaRef", 0 }, { "buildings", buildings }
+						{ "snapshotRef", own.Id }, { "userRef", user.Id }, { "gorillaRef", 0 }, { "buildings", own.Buildings }
 					} },
 				{ "units", units },
 				{ "unitUpgrades", upgrades },

@@ -408,16 +408,10 @@ namespace Server
 			{
 				messages.Add(BattleMsgDao(battle, defender));
 			}
-			BsonArray buildings = new BsonArray();
-			foreach (Building building in defender.Buildings)
-			{
-				State.Accrue(building);
-				buildings.Add(State.BuildingDao(building));
-			}
 			defender.Session.Push("ClientCmdIslandAttackInfo", new BsonDocument
 			{
 				{ "credit", State.Credit(defender) }, { "battleMessages", messages },
-				{ "occupiedIslands", OccupiedIslands(defender, battles) }, { "buildings", buildings }
+				{ "occupiedIslands", OccupiedIslands(defender, battles) }, { "buildings", State.BuildingDaos(defender) }
 			});
 		}
 

@@ -783,12 +783,7 @@ namespace Server
 			snapshot.Id = NewId();
 			snapshot.UserId = user.Id;
 			snapshot.GorillaRef = user.GorillaRef;
-			snapshot.Buildings = new BsonArray();
-			foreach (Building building in user.Buildings)
-			{
-				Accrue(building);
-				snapshot.Buildings.Add(BuildingDao(building));
-			}
+			snapshot.Buildings = BuildingDaos(user);
 			Snapshots.Add(snapshot.Id, snapshot);
 			return snapshot;
 		}
@@ -828,6 +823,20 @@ namespace Server
 				{ "status", building.Status }, { "upgradeTimer", building.Status != 0 ? Remaining(building.End) : 0 },
 				{ "bonus", false }
 			};
+		}
+
+		/// <summary>
+		/// Every building of the user as it is now (generator contents accrued).
+		/// </summary>
+		public static BsonArray BuildingDaos(User user)
+		{
+			BsonArray buildings = new BsonArray();
+			foreach (Building building in user.Buildings)
+			{
+				Accrue(building);
+				buildings.Add(BuildingDao(building));
+			}
+			return buildings;
 		}
 
 		/// <summary>
