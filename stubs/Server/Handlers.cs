@@ -157,6 +157,16 @@ namespace Server
 			return new BsonDocument { { "credit", State.Credit(u) }, { "storageBuildings", State.StorageDaos(u) } };
 		}
 
+		/// <summary>
+		/// Charges the cost in its currency or, withJewels, the cost and that many seconds in jewels; false if short.
+		/// </summary>
+		static bool Pay(User u, bool withJewels, int currency, int cost, int seconds)
+		{
+			return withJewels
+				? State.Charge(u, Statics.Jewels, Statics.Discounted(Statics.ResourceToJewels(currency, cost) + Statics.SecondsToJewels(seconds)))
+				: State.Charge(u, currency, cost);
+		}
+
 		// ---- Version check ------------------------------------------------------------------------------------
 
 		/// <summary>

@@ -58,27 +58,6 @@ namespace Server
 			{
 				reply["errorCode"] = 0;
 			}
-			else if (template != null && Statics.I(template, "category_ref") == Statics.WorkerUnit)
-			{
-				// A worker hired this way goes to the building at once, as UnitBuyWorker does.
-				int cost = Statics.I(template, "produce_cost");
-				int currency = Statics.I(template, "produce_cost_currency_ref");
-				if (building.Workers >= Statics.I(building.Template, "slots"))
-				{
-					reply["errorCode"] = 2;
-				}
-				else if (!State.Charge(u, withJewels ? Statics.Jewels : currency, withJewels ? Statics.Discounted(Statics.ResourceToJewels(currency, cost)) : cost))
-				{
-					reply["errorCode"] = 1;
-				}
-				else
-				{
-					State.Accrue(building);
-					building.Workers++;
-					reply["errorCode"] = -1;
-					reply["unit"] = WorkerDao(building.Id, Statics.I(template, "id"));
-				}
-			}
 			else if (template == null || !Trains(building, template))
 			{
 				reply["errorCode"] = 3;
@@ -91,7 +70,7 @@ namespace Server
 			{
 				int cost = Statics.I(template, "produce_cost");
 				int currency = Statics.I(template, "produce_cost_currency_ref");
-				if (!State.Charge(u, withJewels ? Statics.Jewels : currency, withJewels ? Statics.Discounted(Statics.ResourceToJewels(currency, cost)) : cost))
+				if (!Pay(u, withJewels, currency, cost, 0))
 				{
 					reply["errorCode"] = 1;
 				}
@@ -261,7 +240,7 @@ namespace Server
 			{
 				error = 2;
 			}
-			else if (!State.Charge(u, withJewels ? Statics.Jewels : currency, withJewels ? Statics.Discounted(Statics.ResourceToJewels(currency, cost)) : cost))
+			else if (!Pay(u, withJewels, currency, cost, 0))
 			{
 				error = 1;
 			}
@@ -331,10 +310,7 @@ namespace Server
 				int currency = Statics.I(next, "upgrade_cost_currency_ref");
 				int cost = Statics.I(next, "upgrade_cost");
 				int duration = Statics.I(next, "upgrade_duration");
-				bool paid = withJewels
-					? State.Charge(u, Statics.Jewels, Statics.Discounted(Statics.ResourceToJewels(currency, cost) + Statics.SecondsToJewels(duration)))
-					: State.Charge(u, currency, cost);
-				if (!paid)
+				if (!Pay(u, withJewels, currency, cost, duration))
 				{
 					error = 0;
 				}

@@ -184,10 +184,7 @@ namespace Server
 				int currency = Statics.I(next, "build_cost_currency_ref");
 				int cost = Statics.I(next, "build_cost");
 				int duration = Statics.I(next, "build_duration");
-				bool paid = withJewels
-					? State.Charge(u, Statics.Jewels, Statics.Discounted(Statics.ResourceToJewels(currency, cost) + Statics.SecondsToJewels(duration)))
-					: State.Charge(u, currency, cost);
-				if (!paid)
+				if (!Pay(u, withJewels, currency, cost, duration))
 				{
 					error = 0;
 				}
