@@ -429,13 +429,8 @@ namespace Server
 
 		static void UserInfo(Session s, BsonDocument r)
 		{
-			User user = State.FindUser(Int(r, "userRef"));
-			BsonDocument info = user != null ? State.UserInfoDao(user) : new BsonDocument
-			{
-				{ "id", Int(r, "userRef") }, { "name", "" }, { "nickname", "" }, { "xp", 0 }, { "skulls", 0 },
-				{ "language", "en" }, { "clanId", 0 }
-			};
-			s.Reply(r, "ClientCmdUserInfoResp", new BsonDocument("userInfo", info));
+			User user = State.FindUser(Int(r, "userRef")) ?? new User { Id = Int(r, "userRef"), Name = "" };
+			s.Reply(r, "ClientCmdUserInfoResp", new BsonDocument("userInfo", State.UserInfoDao(user)));
 		}
 
 		static void ChangeUsername(Session s, BsonDocument r, User u)

@@ -113,14 +113,9 @@ namespace Server
 			}
 			if (error != -1)
 			{
-				BsonDocument refused = new BsonDocument
-				{
-					{ "id", -1 }, { "buildingRef", Int(r, "buildingId") }, { "workers", 0 }, { "storage", 0 }, { "workerTimer", 0 },
-					{ "position", position }, { "status", 0 }, { "upgradeTimer", 0 }, { "bonus", false }
-				};
 				BsonDocument denied = Wallet(u);
 				denied["errorCode"] = error;
-				denied["building"] = refused;
+				denied["building"] = State.BuildingDao(new Building { Id = -1, TemplateId = Int(r, "buildingId"), Position = position });
 				s.Reply(r, "ClientCmdBuildingBuyResp", denied);
 				return;
 			}
