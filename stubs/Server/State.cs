@@ -274,7 +274,8 @@ namespace Server
 		}
 
 		/// <summary>
-		/// A new player gets the start island, units, unit upgrades, resources and world map of data/world.json.
+		/// A new player gets the start island, units and resources of data/world.json; the login that follows gives
+		/// the rest (<see cref="SetUpPlayer"/>).
 		/// </summary>
 		public static User CreateUser(string name, string language)
 		{
@@ -301,7 +302,6 @@ namespace Server
 				}
 			}
 			Users.Add(user.Id, user);
-			SetUpPlayer(user);
 			return user;
 		}
 
