@@ -305,16 +305,16 @@ namespace Server
 				{ "outbox", outbox },
 				{ "adminMsgs", State.News },
 			};
-			if (State.Clans.ContainsKey(user.ClanId))
+			Clan clan = ClanOf(user);
+			if (clan != null)
 			{
-				reply["clan"] = State.ClanDao(State.Clans[user.ClanId]);
+				reply["clan"] = State.ClanDao(clan);
 			}
 			s.Reply(r, "ClientCmdLoginResp", reply);
 			Console.WriteLine("   logged in " + user.Name + " (" + user.Id + ")");
 
-			if (State.Clans.ContainsKey(user.ClanId))
+			if (clan != null)
 			{
-				Clan clan = State.Clans[user.ClanId];
 				if (clan.Chat.Count > 0)
 				{
 					s.Push("ClientCmdClanChatMsgResp", new BsonDocument("chatMsgs", new BsonArray(clan.Chat)));
@@ -353,7 +353,7 @@ namespace Server
 		static void UserDelete(Session s, BsonDocument r, User u)
 		{
 			State.Users.Remove(u.Id);
-			if (State.Clans.ContainsKey(u.ClanId))
+			if (ClanOf(u) != null)
 			{
 				int clanId = u.ClanId;
 				u.ClanId = 0;
