@@ -408,7 +408,7 @@ namespace Server
 			{
 				error = 1;
 			}
-			else if (!State.Charge(u, Statics.Jewels, Statics.Discounted(Statics.SecondsToJewels(State.Remaining(upgrade.End)))))
+			else if (!State.Charge(u, Statics.Jewels, ForcePrice(upgrade.End)))
 			{
 				error = 0;
 			}

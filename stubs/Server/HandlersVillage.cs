@@ -206,7 +206,7 @@ namespace Server
 			BsonDocument reply = new BsonDocument();
 			if (building != null && building.Status != 0)
 			{
-				BsonDocument paidFor = building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+				BsonDocument paidFor = State.BuildTarget(building);
 				State.Add(u, Statics.I(paidFor, "build_cost_currency_ref"), Statics.I(paidFor, "build_cost") / 2);
 				reply["building"] = State.BuildingDao(building);
 				if (building.Status == 1)
@@ -252,9 +252,12 @@ namespace Server
 			}
 		}
 
-		static int ForcePrice(Building building)
+		/// <summary>
+		/// Jewels to end now an activity due at that time (a building's or a unit upgrade's).
+		/// </summary>
+		static int ForcePrice(long end)
 		{
-			return Statics.Discounted(Statics.SecondsToJewels(State.Remaining(building.End)));
+			return Statics.Discounted(Statics.SecondsToJewels(State.Remaining(end)));
 		}
 
 		/// <summary>
@@ -274,7 +277,7 @@ namespace Server
 			{
 				error = 1;
 			}
-			else if (!State.Charge(u, Statics.Jewels, ForcePrice(building)))
+			else if (!State.Charge(u, Statics.Jewels, ForcePrice(building.End)))
 			{
 				error = 0;
 			}

@@ -579,6 +579,14 @@ namespace Server
 		}
 
 		/// <summary>
+		/// The template a construction or upgrade leads to: the next level's while upgrading, else the building's own.
+		/// </summary>
+		public static BsonDocument BuildTarget(Building building)
+		{
+			return building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+		}
+
+		/// <summary>
 		/// Builders in use: buildings under construction or upgrade that took a builder (duration over 1 s).
 		/// </summary>
 		public static int BusyBuilders(User user)
@@ -586,7 +594,7 @@ namespace Server
 			int busy = 0;
 			foreach (Building building in user.Buildings)
 			{
-				BsonDocument template = building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+				BsonDocument template = BuildTarget(building);
 				if (building.Status != 0 && template != null && Statics.I(template, "build_duration") > 1)
 				{
 					busy++;
@@ -602,7 +610,7 @@ namespace Server
 		public static int FinishBuilding(User user, Building building)
 		{
 			Accrue(building);
-			BsonDocument template = building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+			BsonDocument template = BuildTarget(building);
 			building.TemplateId = Statics.I(template, "id");
 			building.Status = 0;
 			building.End = 0;
