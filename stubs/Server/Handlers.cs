@@ -208,14 +208,7 @@ namespace Server
 		static void LoginMobile(Session s, BsonDocument r)
 		{
 			string deviceId = Str(r, "deviceId");
-			User user = null;
-			foreach (User candidate in State.Users.Values)
-			{
-				if (deviceId.Length > 0 && candidate.DeviceId == deviceId)
-				{
-					user = candidate;
-				}
-			}
+			User user = State.FindByDevice(deviceId);
 			if (user == null)
 			{
 				user = State.CreateUser("Captain", Str(r, "language"));
@@ -370,15 +363,7 @@ namespace Server
 		/// </summary>
 		static void PortalLogin(Session s, BsonDocument r, User u)
 		{
-			string token = Str(r, "token");
-			User owner = null;
-			foreach (User candidate in State.Users.Values)
-			{
-				if (token.Length > 0 && candidate.PortalToken == token)
-				{
-					owner = candidate;
-				}
-			}
+			User owner = State.FindByToken(Str(r, "token"));
 			if (owner == null)
 			{
 				s.Reply(r, "ClientCmdPortalLoginMobile", new BsonDocument
@@ -405,16 +390,14 @@ namespace Server
 		static void PortalRegister(Session s, BsonDocument r, User u)
 		{
 			string token = Str(r, "token");
-			foreach (User candidate in State.Users.Values)
+			User owner = State.FindByToken(token);
+			if (token.Length == 0 || (owner != null && owner != u))
 			{
-				if (token.Length == 0 || (candidate.PortalToken == token && candidate != u))
+				s.Reply(r, "ClientCmdPortalRegisterMobile", new BsonDocument
 				{
-					s.Reply(r, "ClientCmdPortalRegisterMobile", new BsonDocument
-					{
-						{ "errorCode", 2 }, { "loginRequired", false }, { "username", u.Name }, { "portalId", u.Pid }
-					});
-					return;
-				}
+					{ "errorCode", 2 }, { "loginRequired", false }, { "username", u.Name }, { "portalId", u.Pid }
+				});
+				return;
 			}
 			u.PortalToken = token;
 			if (u.Pid <= 0)

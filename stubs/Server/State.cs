@@ -362,6 +362,38 @@ namespace Server
 			return null;
 		}
 
+		/// <summary>
+		/// The last user bound to that device; none for an empty id.
+		/// </summary>
+		public static User FindByDevice(string deviceId)
+		{
+			User found = null;
+			foreach (User user in Users.Values)
+			{
+				if (deviceId.Length > 0 && user.DeviceId == deviceId)
+				{
+					found = user;
+				}
+			}
+			return found;
+		}
+
+		/// <summary>
+		/// The last user bound to that portal token; none for an empty token.
+		/// </summary>
+		public static User FindByToken(string token)
+		{
+			User found = null;
+			foreach (User user in Users.Values)
+			{
+				if (token.Length > 0 && user.PortalToken == token)
+				{
+					found = user;
+				}
+			}
+			return found;
+		}
+
 		public static User FindUser(int id)
 		{
 			User user;
