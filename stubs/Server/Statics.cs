@@ -167,31 +167,27 @@ namespace Server
 
 		public static BsonDocument Building(int templateId)
 		{
-			BsonDocument template;
-			return Buildings.TryGetValue(templateId, out template) ? template : null;
+			return Buildings.GetValueOrDefault(templateId);
 		}
 
 		public static BsonDocument Unit(int templateId)
 		{
-			BsonDocument template;
-			return Units.TryGetValue(templateId, out template) ? template : null;
+			return Units.GetValueOrDefault(templateId);
 		}
 
 		public static BsonDocument BuildingByType(int typeId, int level)
 		{
-			foreach (BsonDocument template in Buildings.Values)
-			{
-				if (I(template, "sub_category_ref") == typeId && I(template, "level") == level)
-				{
-					return template;
-				}
-			}
-			return null;
+			return ByType(Buildings, typeId, level);
 		}
 
 		public static BsonDocument UnitByType(int typeId, int level)
 		{
-			foreach (BsonDocument template in Units.Values)
+			return ByType(Units, typeId, level);
+		}
+
+		static BsonDocument ByType(Dictionary<int, BsonDocument> templates, int typeId, int level)
+		{
+			foreach (BsonDocument template in templates.Values)
 			{
 				if (I(template, "sub_category_ref") == typeId && I(template, "level") == level)
 				{
