@@ -157,6 +157,16 @@ namespace Server
 			return new BsonDocument { { "credit", State.Credit(u) }, { "storageBuildings", State.StorageDaos(u) } };
 		}
 
+		/// <summary>
+		/// Charges the cost in its currency or, withJewels, the cost and that many seconds in jewels; false if short.
+		/// </summary>
+		static bool Pay(User u, bool withJewels, int currency, int cost, int seconds)
+		{
+			return withJewels
+				? State.Charge(u, Statics.Jewels, Statics.Discounted(Statics.ResourceToJewels(currency, cost) + Statics.SecondsToJewels(seconds)))
+				: State.Charge(u, currency, cost);
+		}
+
 		// ---- Version check ------------------------------------------------------------------------------------
 
 		/// <summary>
@@ -198,14 +208,7 @@ namespace Server
 		static void LoginMobile(Session s, BsonDocument r)
 		{
 			string deviceId = Str(r, "deviceId");
-			User user = null;
-			foreach (User candidate in State.Users.Values)
-			{
-				if (deviceId.Length > 0 && candidate.DeviceId == deviceId)
-				{
-					user = candidate;
-				}
-			}
+			User user = State.FindByDevice(deviceId);
 			if (user == null)
 			{
 				user = State.CreateUser("Captain", Str(r, "language"));
@@ -250,11 +253,6 @@ namespace Server
 			State.SetUpPlayer(user);
 			State.FinishDue(user);
 
-			BsonArray buildings = new BsonArray();
-			foreach (Building building in user.Buildings)
-			{
-				buildings.Add(State.BuildingDao(building));
-			}
 			Snapshot own = State.TakeSnapshot(user);
 			BsonArray units = new BsonArray();
 			foreach (Unit unit in user.Units)
@@ -290,7 +288,7 @@ namespace Server
 				{ "user", State.UserDao(user) },
 				{ "island", new BsonDocument
 					{
-						{ "snapshotRef", own.Id }, { "userRef", user.Id }, { "gorillaRef", 0 }, { "buildings", buildings }
+						{ "snapshotRef", own.Id }, { "userRef", user.Id }, { "gorillaRef", 0 }, { "buildings", own.Buildings }
 					} },
 				{ "units", units },
 				{ "unitUpgrades", upgrades },
@@ -300,16 +298,16 @@ namespace Server
 				{ "outbox", outbox },
 				{ "adminMsgs", State.News },
 			};
-			if (State.Clans.ContainsKey(user.ClanId))
+			Clan clan = ClanOf(user);
+			if (clan != null)
 			{
-				reply["clan"] = State.ClanDao(State.Clans[user.ClanId]);
+				reply["clan"] = State.ClanDao(clan);
 			}
 			s.Reply(r, "ClientCmdLoginResp", reply);
 			Console.WriteLine("   logged in " + user.Name + " (" + user.Id + ")");
 
-			if (State.Clans.ContainsKey(user.ClanId))
+			if (clan != null)
 			{
-				Clan clan = State.Clans[user.ClanId];
 				if (clan.Chat.Count > 0)
 				{
 					s.Push("ClientCmdClanChatMsgResp", new BsonDocument("chatMsgs", new BsonArray(clan.Chat)));
@@ -348,7 +346,7 @@ namespace Server
 		static void UserDelete(Session s, BsonDocument r, User u)
 		{
 			State.Users.Remove(u.Id);
-			if (State.Clans.ContainsKey(u.ClanId))
+			if (ClanOf(u) != null)
 			{
 				int clanId = u.ClanId;
 				u.ClanId = 0;
@@ -365,15 +363,7 @@ namespace Server
 		/// </summary>
 		static void PortalLogin(Session s, BsonDocument r, User u)
 		{
-			string token = Str(r, "token");
-			User owner = null;
-			foreach (User candidate in State.Users.Values)
-			{
-				if (token.Length > 0 && candidate.PortalToken == token)
-				{
-					owner = candidate;
-				}
-			}
+			User owner = State.FindByToken(Str(r, "token"));
 			if (owner == null)
 			{
 				s.Reply(r, "ClientCmdPortalLoginMobile", new BsonDocument
@@ -400,16 +390,14 @@ namespace Server
 		static void PortalRegister(Session s, BsonDocument r, User u)
 		{
 			string token = Str(r, "token");
-			foreach (User candidate in State.Users.Values)
+			User owner = State.FindByToken(token);
+			if (token.Length == 0 || (owner != null && owner != u))
 			{
-				if (token.Length == 0 || (candidate.PortalToken == token && candidate != u))
+				s.Reply(r, "ClientCmdPortalRegisterMobile", new BsonDocument
 				{
-					s.Reply(r, "ClientCmdPortalRegisterMobile", new BsonDocument
-					{
-						{ "errorCode", 2 }, { "loginRequired", false }, { "username", u.Name }, { "portalId", u.Pid }
-					});
-					return;
-				}
+					{ "errorCode", 2 }, { "loginRequired", false }, { "username", u.Name }, { "portalId", u.Pid }
+				});
+				return;
 			}
 			u.PortalToken = token;
 			if (u.Pid <= 0)
@@ -424,13 +412,8 @@ namespace Server
 
 		static void UserInfo(Session s, BsonDocument r)
 		{
-			User user = State.FindUser(Int(r, "userRef"));
-			BsonDocument info = user != null ? State.UserInfoDao(user) : new BsonDocument
-			{
-				{ "id", Int(r, "userRef") }, { "name", "" }, { "nickname", "" }, { "xp", 0 }, { "skulls", 0 },
-				{ "language", "en" }, { "clanId", 0 }
-			};
-			s.Reply(r, "ClientCmdUserInfoResp", new BsonDocument("userInfo", info));
+			User user = State.FindUser(Int(r, "userRef")) ?? new User { Id = Int(r, "userRef"), Name = "" };
+			s.Reply(r, "ClientCmdUserInfoResp", new BsonDocument("userInfo", State.UserInfoDao(user)));
 		}
 
 		static void ChangeUsername(Session s, BsonDocument r, User u)

@@ -113,14 +113,9 @@ namespace Server
 			}
 			if (error != -1)
 			{
-				BsonDocument refused = new BsonDocument
-				{
-					{ "id", -1 }, { "buildingRef", Int(r, "buildingId") }, { "workers", 0 }, { "storage", 0 }, { "workerTimer", 0 },
-					{ "position", position }, { "status", 0 }, { "upgradeTimer", 0 }, { "bonus", false }
-				};
 				BsonDocument denied = Wallet(u);
 				denied["errorCode"] = error;
-				denied["building"] = refused;
+				denied["building"] = State.BuildingDao(new Building { Id = -1, TemplateId = Int(r, "buildingId"), Position = position });
 				s.Reply(r, "ClientCmdBuildingBuyResp", denied);
 				return;
 			}
@@ -184,10 +179,7 @@ namespace Server
 				int currency = Statics.I(next, "build_cost_currency_ref");
 				int cost = Statics.I(next, "build_cost");
 				int duration = Statics.I(next, "build_duration");
-				bool paid = withJewels
-					? State.Charge(u, Statics.Jewels, Statics.Discounted(Statics.ResourceToJewels(currency, cost) + Statics.SecondsToJewels(duration)))
-					: State.Charge(u, currency, cost);
-				if (!paid)
+				if (!Pay(u, withJewels, currency, cost, duration))
 				{
 					error = 0;
 				}
@@ -214,7 +206,7 @@ namespace Server
 			BsonDocument reply = new BsonDocument();
 			if (building != null && building.Status != 0)
 			{
-				BsonDocument paidFor = building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+				BsonDocument paidFor = State.BuildTarget(building);
 				State.Add(u, Statics.I(paidFor, "build_cost_currency_ref"), Statics.I(paidFor, "build_cost") / 2);
 				reply["building"] = State.BuildingDao(building);
 				if (building.Status == 1)
@@ -260,9 +252,12 @@ namespace Server
 			}
 		}
 
-		static int ForcePrice(Building building)
+		/// <summary>
+		/// Jewels to end now an activity due at that time (a building's or a unit upgrade's).
+		/// </summary>
+		static int ForcePrice(long end)
 		{
-			return Statics.Discounted(Statics.SecondsToJewels(State.Remaining(building.End)));
+			return Statics.Discounted(Statics.SecondsToJewels(State.Remaining(end)));
 		}
 
 		/// <summary>
@@ -282,7 +277,7 @@ namespace Server
 			{
 				error = 1;
 			}
-			else if (!State.Charge(u, Statics.Jewels, ForcePrice(building)))
+			else if (!State.Charge(u, Statics.Jewels, ForcePrice(building.End)))
 			{
 				error = 0;
 			}

@@ -274,7 +274,8 @@ namespace Server
 		}
 
 		/// <summary>
-		/// A new player gets the start island, units, unit upgrades, resources and world map of data/world.json.
+		/// A new player gets the start island, units and resources of data/world.json; the login that follows gives
+		/// the rest (<see cref="SetUpPlayer"/>).
 		/// </summary>
 		public static User CreateUser(string name, string language)
 		{
@@ -301,7 +302,6 @@ namespace Server
 				}
 			}
 			Users.Add(user.Id, user);
-			SetUpPlayer(user);
 			return user;
 		}
 
@@ -360,6 +360,38 @@ namespace Server
 				}
 			}
 			return null;
+		}
+
+		/// <summary>
+		/// The last user bound to that device; none for an empty id.
+		/// </summary>
+		public static User FindByDevice(string deviceId)
+		{
+			User found = null;
+			foreach (User user in Users.Values)
+			{
+				if (deviceId.Length > 0 && user.DeviceId == deviceId)
+				{
+					found = user;
+				}
+			}
+			return found;
+		}
+
+		/// <summary>
+		/// The last user bound to that portal token; none for an empty token.
+		/// </summary>
+		public static User FindByToken(string token)
+		{
+			User found = null;
+			foreach (User user in Users.Values)
+			{
+				if (token.Length > 0 && user.PortalToken == token)
+				{
+					found = user;
+				}
+			}
+			return found;
 		}
 
 		public static User FindUser(int id)
@@ -579,6 +611,14 @@ namespace Server
 		}
 
 		/// <summary>
+		/// The template a construction or upgrade leads to: the next level's while upgrading, else the building's own.
+		/// </summary>
+		public static BsonDocument BuildTarget(Building building)
+		{
+			return building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+		}
+
+		/// <summary>
 		/// Builders in use: buildings under construction or upgrade that took a builder (duration over 1 s).
 		/// </summary>
 		public static int BusyBuilders(User user)
@@ -586,7 +626,7 @@ namespace Server
 			int busy = 0;
 			foreach (Building building in user.Buildings)
 			{
-				BsonDocument template = building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+				BsonDocument template = BuildTarget(building);
 				if (building.Status != 0 && template != null && Statics.I(template, "build_duration") > 1)
 				{
 					busy++;
@@ -602,7 +642,7 @@ namespace Server
 		public static int FinishBuilding(User user, Building building)
 		{
 			Accrue(building);
-			BsonDocument template = building.Status == 2 ? Statics.NextBuilding(building.Template) : building.Template;
+			BsonDocument template = BuildTarget(building);
 			building.TemplateId = Statics.I(template, "id");
 			building.Status = 0;
 			building.End = 0;
@@ -783,12 +823,7 @@ namespace Server
 			snapshot.Id = NewId();
 			snapshot.UserId = user.Id;
 			snapshot.GorillaRef = user.GorillaRef;
-			snapshot.Buildings = new BsonArray();
-			foreach (Building building in user.Buildings)
-			{
-				Accrue(building);
-				snapshot.Buildings.Add(BuildingDao(building));
-			}
+			snapshot.Buildings = BuildingDaos(user);
 			Snapshots.Add(snapshot.Id, snapshot);
 			return snapshot;
 		}
@@ -828,6 +863,20 @@ namespace Server
 				{ "status", building.Status }, { "upgradeTimer", building.Status != 0 ? Remaining(building.End) : 0 },
 				{ "bonus", false }
 			};
+		}
+
+		/// <summary>
+		/// Every building of the user as it is now (generator contents accrued).
+		/// </summary>
+		public static BsonArray BuildingDaos(User user)
+		{
+			BsonArray buildings = new BsonArray();
+			foreach (Building building in user.Buildings)
+			{
+				Accrue(building);
+				buildings.Add(BuildingDao(building));
+			}
+			return buildings;
 		}
 
 		/// <summary>
