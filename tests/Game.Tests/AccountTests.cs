@@ -1,6 +1,5 @@
 using System.Linq;
 using System.Net.Sockets;
-using System.Reflection;
 using MongoDB.Bson;
 using UnityEngine;
 using Xunit;
@@ -91,7 +90,8 @@ public class AccountTests
 
 			// The confirm screens ask from the threshold up: at 1, finishing a construction now asks.
 			UserState player = GameState.PlayerState;
-			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			BuildingState mine = run.PlaceFromShop(GoldMineType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
 			ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 			run.Click(context.ButtonForceFinish);
 			ForceConfirmScreen confirm = Window<ForceConfirmScreen>();
@@ -107,7 +107,7 @@ public class AccountTests
 			options.jewelConfirmSlider.Value = 1f;
 			options.closeBtn.SimulateClick();
 			int jewels = player.Jewels;
-			run.Tap(CellCentre(mine, FreeCellX, FreeCellZ));
+			run.Tap(GameRun.CellCentre(FreeCellX, FreeCellZ, mine.Template.Size));
 			run.Click(context.ButtonForceFinish);
 			Assert.Null(Window<ForceConfirmScreen>(false));
 			Assert.True(run.StepUntil(() => mine.Status == 0));
@@ -141,7 +141,7 @@ public class AccountTests
 			Assert.False(portal.RegisterTab.activeSelf);
 			portal.LoginNameField.Text = "Blackbeard";
 			portal.LoginButton.SimulateClick();
-			Assert.True(Told(LocalizationDB.GetStringForID(346)));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(346)));
 			portal.LoginPassField.Text = "secret";
 			portal.LoginButton.SimulateClick();
 			Assert.True(run.StepUntil(() => ScreenMuter.ActiveInstance == null));
@@ -233,7 +233,8 @@ public class AccountTests
 			Assert.False(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
 
 			// A palisade is finished at once: the server pushes the achievement's progress.
-			PlaceFromShop(run, PalisadeType, FreeCellX, FreeCellZ);
+			BuildingState palisade = run.PlaceFromShop(PalisadeType, FreeCellX, FreeCellZ);
+			Assert.True(run.StepUntil(() => palisade.InstanceID > 0));
 			Assert.True(run.StepUntil(() => builder.StageStates[0] == Achievements.UNLOCKEDLOOT));
 			Assert.True(IngameUi.ActiveInstance.AchievementsActive.activeSelf);
 
@@ -267,7 +268,7 @@ public class AccountTests
 
 			// The store answers unpaid: nothing is booked and the player is told.
 			run.Click(biggest.buyBtn);
-			Assert.True(Told(LocalizationDB.GetStringForID(359)));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(359)));
 			Assert.Null(ScreenMuter.ActiveInstance);
 			Assert.False(PlayerPrefs.HasKey("MB_PendingPayment"));
 			Assert.Equal(jewels, player.Jewels);
@@ -386,52 +387,6 @@ public class AccountTests
 	//----------------------------------------------------------------------------------------
 	// Helpers
 	//----------------------------------------------------------------------------------------
-
-	/// <summary>
-	/// Opens the shop, buys the type's card, places the building with a press and release over the
-	/// cell and confirms it in the context menu.
-	/// </summary>
-	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
-	{
-		run.Click(IngameUi.ActiveInstance.shopBtn);
-		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
-		ShopCard card = null;
-		foreach (tk2dUIItem tab in new[] { shop.tab1Btn, shop.tab2Btn, shop.tab3Btn })
-		{
-			run.Click(tab);
-			card = EngineHost.FindObjectsOfType<ShopCard>().FirstOrDefault(c => CardTemplate(c).TypeID == typeID);
-			if (card != null)
-			{
-				break;
-			}
-		}
-		run.Click(card.buyBtn);
-		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
-		run.Tap(CellCentre(placed, cellX, cellZ));
-		run.Click(PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
-		Assert.True(run.StepUntil(() => placed.InstanceID > 0));
-		return placed;
-	}
-
-	/// <summary>The ground point at the centre of the building's footprint whose lower-left cell is given.</summary>
-	private static Vector3 CellCentre(BuildingState building, int cellX, int cellZ)
-	{
-		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
-		return new Vector3(first + cellX + building.Template.Size * 0.5f, 0f, first + cellZ + building.Template.Size * 0.5f);
-	}
-
-	private static BuildingTemplate CardTemplate(ShopCard card)
-	{
-		return (BuildingTemplate)typeof(ShopCard).GetField("template", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(card);
-	}
-
-
-
-	/// <summary>Whether an onscreen message shows the text.</summary>
-	private static bool Told(string message)
-	{
-		return EngineHost.FindObjectsOfType<OnscreenMessage>().Any(m => m.texMesh.text == message);
-	}
 
 	/// <summary>The portal window, opened from the options' account button.</summary>
 	private static MobilePortalScreen OpenPortal()

@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
+using System.Reflection;
 using System.Threading;
 using UnityEngine;
 
@@ -139,6 +140,53 @@ public sealed class GameRun : IDisposable
 		{
 			Click(news.CloseButton);
 		}
+	}
+
+	/// <summary>
+	/// Opens the shop, buys the type's card from the first tab that shows it, places the building
+	/// with a tap over the cell (its lower-left cell given) and confirms it in the context menu.
+	/// </summary>
+	public BuildingState PlaceFromShop(int typeID, int cellX, int cellZ)
+	{
+		Click(IngameUi.ActiveInstance.shopBtn);
+		ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
+		ShopCard card = null;
+		foreach (tk2dUIItem tab in new[] { shop.tab1Btn, shop.tab2Btn, shop.tab3Btn })
+		{
+			Click(tab);
+			card = EngineHost.FindObjectsOfType<ShopCard>().FirstOrDefault(c => Private<BuildingTemplate>(c, "template").TypeID == typeID);
+			if (card != null)
+			{
+				break;
+			}
+		}
+		Click(card.buyBtn);
+		BuildingState placed = BuildModeUI.ActiveInstance.Selection;
+		Xunit.Assert.NotNull(placed);
+		Xunit.Assert.Equal(-1, placed.InstanceID);
+		Tap(CellCentre(cellX, cellZ, placed.Template.Size));
+		Click(PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
+		Step(2);
+		return placed;
+	}
+
+	/// <summary>The ground point at the centre of a footprint whose lower-left cell is given.</summary>
+	public static Vector3 CellCentre(int cellX, int cellZ, int size)
+	{
+		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
+		return new Vector3(first + cellX + size * 0.5f, 0f, first + cellZ + size * 0.5f);
+	}
+
+	/// <summary>A private field's value: what a card or screen shows without a label for it.</summary>
+	public static T Private<T>(object owner, string field)
+	{
+		return (T)owner.GetType().GetField(field, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(owner);
+	}
+
+	/// <summary>Whether an on-screen message shows the text.</summary>
+	public static bool Shown(string text)
+	{
+		return EngineHost.FindObjectsOfType<OnscreenMessage>().Any(message => message.texMesh.text == text);
 	}
 
 	public void Dispose()

@@ -53,7 +53,7 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => details.inviteButton.gameObject.activeSelf && details.AllianceTextMesh.text == "-"));
 
 			details.inviteButton.SimulateClick();
-			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(166))));
+			Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(166))));
 			using (OtherPlayer jake = new OtherPlayer("Jake1"))
 			{
 				jake.Call("ServerCmdClanInviteAccept", new BsonDocument("clanId", PlayerAlliance.AllianceID));
@@ -101,7 +101,7 @@ public class SocialTests
 		{
 			int gold = GameState.PlayerState.Gold;
 			AllianceScreen cave = CreateAlliance(run, "sea dogs", false, false);
-			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(121))));
+			Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(121))));
 			cave.OnCloseBtnClicked();
 			cave = CreateAlliance(run, "Iron Gulls", false);
 			Assert.Equal(gold - GameConfiguration.AllianceFoundGold, GameState.PlayerState.Gold);
@@ -135,7 +135,7 @@ public class SocialTests
 			Assert.False(cave.DegradeMemberBtn.gameObject.activeSelf);
 			cave.btnKickMember.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 1 && Cards<AllianceMemberCard>(cave).Length == 1));
-			Assert.True(Shown(LocalizationDB.GetStringForID(174).Replace("[NAME]", "Jake2")));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(174).Replace("[NAME]", "Jake2")));
 			// The window has taken in the reply before the user goes on.
 			Assert.True(run.StepUntil(() => PlayerAlliance.LastAction == PlayerAlliance.ActionType.None));
 
@@ -145,7 +145,7 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => cave.minSkullsTextMesh.text == "100"));
 			cave.minSkullsUpControl.Release();
 			cave.btnChangeStatus.SimulateClick();
-			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(126))));
+			Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(126))));
 			Assert.Equal(1, PlayerAlliance.Status);
 			Assert.Equal(100, PlayerAlliance.MinSkullsToEnter);
 
@@ -171,7 +171,7 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => Cards<AllianceCard>(cave).Length == 1));
 			AllianceRealDetailScreen details = Details(run, Cards<AllianceCard>(cave)[0]);
 			details.joinButton.SimulateClick();
-			Assert.True(Shown(LocalizationDB.GetStringForID(144)));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(144)));
 			details.closeBtn.SimulateClick();
 
 			// No skulls asked any more, joining on request, but the cave is still at level 1.
@@ -181,16 +181,16 @@ public class SocialTests
 			caveState.Template = TemplateDB.GetBuildingTemplateByType(level2.TypeID, 1);
 			details = Details(run, Cards<AllianceCard>(cave)[0]);
 			details.joinButton.SimulateClick();
-			Assert.True(Shown(LocalizationDB.GetStringForID(130)));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(130)));
 
 			// At level 2 the request goes to the leader; once he grants it, the player is in.
 			caveState.Template = level2;
 			details.joinButton.SimulateClick();
-			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(191))));
+			Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(191))));
 			Assert.Equal(0, PlayerAlliance.AllianceID);
 			morgan.Call("ServerCmdClanRequestAccept", new BsonDocument { { "userId", GameState.PlayerState.UserID }, { "userPid", 0 }, { "userServerRef", 1 } });
 			Assert.True(run.StepUntil(() => PlayerAlliance.AllianceID == 1));
-			Assert.True(Shown(LocalizationDB.GetStringForID(187).Replace("[NAME]", "Sea Dogs")));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(187).Replace("[NAME]", "Sea Dogs")));
 			Assert.True(run.StepUntil(() => cave.allianceNameDisplay.gameObject.activeSelf && cave.allianceNameDisplay.text == "Sea Dogs"));
 			Assert.Equal(3, PlayerAlliance.Members.Count);
 			Assert.Empty(EngineHost.Errors);
@@ -210,7 +210,7 @@ public class SocialTests
 			MessageDetailScreen message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_INVITE, () => Invite(morgan));
 			Assert.Equal("Sea Dogs", message.NameTextMesh.text);
 			message.denyButton.SimulateClick();
-			Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(193))));
+			Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(193))));
 			Assert.Equal(0, PlayerAlliance.AllianceID);
 
 			// Jake2 asks to join the player's alliance; the player lets him in.
@@ -219,7 +219,7 @@ public class SocialTests
 			Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake2"));
 			message.acceptButton.SimulateClick();
 			Assert.True(run.StepUntil(() => PlayerAlliance.Members.Count == 2));
-			Assert.True(Shown(LocalizationDB.GetStringForID(166)));
+			Assert.True(GameRun.Shown(LocalizationDB.GetStringForID(166)));
 			Assert.Contains(PlayerAlliance.Members, member => member.member.name == "Jake2");
 
 			// Jake3 asks too; the player turns him down and he is told so.
@@ -228,7 +228,7 @@ public class SocialTests
 				message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST, () => Join(other));
 				Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake3"));
 				message.denyButton.SimulateClick();
-				Assert.True(run.StepUntil(() => Shown(LocalizationDB.GetStringForID(180))));
+				Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(180))));
 				Assert.True(other.Heard("ClientCmdMessage", push => push.Contains("inbox") && push["inbox"][0]["type"] == UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST_DENY));
 				Assert.Equal(2, PlayerAlliance.Members.Count);
 			}
@@ -385,17 +385,8 @@ public class SocialTests
 	static AllianceScreen OpenCave(GameRun run)
 	{
 		// The news the login shows are closed first.
-		NewsScreen news = UnityEngine.Object.FindObjectOfType<NewsScreen>();
-		if (news != null)
-		{
-			news.CloseButton.SimulateClick();
-			run.Step();
-		}
-		Vector3 screen = Camera.main.WorldToScreenPoint(GameState.PlayerState.AllianceCaveState.BuildingObject.transform.position);
-		Input.mousePosition = new Vector3(screen.x, screen.y, 0f);
-		Input.PressButton("Left Click");
-		run.Step();
-		Input.ReleaseButton("Left Click");
+		run.CloseNews();
+		run.Tap(GameState.PlayerState.AllianceCaveState.BuildingObject.transform.position);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(run.StepUntil(() => context.ButtonAlliance != null && context.ButtonAlliance.gameObject.activeInHierarchy));
 		context.ButtonAlliance.SimulateClick();
@@ -432,14 +423,6 @@ public class SocialTests
 	static void Click(Component window, string name)
 	{
 		window.gameObject.GetComponentsInChildren<tk2dUIItem>().First(item => item.name == name).SimulateClick();
-	}
-
-	/// <summary>
-	/// Whether an on-screen message shows the text.
-	/// </summary>
-	static bool Shown(string text)
-	{
-		return OnscreenMessages.ActiveInstance.gameObject.GetComponentsInChildren<OnscreenMessage>().Any(message => message.texMesh.text == text);
 	}
 
 	/// <summary>

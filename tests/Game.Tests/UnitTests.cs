@@ -183,7 +183,7 @@ public class UnitTests
 			Assert.Equal(0, grunts.Status);
 			Assert.Equal(jewels - cost, player.Jewels);
 			string done = LocalizationDB.GetStringForID(101).Replace("[AGENT]", next.Name).Replace("[LEVEL]", next.Level.ToString());
-			Assert.Contains(EngineHost.FindObjectsOfType<OnscreenMessage>(), message => message.texMesh.text == done);
+			Assert.True(GameRun.Shown(done));
 			Assert.Equal(1, Sent(run, "UnitUpgradeForce"));
 			Assert.Equal(1, Sent(run, "UnitUpgradeDone"));
 
@@ -255,7 +255,7 @@ public class UnitTests
 			Assert.Equal(queue.Capacity, queue.AgentStates.Count);
 			Assert.Equal(chicken, player.Chicken);
 			string refusal = LocalizationDB.GetStringForID(213).Replace("[X]", player.GetAgentUpgrade(GruntTypeID).Template.Name);
-			Assert.Contains(EngineHost.FindObjectsOfType<OnscreenMessage>(), message => message.texMesh.text == refusal);
+			Assert.True(GameRun.Shown(refusal));
 
 			// All of them board at once; two more fill the ship and the third has no room: only
 			// the two that fit are finished now, and the third waits in the queue.
@@ -287,7 +287,8 @@ public class UnitTests
 		using (GameRun run = new GameRun())
 		{
 			UserState player = GameState.PlayerState;
-			BuildingState foundry = PlaceFromShop(run, FoundryType, 2, 30);
+			run.CloseNews();
+			BuildingState foundry = run.PlaceFromShop(FoundryType, 2, 30);
 			Assert.True(run.StepUntil(() => foundry.InstanceID > 0 && foundry.Status == 1));
 			run.Click(Select(run, foundry).ButtonForceFinish);
 			foreach (ForceConfirmScreen confirm in EngineHost.FindObjectsOfType<ForceConfirmScreen>())
@@ -358,25 +359,6 @@ public class UnitTests
 	}
 
 	/// <summary>
-	/// Opens the shop, buys the type's card, places the building with a tap over the cell (its
-	/// lower-left cell given) and confirms it in the context menu.
-	/// </summary>
-	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
-	{
-		run.CloseNews();
-		run.Click(IngameUi.ActiveInstance.shopBtn);
-		run.Click(IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>().tab3Btn);
-		run.Click(EngineHost.FindObjectsOfType<ShopCard>().First(card => Private<BuildingTemplate>(card, "template").TypeID == typeID).buyBtn);
-		BuildingState raised = BuildModeUI.ActiveInstance.Selection;
-		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
-		float half = raised.Template.Size * 0.5f;
-		run.Tap(new Vector3(first + cellX + half, 0f, first + cellZ + half));
-		run.Click(PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().ButtonBuildConfirm);
-		run.Step(2);
-		return raised;
-	}
-
-	/// <summary>
 	/// Finishes the training now with the hire screen's instant button, confirming the price when
 	/// the confirmation asks for it.
 	/// </summary>
@@ -400,17 +382,11 @@ public class UnitTests
 
 	private static AgentUpgradeCard UpgradeCard(UpgradeAgentsScreen screen, int typeID)
 	{
-		return screen.scrollableArea.contentContainer.GetComponentsInChildren<AgentUpgradeCard>().First(card => Private<AgentTemplate>(card, "nextLevelTemplate").TypeID == typeID);
+		return screen.scrollableArea.contentContainer.GetComponentsInChildren<AgentUpgradeCard>().First(card => GameRun.Private<AgentTemplate>(card, "nextLevelTemplate").TypeID == typeID);
 	}
 
 	private static AgentCard Card(HireScreen hire, int typeID)
 	{
-		return hire.Cards.Select(card => card.GetComponent<AgentCard>()).First(card => Private<AgentTemplate>(card, "template").TypeID == typeID);
-	}
-
-	/// <summary>A private field's value: the template a card shows without a label for it.</summary>
-	private static T Private<T>(object owner, string field)
-	{
-		return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
+		return hire.Cards.Select(card => card.GetComponent<AgentCard>()).First(card => GameRun.Private<AgentTemplate>(card, "template").TypeID == typeID);
 	}
 }

@@ -33,7 +33,7 @@ public class VillageTests
 			int busy = player.BusyBuilderCount;
 			int count = player.BuildingStates.Count;
 
-			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			BuildingState mine = run.PlaceFromShop(GoldMineType, FreeCellX, FreeCellZ);
 			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
 			Assert.Contains(run.ServerLog, line => line.Contains("<- ServerCmdBuildingBuy"));
 			Assert.Equal(count + 1, player.BuildingStates.Count);
@@ -48,7 +48,7 @@ public class VillageTests
 			Assert.True(run.StepUntil(() => mine.Status == 0 && player.ExperiencePoints > xp, 20));
 			string done = LocalizationDB.GetStringForID(100).Replace("[BUILDING]", mine.Template.Name)
 				.Replace("[LEVEL]", mine.Template.Level.ToString()).Replace("[XP]", (player.ExperiencePoints - xp).ToString());
-			Assert.Contains(EngineHost.FindObjectsOfType<OnscreenMessage>(), m => m.texMesh.text == done);
+			Assert.True(GameRun.Shown(done));
 			Assert.Equal(busy, player.BusyBuilderCount);
 			Assert.Null(BuildingActivityTimer.GetBuildingConstructionTimer(mine));
 			Assert.Empty(EngineHost.Errors);
@@ -94,7 +94,7 @@ public class VillageTests
 			Input.mousePosition = Camera.main.WorldToScreenPoint(OnBuilding(tower));
 			Input.PressButton(LeftClick);
 			run.Step(2);
-			Input.mousePosition = Camera.main.WorldToScreenPoint(CellCentre(FreeCellX, FreeCellZ, tower.Template.Size) + OffCentre);
+			Input.mousePosition = Camera.main.WorldToScreenPoint(GameRun.CellCentre(FreeCellX, FreeCellZ, tower.Template.Size) + OffCentre);
 			run.Step(2);
 			Input.ReleaseButton(LeftClick);
 			run.Step();
@@ -155,7 +155,7 @@ public class VillageTests
 			BuildingState mine = Building(GoldMineType);
 			BuildingTemplate mineNext = TemplateDB.GetNextLevelBuildingTemplate(mine.Template);
 			run.Click(OpenUpgrade(run, mine).regularBtn);
-			BuildingState built = PlaceFromShop(run, ChickenRoasterType, FreeCellX, FreeCellZ);
+			BuildingState built = run.PlaceFromShop(ChickenRoasterType, FreeCellX, FreeCellZ);
 			Assert.True(run.StepUntil(() => BuildingActivityTimer.GetBuildingConstructionTimer(mine) != null
 				&& BuildingActivityTimer.GetBuildingConstructionTimer(built) != null));
 			Assert.Equal(player.BuilderCapacity, player.BusyBuilderCount);
@@ -198,7 +198,7 @@ public class VillageTests
 			UserState player = GameState.PlayerState;
 			int count = player.BuildingStates.Count;
 			int busy = player.BusyBuilderCount;
-			BuildingState mine = PlaceFromShop(run, GoldMineType, FreeCellX, FreeCellZ);
+			BuildingState mine = run.PlaceFromShop(GoldMineType, FreeCellX, FreeCellZ);
 			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
 			int chicken = player.Chicken;
 
@@ -342,7 +342,7 @@ public class VillageTests
 			run.Click(lack.confirmButton);
 			ShopUi shop = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>();
 			Assert.True(shop.gameObject.activeSelf);
-			Assert.Equal(4, Private<int>(shop, "shopTabId"));
+			Assert.Equal(4, GameRun.Private<int>(shop, "shopTabId"));
 			Assert.DoesNotContain(run.ServerLog, line => line.Contains("<- ServerCmdBuildingUpgrade"));
 			Assert.Equal(jewels - price, player.Jewels);
 			Assert.Empty(EngineHost.Errors);
@@ -371,31 +371,11 @@ public class VillageTests
 	// Helpers
 	//----------------------------------------------------------------------------------------
 
-	/// <summary>
-	/// Opens the shop, buys the type's card, places the building with a press and release over the
-	/// cell and confirms it in the context menu.
-	/// </summary>
-	private static BuildingState PlaceFromShop(GameRun run, int typeID, int cellX, int cellZ)
-	{
-		run.Click(IngameUi.ActiveInstance.shopBtn);
-		run.Click(Card(typeID).buyBtn);
-		BuildingState raised = BuildModeUI.ActiveInstance.Selection;
-		Assert.NotNull(raised);
-		Assert.Equal(-1, raised.InstanceID);
-		run.Tap(CellCentre(cellX, cellZ, raised.Template.Size));
-		run.Click(Context().ButtonBuildConfirm);
-		run.Step(2);
-		return raised;
-	}
-
 	/// <summary>The start, and the news shown at login closed.</summary>
 	private static GameRun Start()
 	{
 		GameRun run = new GameRun();
-		foreach (NewsScreen news in EngineHost.FindObjectsOfType<NewsScreen>())
-		{
-			run.Click(news.CloseButton);
-		}
+		run.CloseNews();
 		Assert.Equal(0, WindowManager.numOpenWindows);
 		Assert.True(BuildModeUI.ActiveInstance.enabled);
 		return run;
@@ -434,12 +414,6 @@ public class VillageTests
 		return Window<UpgradeBuildingScreen>();
 	}
 
-	/// <summary>A private field's value: what a screen shows without a label for it.</summary>
-	private static T Private<T>(object owner, string field)
-	{
-		return (T)owner.GetType().GetField(field, System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(owner);
-	}
-
 	private static ContextBuildings Context()
 	{
 		return PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
@@ -452,13 +426,6 @@ public class VillageTests
 	private static Vector3 OnBuilding(BuildingState building)
 	{
 		return building.BuildingObject.transform.position + OffCentre;
-	}
-
-	/// <summary>The ground point at the centre of a footprint whose lower-left cell is given.</summary>
-	private static Vector3 CellCentre(int cellX, int cellZ, int size)
-	{
-		float first = Grid.ActiveInstance.transform.position.x - Grid.ActiveInstance.CellCountX * 0.5f;
-		return new Vector3(first + cellX + size * 0.5f, 0f, first + cellZ + size * 0.5f);
 	}
 
 
