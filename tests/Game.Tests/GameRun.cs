@@ -189,8 +189,14 @@ public sealed class GameRun : IDisposable
 		return EngineHost.FindObjectsOfType<OnscreenMessage>().Any(message => message.texMesh.text == text);
 	}
 
+	/// <summary>
+	/// Quits as the program does (its OnApplicationQuit closes the connection), so no reply of this
+	/// run is left on the socket for the next run's loader to handle.
+	/// </summary>
 	public void Dispose()
 	{
+		Application.Quit();
+		Step();
 		StopServer();
 	}
 
