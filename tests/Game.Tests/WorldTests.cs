@@ -109,19 +109,15 @@ public class WorldTests
 	{
 		using (GameRun run = new GameRun())
 		{
-			// Alone, every other player holds an island of the map already: nothing changes.
-			int firstID = GameState.PlayerState.UserID;
 			int gold = GameState.PlayerState.Gold;
-			IslandWorldMap island = ChangeEnemy(run);
-			Assert.False(run.StepUntil(() => island.OwnerName != "Morgan Flint" || GameState.PlayerState.Gold != gold, 1));
-
-			// On a second device the first player holds no island of the map.
-			SwitchDevice(run, "second-device");
-			gold = GameState.PlayerState.Gold;
-			island = ChangeEnemy(run);
-			Assert.True(run.StepUntil(() => island.OwnerID == firstID));
+			OpenWorldMap(run);
+			IslandWorldMap island = WorldMap.ActiveInstance.Islands.Single(i => i.OwnerName == "Morgan Flint");
+			ChangeEnemy(run, island);
+			// Silas Grey is the one player of data/world.json who holds no island of the map.
+			Assert.Equal("Silas Grey", island.OwnerName);
 			Assert.Equal(gold - GameConfiguration.EnemyChangeGoldPerRing, GameState.PlayerState.Gold);
 			Assert.Equal(WorldMap.ActiveInstance.Islands.Length, WorldMap.ActiveInstance.Islands.Select(i => i.OwnerID).Distinct().Count());
+			Assert.Empty(EngineHost.Errors);
 		}
 	}
 
@@ -209,8 +205,14 @@ public class WorldTests
 		int firstID = GameState.PlayerState.UserID;
 		SwitchDevice(run, "second-device");
 		SecondName = GameState.PlayerState.Name;
-		IslandWorldMap island = ChangeEnemy(run);
-		Assert.True(run.StepUntil(() => island.OwnerID == firstID));
+		OpenWorldMap(run);
+		IslandWorldMap island = WorldMap.ActiveInstance.Islands.Single(i => i.OwnerName == "Morgan Flint");
+		// The first player is one of the two who hold no island of the map.
+		do
+		{
+			ChangeEnemy(run, island);
+		}
+		while (island.OwnerID != firstID);
 		Scout(run, island);
 		BattleManager battle = Fight(run, 3);
 		EngineHost.FindObjectsOfType<BattleResultScreen>().Single().exitBtn.SimulateClick();
@@ -232,17 +234,16 @@ public class WorldTests
 			&& GameState.ActiveMode == GameState.BUILDMODE, 30));
 	}
 
-	/// <summary>Opens the map, taps the ring-1 island of Morgan Flint and confirms a new enemy.</summary>
-	private static IslandWorldMap ChangeEnemy(GameRun run)
+	/// <summary>Taps the island on the open map, confirms a new enemy and waits for the new owner.</summary>
+	private static void ChangeEnemy(GameRun run, IslandWorldMap island)
 	{
-		OpenWorldMap(run);
-		IslandWorldMap island = WorldMap.ActiveInstance.Islands.Single(i => i.OwnerName == "Morgan Flint");
+		int owner = island.OwnerID;
 		run.Tap(island.transform.position, 3, 2);
 		ContextBuildings context = PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>();
 		Assert.True(context.ButtonChangeEnemy.gameObject.activeSelf);
 		context.ButtonChangeEnemy.SimulateClick();
 		EngineHost.FindObjectsOfType<ConfirmScreen>().Single().confirmButton.SimulateClick();
-		return island;
+		Assert.True(run.StepUntil(() => island.OwnerID != owner));
 	}
 
 	/// <summary>Opens the map, taps the first enemy island in reach and clicks scout.</summary>
