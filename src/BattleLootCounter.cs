@@ -18,7 +18,7 @@ public class BattleLootCounter : MonoBehaviour {
 
 	public int DisplayLootSkulls {
 		get { return displayLootSkulls; }
-		set { displayLootSkulls = value; }
+		set { skullsText.text = "+" + HumanReadable.StringOfInt (value); displayLootSkulls = value; }
 	}
 	public int DisplayLootGold {
 		get { return displayLootGold; }
@@ -76,8 +76,7 @@ public class BattleLootCounter : MonoBehaviour {
 		if (currentLootSkulls < lootSkulls) {
 			currentLootSkulls = lootSkulls;
 			// The tween writes to DisplayLootSkulls by its property name, so renaming the property
-			// breaks the animation without any error. That setter does not update skullsText, so
-			// the skull label stays empty.
+			// breaks the animation without any error. That setter also updates skullsText.
 			HOTween.To (this, 1.5f, "DisplayLootSkulls", lootSkulls);
 		}
 		int lootGold = BattleManager.ActiveInstance.BattleGold;

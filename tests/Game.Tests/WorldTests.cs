@@ -49,6 +49,9 @@ public class WorldTests
 			Assert.Equal(battle.BattleGold, battle.LootGold);
 			Assert.Equal(battle.BattleChicken, battle.LootChicken);
 			Assert.Equal(battle.StolenWorkers, battle.LootWorkers);
+			// The battle HUD counts up the skulls of the destruction goals met.
+			BattleLootCounter loot = BattleModeUI.ActiveInstance.LootCounter;
+			Assert.True(run.StepUntil(() => loot.DisplayLootSkulls > 0 && loot.skullsText.text == "+" + HumanReadable.StringOfInt(loot.DisplayLootSkulls)));
 			Assert.Equal(gold - GameConfiguration.AttackCostGoldPerRing + battle.LootGold, GameState.PlayerState.Gold);
 			Assert.Contains(run.ServerLog, line => line.Contains("ServerCmdIslandAttackSpawnUnit"));
 
