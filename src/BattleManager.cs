@@ -514,6 +514,7 @@ public class BattleManager : MonoBehaviour
 		if (shrineState == null)
 		{
 			Debug.LogWarning("There is no shrine!");
+			return;
 		}
 		
 		AgentTemplate template;
