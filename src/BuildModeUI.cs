@@ -1578,6 +1578,37 @@ public class BuildModeUI : MonoBehaviour
             Debug.Log("Server has denied the acquisition of building " + building.id +
                       ": Unexpected error code " + response.errorCode + ".");
         }
+
+        if (response.errorCode != -1)
+        {
+            DiscardPendingBuilding(building.position);
+        }
+    }
+
+    /// <summary>
+    /// Removes a denied pending building from the grid and frees the builder reserved for it.
+    /// </summary>
+    private static void DiscardPendingBuilding(int cellIndex)
+    {
+        BuildingState buildingState = activeInstance.pendingBuildingStates.Find(s => s.CellIndex == cellIndex);
+        if (buildingState == null)
+        {
+            return;
+        }
+
+        activeInstance.pendingBuildingStates.Remove(buildingState);
+        if (activeInstance.selection == buildingState)
+        {
+            activeInstance.Deselect();
+        }
+
+        if (buildingState.Template.BuildDuration > 1)
+        {
+            GameState.PlayerState.FreeBuilder(buildingState);
+        }
+
+        Grid.ActiveInstance.DestroyBuilding(buildingState);
+        Grid.ActiveInstance.UpdatePerimeter();
     }
 
     /// <summary>
@@ -1630,7 +1661,7 @@ public class BuildModeUI : MonoBehaviour
         else if (response.errorCode == 0)
         {
             // A denial resets the status set in UpgradeBuilding so the building is no longer shown
-            // as upgrading. The builder reserved there is not released on these branches.
+            // as upgrading. The builder reserved there is released after these branches.
             buildingState.Status = 0;
             Debug.Log("Server has denied the upgrade of building " + building.id +
                       " due to insufficient resources.");
@@ -1655,6 +1686,12 @@ public class BuildModeUI : MonoBehaviour
             }
             Debug.Log("Server has denied the upgrade of building " + building.id +
                       ": Unexpected error code " + response.errorCode + ".");
+        }
+
+        if (response.errorCode != -1 && buildingState != null
+            && TemplateDB.GetNextLevelBuildingTemplate(buildingState.Template).BuildDuration > 1)
+        {
+            GameState.PlayerState.FreeBuilder(buildingState);
         }
     }
 
@@ -2137,6 +2174,31 @@ public class BuildModeUI : MonoBehaviour
         {
             Debug.Log("Server has denied the acquisition of the agent with ID " + unitDAO.id +
                       ": Unexpected error code " + response.errorCode + ".");
+        }
+
+        if (response.errorCode != -1 && unitDAO.unitRef != SpecialIDsTable.ActiveInstance.WorkerTemplateID)
+        {
+            DiscardPendingAgent(unitDAO.unitRef);
+        }
+    }
+
+    /// <summary>
+    /// Removes a denied pending agent from the pending, queued and hire queue lists.
+    /// </summary>
+    private static void DiscardPendingAgent(int templateID)
+    {
+        AgentState agentState = activeInstance.pendingAgentStates.Find(s => s.Template.ID == templateID);
+        if (agentState == null)
+        {
+            return;
+        }
+
+        activeInstance.pendingAgentStates.Remove(agentState);
+        GameState.PlayerState.RemoveQueuedAgentState(agentState);
+        BuildingState buildingState = GameState.PlayerState.GetBuildingState(agentState.BuildingInstanceID);
+        if (buildingState != null && buildingState.HireQueue != null)
+        {
+            buildingState.HireQueue.RemoveItem(agentState);
         }
     }
 

@@ -47,6 +47,7 @@ namespace Server
 		/// <summary>
 		/// errorCode 0 building missing, 1 resources, 2 no room in the building's queue, 3 the building does not
 		/// train this unit. The unit queues behind the others of its building (createTimer = its own training time).
+		/// A denial names the unit asked for, with id -1 (the client matches its pending unit by that).
 		/// </summary>
 		static void UnitBuy(Session s, BsonDocument r, User u)
 		{
@@ -86,6 +87,10 @@ namespace Server
 					reply["errorCode"] = -1;
 					reply["unit"] = State.UnitDao(unit);
 				}
+			}
+			if (!reply.Contains("unit"))
+			{
+				reply["unit"] = State.UnitDao(new Unit { Id = -1, TemplateId = Int(r, "unitTypeId"), BuildingId = Int(r, "userBuildingId") });
 			}
 			reply.AddRange(Wallet(u));
 			s.Reply(r, "ClientCmdUnitBuyResp", reply);
