@@ -232,8 +232,9 @@ public class ChatScreen : MonoBehaviour
 		}
 		
 		// The server echo of your own last message only fills in the date on the card already
-		// shown, instead of adding a duplicate; matching is by name and text alone.
-		if ((lastPlayerMessageText == msg) && (name == GameState.PlayerState.Name)) {
+		// shown, instead of adding a duplicate; matching is by name and text, and only for server
+		// messages, which carry a timestamp of 0 or more.
+		if ((timestamp >= 0) && (lastPlayerMessageText == msg) && (name == GameState.PlayerState.Name)) {
 			if (lastPlayerMessage != null) {
 				lastPlayerMessage.dateTextMesh.text = dateString;
 				// Cleared so a later identical message still updates nothing twice; after that,

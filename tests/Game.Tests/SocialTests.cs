@@ -259,6 +259,10 @@ public class SocialTests
 			Assert.False(jakes.isOnline);
 			// The player's own line shows once, dated by the server's echo.
 			Assert.NotEqual(string.Empty, cards.First(card => card.messageTextMesh.text == "Ahoy").dateTextMesh.text);
+			// The same line sent again shows again, and its echo dates it.
+			chat.messageTextInput.Text = "Ahoy";
+			chat.sendButton.SimulateClick();
+			Assert.True(run.StepUntil(() => Cards<ChatMessage>(chat).Count(card => card.messageTextMesh.text == "Ahoy" && card.dateTextMesh.text != string.Empty) == 2));
 
 			// Jake3 joins too: the members-online list that follows marks Jake2's line online.
 			using (OtherPlayer other = new OtherPlayer("Jake3"))
