@@ -241,42 +241,40 @@ public class DistanceCamera : MonoBehaviour
 
 		if (Input.touchCount == 2)
 		{
-			if (Input.GetTouch (0).phase == TouchPhase.Began && Input.GetTouch (1).phase == TouchPhase.Began) {
-				if (releasedAfterZoom) {
-					releasedAfterZoom = false;
-					oldtouch1 = Input.GetTouch (0).position;
-					oldtouch2 = Input.GetTouch (1).position;
-					// Touch positions are divided by the screen size, so the pinch amount does not
-					// depend on resolution.
-					oldtouch1.x /= Screen.width;
-					oldtouch1.y /= Screen.height;
-					oldtouch2.x /= Screen.width;
-					oldtouch2.y /= Screen.height;
-				}
-				// A pinch cancels any glide.
-				glideVelocity = Vector3.zero;
-				Vector2 temptouch1 = Input.GetTouch (0).position;
-				Vector2 temptouch2 = Input.GetTouch (1).position;
-				temptouch1.x /= Screen.width;
-				temptouch1.y /= Screen.height;
-				temptouch2.x /= Screen.width;
-				temptouch2.y /= Screen.height;
-				Vector2 delta0 = temptouch1 - temptouch2;
-				Vector2 delta1 = oldtouch1 - oldtouch2;
-				oldtouch1 = temptouch1;
-				oldtouch2 = temptouch2;
-				// This is positive when the fingers spread, which lowers the distance and zooms
-				// in. Spreading by 0.01 of the screen moves the camera about 5 units closer.
-				float deltamag = delta0.magnitude - delta1.magnitude;
-				Debug.Log ("pinch delta = " +deltamag);
-				distance = distance - deltamag*500.2f;
-				// The pinch result is kept inside DistanceMin and DistanceMax.
-				if (distance < DistanceMin) {
-					distance = DistanceMin;
-				}
-				if (distance > DistanceMax) {
-					distance = DistanceMax;
-				}
+			if (releasedAfterZoom || Input.GetTouch (0).phase == TouchPhase.Began || Input.GetTouch (1).phase == TouchPhase.Began) {
+				releasedAfterZoom = false;
+				oldtouch1 = Input.GetTouch (0).position;
+				oldtouch2 = Input.GetTouch (1).position;
+				// Touch positions are divided by the screen size, so the pinch amount does not
+				// depend on resolution.
+				oldtouch1.x /= Screen.width;
+				oldtouch1.y /= Screen.height;
+				oldtouch2.x /= Screen.width;
+				oldtouch2.y /= Screen.height;
+			}
+			// A pinch cancels any glide.
+			glideVelocity = Vector3.zero;
+			Vector2 temptouch1 = Input.GetTouch (0).position;
+			Vector2 temptouch2 = Input.GetTouch (1).position;
+			temptouch1.x /= Screen.width;
+			temptouch1.y /= Screen.height;
+			temptouch2.x /= Screen.width;
+			temptouch2.y /= Screen.height;
+			Vector2 delta0 = temptouch1 - temptouch2;
+			Vector2 delta1 = oldtouch1 - oldtouch2;
+			oldtouch1 = temptouch1;
+			oldtouch2 = temptouch2;
+			// This is positive when the fingers spread, which lowers the distance and zooms
+			// in. Spreading by 0.01 of the screen moves the camera about 5 units closer.
+			float deltamag = delta0.magnitude - delta1.magnitude;
+			Debug.Log ("pinch delta = " +deltamag);
+			distance = distance - deltamag*500.2f;
+			// The pinch result is kept inside DistanceMin and DistanceMax.
+			if (distance < DistanceMin) {
+				distance = DistanceMin;
+			}
+			if (distance > DistanceMax) {
+				distance = DistanceMax;
 			}
 		}
 		// Panning is allowed again only once all fingers are lifted, so a pinch does not end in a
