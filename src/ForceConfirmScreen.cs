@@ -252,7 +252,7 @@ public class ForceConfirmScreen : MonoBehaviour
 	/// </summary>
 	private void OnConfirmBtnClicked() {
 		// Account for upgrade bonus
-		if (targetBuildingState != null && targetBuildingState.HasUpgradeBonus) {
+		if (timer != null && targetBuildingState != null && targetBuildingState.HasUpgradeBonus) {
 			int cost = Currencies.ConvertSecondsToJewels(timer.RemainingSeconds);
 			int newCost = Currencies.GetDiscountedJewels(Mathf.RoundToInt(cost / GameConfiguration.BonusBaumeisterTimefactor));
 			forceCost = newCost;
