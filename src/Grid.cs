@@ -241,9 +241,9 @@ public class Grid : MonoBehaviour
 		{
 			BuildingFactory.InitializeShip(usedShipState);
 			
-			// The wait check reads the stored ship, not the override, so it needs a stored ship
-			// whenever this branch is reached.
-			if (GameState.ActiveMode == 1 && shipState.WaitSeconds > 0)
+			// The wait check reads the stored ship, not the override, so it is skipped when no
+			// stored ship exists.
+			if (GameState.ActiveMode == 1 && shipState != null && shipState.WaitSeconds > 0)
 			{
 				BuildingTemplate template = usedShipState.Template;
 				
@@ -258,8 +258,9 @@ public class Grid : MonoBehaviour
 				}
 			}
 			
-			// Only the stored ship state keeps the scene object; the override is left without one.
-			if (usedShipState != shipState)
+			// Only the stored ship state keeps the scene object; the override is left without one
+			// when a stored ship exists.
+			if (usedShipState != shipState && shipState != null)
 			{
 				// Sanitize state before saving
 				shipState.BuildingObject = usedShipState.BuildingObject;
