@@ -323,8 +323,8 @@ public class HireScreen : MonoBehaviour
 			
 			GameObject agent = PrefabDB.ActiveInstance.GetAgentPrefab(template.TypeID, template.Level);
 			GameObject portPrefab = PrefabDB.ActiveInstance.GetAgentPortraitPrefab(template.TypeID, template.Level);
-			// A unit with no upgrade entry is shown locked even when its building is present.
-			if (currentBuilding && upgraded) {
+			// A unit is shown unlocked when its building is present, with or without an upgrade entry.
+			if (currentBuilding) {
 				unlockedTemplates.Add(template);
 				unlockedPrefabs.Add(agent);
 				unlockedPort.Add(portPrefab);
