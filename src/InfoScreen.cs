@@ -75,7 +75,7 @@ public class InfoScreen : MonoBehaviour
 
 		// Seven stats can pass the filter, needing up to fourteen slots, but only the first eight
 		// are read; x advances by two per shown stat.
-		string[] descriptionTexts = new string[10];
+		string[] descriptionTexts = new string[14];
 		int x = 0;
 		for(int i = 0; i < 7; i++ ){
 			float value = amounts[i];
