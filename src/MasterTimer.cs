@@ -59,26 +59,32 @@ public class MasterTimer : MonoBehaviour {
       // Realtime callbacks
       int elapsedRT = Mathf.FloorToInt(now - lastTickTimeRT);
       if (elapsedRT >= 1) {
-         for (int i = 0, count = callbacksRT.Count; i < count; i++) {
+         TickCallback[] snapshotRT = callbacksRT.ToArray();
+         for (int s = 0; s < snapshotRT.Length; s++) {
+            int i = callbacksRT.IndexOf(snapshotRT[s]);
+            if (i < 0) {
+               continue;
+            }
             secondsUntilNextTicksRT[i] -= elapsedRT;
             remaining = secondsUntilNextTicksRT[i];
             if (remaining > 0) {
                continue;
             }
             interval = intervalDurationsRT[i];
-            // Worked example: interval 5, remaining -7 after a long gap gives passed 12, nextTick
-            // 2, passed 10, so the callback gets two whole intervals and fires again in 2 seconds.
+            // Worked example: interval 5, remaining -7 after a long gap gives passed 12, remainder
+            // 2, passed 10, so the callback gets two whole intervals and fires again in 3 seconds.
             passed = interval - remaining;
             nextTick = passed % interval;
             passed -= nextTick;
+            nextTick = interval - nextTick;
             // A zero remainder means the overshoot landed exactly on an interval boundary, so the
             // full interval is scheduled instead of zero.
             if (nextTick <= 0) {
                nextTick = interval;
             }
             secondsUntilNextTicksRT[i] = nextTick;
-            // The count is cached before the loop, so a callback that registers or deregisters
-            // during the loop can shift indices or run past the list end.
+            // The list is copied before the loop, so a callback that registers or deregisters
+            // during the loop cannot shift indices or run past the list end.
             callbacksRT[i](passed);
          }
          // Resetting to now drops the fractional part of the elapsed time, so the clock can drift
@@ -86,9 +92,17 @@ public class MasterTimer : MonoBehaviour {
          lastTickTimeRT = now;
       }
       // Scaled callbacks
+      if (Time.timeScale <= 0f) {
+         lastTickTimeSC = now;
+      }
       int elapsedSC = Mathf.FloorToInt((now - lastTickTimeSC) * Time.timeScale);
       if (elapsedSC >= 1) {
-         for (int i = 0, count = callbacksSC.Count; i < count; i++) {
+         TickCallback[] snapshotSC = callbacksSC.ToArray();
+         for (int s = 0; s < snapshotSC.Length; s++) {
+            int i = callbacksSC.IndexOf(snapshotSC[s]);
+            if (i < 0) {
+               continue;
+            }
             secondsUntilNextTicksSC[i] -= elapsedSC;
             remaining = secondsUntilNextTicksSC[i];
             if (remaining > 0) {
@@ -98,6 +112,7 @@ public class MasterTimer : MonoBehaviour {
             passed = interval - remaining;
             nextTick = passed % interval;
             passed -= nextTick;
+            nextTick = interval - nextTick;
             if (nextTick <= 0) {
                nextTick = interval;
             }
