@@ -200,6 +200,7 @@ public class MessageDetailScreen : MonoBehaviour
 
         // The opponent state is cleared and filled from the fetched profile before the visit
         // request is sent. userDAO is set only after PlayerInfoCallback has run.
+        if (userDAO == null) return;
         UserState state = GameState.OpponentState;
         state.Clear();
 
@@ -207,6 +208,8 @@ public class MessageDetailScreen : MonoBehaviour
         state.Name = userDAO.name;
         state.ExperiencePoints = userDAO.xp;
         state.Skulls = userDAO.skulls;
+        state.PortalID = entry.AuthorPID;
+        state.ServerRef = entry.AuthorServerRef;
         
         // Passing -1 for both values clears any opponent snapshot before the island visit.
         GameState.SetOpponentSnapshotID(-1, -1);

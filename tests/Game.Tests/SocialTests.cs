@@ -226,6 +226,8 @@ public class SocialTests
 			using (OtherPlayer other = new OtherPlayer("Jake3"))
 			{
 				message = OpenMessage(run, chat, UnityBSONClient.MessageDAO.MSG_TYPE_CLAN_REQUEST, () => Join(other));
+				// A visit tapped before his profile has arrived does nothing.
+				run.Click(message.visitButton);
 				Assert.True(run.StepUntil(() => message.NameTextMesh.text == "Jake3"));
 				message.denyButton.SimulateClick();
 				Assert.True(run.StepUntil(() => GameRun.Shown(LocalizationDB.GetStringForID(180))));
