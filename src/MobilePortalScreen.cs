@@ -252,6 +252,12 @@ public class MobilePortalScreen : MonoBehaviour {
     }
 
     /// <summary>
+    /// Concrete host for the restart coroutine.
+    /// </summary>
+    private class RestarterBehaviour : MonoBehaviour {
+    }
+
+    /// <summary>
     /// Static so the callback and the restart coroutine do not depend on this screen, which may be
     /// destroyed by then.
     /// </summary>
@@ -261,8 +267,8 @@ public class MobilePortalScreen : MonoBehaviour {
         if (cmd.errorCode == -1) {
             if (cmd.loginRequired) {
                 // Restart game, perform login again.
-                GameObject restarter = new GameObject("Restarter", new System.Type[] { typeof(MonoBehaviour) });
-                restarter.GetComponent<MonoBehaviour>().StartCoroutine(RestartClient());
+                GameObject restarter = new GameObject("Restarter", new System.Type[] { typeof(RestarterBehaviour) });
+                restarter.GetComponent<RestarterBehaviour>().StartCoroutine(RestartClient());
             } else {
                 // When no restart is needed, the new name and portal ID are applied in place.
                 WindowManager.closeAllWindows();
@@ -287,8 +293,8 @@ public class MobilePortalScreen : MonoBehaviour {
             if (cmd.loginRequired) {
                 // Restart game, perform login again.
                 OnscreenMessages.ActiveInstance.Enqueue(LocalizationDB.GetStringForID(369).Replace("[USERNAME]", cmd.username), OnscreenMessages.ActiveInstance.greenColor);
-                GameObject restarter = new GameObject("Restarter", new System.Type[] { typeof(MonoBehaviour) });
-                restarter.GetComponent<MonoBehaviour>().StartCoroutine(RestartClient());
+                GameObject restarter = new GameObject("Restarter", new System.Type[] { typeof(RestarterBehaviour) });
+                restarter.GetComponent<RestarterBehaviour>().StartCoroutine(RestartClient());
             } else {
                 ScreenMuter.hide();
                 WindowManager.closeAllWindows();
