@@ -184,19 +184,25 @@ public static class NetworkConnection {
     /// writer and state, which the main thread reads later.
     /// </summary>
     private static void ConnectCallback(IAsyncResult result) {
+        TcpClient client = (TcpClient)result.AsyncState;
+        if (client != tcpClient) {
+            try { client.EndConnect(result); } catch (Exception) { }
+            return;
+        }
         try {
-            tcpClient.EndConnect(result);
+            client.EndConnect(result);
             
-            stream = tcpClient.GetStream();
+            stream = client.GetStream();
             writer = new BinaryWriter(stream);
             state = State.Connected;
 
-            Debug.Log("Connected to " + tcpClient.Client.RemoteEndPoint);
+            Debug.Log("Connected to " + client.Client.RemoteEndPoint);
         } catch (Exception e) {
-            string output = "Socket error while connecting to " + tcpClient.Client.RemoteEndPoint + ": " + e;
+            string output = "Socket error while connecting: " + e;
             Debug.LogWarning(output);
             DebugOutput.ActiveInstance.Enqueue(output);
-            state = State.Disconnected;
+            if (client == tcpClient)
+                state = State.Disconnected;
         }
     }
     
