@@ -16,6 +16,7 @@ public class OnscreenMessages : MonoBehaviour {
 	TweenParms fadeOutParms;
 	
     OnscreenMessage killMessage;
+    Queue<OnscreenMessage> fadingMessages = new Queue<OnscreenMessage>();
 	float totalCardHeight = -0.08f;
 
 	public Color defaultColor	= Color.white;
@@ -52,6 +53,7 @@ public class OnscreenMessages : MonoBehaviour {
 
 			totalCardHeight += killMessage.getHeight();
 
+            fadingMessages.Enqueue(killMessage);
             HOTween.To(killMessage, 1.0f, fadeOutParms);
         }
 	}
@@ -60,8 +62,9 @@ public class OnscreenMessages : MonoBehaviour {
 	/// Destroys the message that just faded out; called when the fade-out tween completes.
 	/// </summary>
 	private void killKillMessage() {
-		if(killMessage != null) {
-			Destroy(killMessage.gameObject);
+		OnscreenMessage faded = fadingMessages.Count > 0 ? fadingMessages.Dequeue() : null;
+		if(faded != null) {
+			Destroy(faded.gameObject);
 		}
 	}
 
