@@ -90,7 +90,7 @@ public class Perimeter : MonoBehaviour {
       Expand(mask, maskWidth, totalSize);
       Transpose(mask, maskT, maskWidth, maskHeight);
       Expand(maskT, maskHeight, totalSize);
-      Transpose(maskT, mask, maskWidth, maskHeight);
+      Transpose(maskT, mask, maskHeight, maskWidth);
       // Clear triangles to all-zero, so no lines are rendered in the next step (remember: before first assignment of mesh data, default is not zero, but undefined!)
       int[] triangles = perimeterMesh.triangles;
       for (int i = 0; i < triangles.Length; ++i) {
@@ -219,8 +219,8 @@ public class Perimeter : MonoBehaviour {
       // Take into account whether mask arrays are transposed or not, so that vertex index calculation and hence mesh generation is in the appropriate orientation
       if (transposed) {
          foreach (Edge e in allEdges) {
-            head = (e.HeadRow + e.Column * countX) * 4;
-            tail = (e.TailRow + e.Column * countX) * 4;
+            head = (e.HeadRow + e.Column * countZ) * 4;
+            tail = (e.TailRow + e.Column * countZ) * 4;
             tris[l  ] = head;
             tris[l+1] = head+2;
             tris[l+2] = tail+3;
