@@ -37,6 +37,9 @@ public class PlayerDetailScreen : MonoBehaviour {
 
   private LeaderboardEntry entry;
 
+  // Set while the player info reply is awaited
+  private bool needsCallbackDeregister;
+
   // Prevent other visits until the current one ended
   private static bool blockVisiting;
   
@@ -86,6 +89,15 @@ public class PlayerDetailScreen : MonoBehaviour {
 		backGround.OnClick  -= OnCloseBtnClicked;
 		visitButton.OnClick -= OnVisitBtnClicked;
 		inviteButton.OnClick -= onInviteBtnClicked;
+	}
+
+	/// <summary>
+	/// Removes the player info callback.
+	/// </summary>
+	void OnDestroy() {
+		if (needsCallbackDeregister) {
+			CommandProcessor.DeregisterCallback(typeof(UnityBSONClient.ClientCmdUserInfoResp), PlayerInfoCallback);
+		}
 	}
 
 	/// <summary>
@@ -140,6 +152,7 @@ public class PlayerDetailScreen : MonoBehaviour {
     // The local leaderboard data is shown right away; the server reply later overwrites level,
     // skulls and alliance with fresher values.
     CommandProcessor.RegisterCallback(typeof(UnityBSONClient.ClientCmdUserInfoResp), PlayerInfoCallback);
+    needsCallbackDeregister = true;
     CommandQueue.PushToServer(
       new UnityBSONClient.ServerCmdUserInfo(entry.data.id, entry.data.pid, entry.data.serverRef)
     );
@@ -154,6 +167,7 @@ public class PlayerDetailScreen : MonoBehaviour {
 	{
     // Deregisters first, so the callback handles only one reply even if several arrive.
     CommandProcessor.DeregisterCallback(typeof(UnityBSONClient.ClientCmdUserInfoResp), PlayerInfoCallback);
+    needsCallbackDeregister = false;
 
     // Is game object destroyed?
     if (!this.gameObject.activeSelf)
