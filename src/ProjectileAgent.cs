@@ -72,6 +72,7 @@ public class ProjectileAgent : MonoBehaviour
         }
         
         // The explosion runs in every mode; only a battle records it and despawns.
+        this.isLaunched = false;
         this.Explode();
 
         // Only in battle mode will missiles be despawned via messages... and in replay.
