@@ -325,6 +325,7 @@ public class ReplayManager : MonoBehaviour {
 		// Recorders and players are dropped, but the track and batch pools stay for reuse.
 		ReplayManager.allRecorders.Clear();
 		ReplayManager.allPlayers.Clear();
+		ReplayManager.activePlayers.Clear();
 
 		ReplayManager.entityCount = 0;
 
