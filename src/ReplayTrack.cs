@@ -44,7 +44,7 @@ class ReplayTrack {
 		int startEventIndex = firstEventIndex + 1;
 		int batchIndex = startEventIndex % ReplayManager.BatchSize;
 		int i = (startEventIndex - batchIndex) / ReplayManager.BatchSize;
-		ReplayEvent[] batch = eventBatches[i];
+		ReplayEvent[] batch = i < eventBatches.Count ? eventBatches[i] : null;
 
 		for (; startEventIndex < eventCount; startEventIndex++) {
 			if (batch[batchIndex].TicksToWait > 0 || batch[batchIndex].EventType == ReplayEventTypes.TimingGap) {
@@ -56,7 +56,7 @@ class ReplayTrack {
 				batchIndex = 0;
 				i++;
 
-				batch = eventBatches[i];
+				batch = i < eventBatches.Count ? eventBatches[i] : null;
 			}
 		}
 
@@ -102,7 +102,7 @@ class ReplayTrack {
 		for (int i = (scanFromEventIndex - batchIndex) / ReplayManager.BatchSize; i < eventBatches.Count; i++) {
 			ReplayEvent[] batch = eventBatches[i];
 			for (; batchIndex < ReplayManager.BatchSize; batchIndex++) {
-				if (batch[batchIndex].EventType != eventType) {
+				if (scanFromEventIndex < eventCount && batch[batchIndex].EventType != eventType) {
 					return scanFromEventIndex;
 				}
 
