@@ -399,7 +399,7 @@ public class ShopUi : MonoBehaviour
         {
             // The level 1 template decides the type's tab and its unlock rule.
             BuildingTemplate template = TemplateDB.GetBuildingTemplateByType(buildingType.TypeID, 1);
-            GameObject buildingPrefab = PrefabDB.ActiveInstance.GetBuildingPrefab(template.TypeID, template.Level);
+            GameObject buildingPrefab = template != null ? PrefabDB.ActiveInstance.GetBuildingPrefab(template.TypeID, template.Level) : null;
             
             if(template != null && template.ShopID == shoptabUi && buildingPrefab != null)
             {
@@ -443,7 +443,7 @@ public class ShopUi : MonoBehaviour
         foreach (BuildingTypeData buildingType in PrefabDB.ActiveInstance.BuildingTypes)
         {
             BuildingTemplate template = TemplateDB.GetBuildingTemplateByType(buildingType.TypeID, 1);
-            GameObject buildingPrefab = PrefabDB.ActiveInstance.GetBuildingPrefab(template.TypeID, template.Level);
+            GameObject buildingPrefab = template != null ? PrefabDB.ActiveInstance.GetBuildingPrefab(template.TypeID, template.Level) : null;
             
 			// Types with a ShopID of 0 never appear on any tab.
 			if(template != null && template.ShopID > 0 && buildingPrefab != null)
