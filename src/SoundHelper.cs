@@ -32,10 +32,14 @@ public static class SoundHelper
 		if (managerState != ManagerState.Unavailable)
 			return;
 		
-		// A bare MonoBehaviour is added only so that a static class has something to run the
+		// An empty MonoBehaviour is added only so that a static class has something to run the
 		// coroutine on.
-		GameObject initGameObj = new GameObject("SoundInitializer", typeof(MonoBehaviour));
-		initGameObj.GetComponent<MonoBehaviour>().StartCoroutine( LoadAndInitializeSound( initGameObj ) );
+		GameObject initGameObj = new GameObject("SoundInitializer", typeof(SoundInitializerBehaviour));
+		initGameObj.GetComponent<SoundInitializerBehaviour>().StartCoroutine( LoadAndInitializeSound( initGameObj ) );
+	}
+
+	private class SoundInitializerBehaviour : MonoBehaviour
+	{
 	}
 
 
@@ -213,7 +217,7 @@ public static class SoundHelper
 								SoundManagerTools.make2D (ref asource);
 						}
 				} else {
-						AudioSource audiosource = SoundManager.PlaySFX (SoundManager.LoadFromGroup (sound), false, randomTime, 1f, agentVolume, agentObj.transform.position);
+						AudioSource audiosource = SoundManager.PlaySFX (SoundManager.LoadFromGroup (sound), false, randomTime, agentVolume, 1f, agentObj.transform.position);
 						if (audiosource) {
 								audiosource.rolloffMode = AudioRolloffMode.Linear;
 								audiosource.minDistance = soundMinDistance;
@@ -285,13 +289,14 @@ public static class SoundHelper
 						return;
 				
 		string soundName = "jarImpact";
-		// The type argument is unused; every impact plays "jarImpact". PlaySFX's result is used
-		// without a null check.
+		// The type argument is unused; every impact plays "jarImpact".
 		AudioSource audiosource = SoundManager.PlaySFX (SoundManager.Load (soundName), false, 0, 1, 1, origin);
-		audiosource.rolloffMode = AudioRolloffMode.Linear;
-		audiosource.minDistance = soundMinDistance;		
-		audiosource.maxDistance = soundMaxDistance;		
-		audiosource.dopplerLevel = 0;
+		if (audiosource) {
+			audiosource.rolloffMode = AudioRolloffMode.Linear;
+			audiosource.minDistance = soundMinDistance;		
+			audiosource.maxDistance = soundMaxDistance;		
+			audiosource.dopplerLevel = 0;
+		}
 
 
 	}
