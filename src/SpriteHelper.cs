@@ -92,6 +92,11 @@ public static class SpriteHelper
             }
 
 			result = FindSprite(gObj, tag);
+
+			if (result != null)
+			{
+				return result;
+			}
         }
 
         return result;
