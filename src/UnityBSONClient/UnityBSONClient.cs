@@ -1625,7 +1625,7 @@ namespace UnityBSONClient
 			produce_building_ref = (int)obj["produce_building_ref"];
 			produce_duration = (int)obj["produce_duration"];
 			produce_cost = (int)obj["produce_cost"];
-			damage = (int)obj["damage"];
+			meta = (int)obj["meta"];
 			produce_cost_currency_ref = (int)obj["produce_cost_currency_ref"];
 			upgrade_duration = (int)obj["upgrade_duration"];
 			upgrade_cost = (int)obj["upgrade_cost"];
