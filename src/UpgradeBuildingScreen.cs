@@ -156,8 +156,8 @@ public class UpgradeBuildingScreen : MonoBehaviour {
 
 		int j = 0;
 		// j advances by 3 per shown stat (label, value, diff), so at most four of the six stats
-		// can fit in the 12 slots. If a fifth stat is positive, writing it overflows the array.
-		for (int i = 0; i < 6; i++) {
+		// can fit in the 12 slots. Once all four rows are filled, further stats are not shown.
+		for (int i = 0; i < 6 && j < displayStrings.Length; i++) {
 			float val = currValues[i];
 			if (val > 0f) {
 				float val2 = targetValues[i];
