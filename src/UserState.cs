@@ -536,16 +536,16 @@ public class UserState
 			}
 			
 		
-			// These checks read builderState, the builder building itself, not the building in
-			// this loop. A null builderState throws here when any building is waiting.
-			if(builderState.Status == BuildingStatus.CONSTRUCTION && buildingState.Template.BuildDuration<= 1)
+			// These checks read the waiting building in this loop. Without a builder building,
+			// AllocateBuilder only logs a warning.
+			if(buildingState.Status == BuildingStatus.CONSTRUCTION && buildingState.Template.BuildDuration<= 1)
 			{
 				continue;
 			}
-			// This looks up the builder building's next level. Its build duration decides whether
+			// This looks up the waiting building's next level. Its build duration decides whether
 			// upgrades take a builder.
-			var nextLevelBuildingTemplate = TemplateDB.GetNextLevelBuildingTemplate(builderState.Template);
-			if(builderState.Status == BuildingStatus.UPGRADING && nextLevelBuildingTemplate.BuildDuration <= 1)
+			var nextLevelBuildingTemplate = TemplateDB.GetNextLevelBuildingTemplate(buildingState.Template);
+			if(buildingState.Status == BuildingStatus.UPGRADING && nextLevelBuildingTemplate.BuildDuration <= 1)
 			{
 				continue;
 			}	
