@@ -151,9 +151,9 @@ public class UpgradeAgentsScreen : MonoBehaviour
 
 	private void CleanCards()
 	{
-		foreach (GameObject current in this.cards)
+		foreach (GameObject card in this.cards)
 		{
-			UnityEngine.Object.Destroy(current);
+			UnityEngine.Object.Destroy(card);
 		}
 		this.cards.Clear();
 	}
@@ -169,16 +169,16 @@ public class UpgradeAgentsScreen : MonoBehaviour
 		this.instantAmountText.text = "0";
 		this.timerText.text = MasterTimer.GetDescriptiveTimeString(0);
 		UserState playerState = GameState.PlayerState;
-		List<AgentTemplate> list = new List<AgentTemplate>();
-		List<AgentTemplate> list2 = new List<AgentTemplate>();
-		List<GameObject> list3 = new List<GameObject>();
-		List<GameObject> list4 = new List<GameObject>();
+		List<AgentTemplate> unlockedTemplates = new List<AgentTemplate>();
+		List<AgentTemplate> lockedTemplates = new List<AgentTemplate>();
+		List<GameObject> unlockedPortraits = new List<GameObject>();
+		List<GameObject> lockedPortraits = new List<GameObject>();
 		AgentUpgrade agentUpgrade = null;
 		AgentTemplate agentTemplate = null;
-		GameObject gameObject = null;
-		foreach (AgentUpgrade current in playerState.AgentUpgrades)
+		GameObject agentPortrait = null;
+		foreach (AgentUpgrade upgrade in playerState.AgentUpgrades)
 		{
-			AgentTemplate template = current.Template;
+			AgentTemplate template = upgrade.Template;
 			AgentTemplate nextLevelAgentTemplate = TemplateDB.GetNextLevelAgentTemplate(template);
 			// A type whose next-level template equals its current one has no further level and
 			// gets no card.
@@ -187,8 +187,8 @@ public class UpgradeAgentsScreen : MonoBehaviour
 				BuildingTemplate buildingTemplateByID = TemplateDB.GetBuildingTemplateByID(nextLevelAgentTemplate.BuildingTemplateID);
 				// The next level is unlocked only when its building level does not exceed the
 				// highest level built of that building type.
-				bool flag = template != nextLevelAgentTemplate && buildingTemplateByID.Level <= Grid.ActiveInstance.GetMaxLevelForTypeID(buildingTemplateByID.TypeID);
-				if (flag)
+				bool unlocked = template != nextLevelAgentTemplate && buildingTemplateByID.Level <= Grid.ActiveInstance.GetMaxLevelForTypeID(buildingTemplateByID.TypeID);
+				if (unlocked)
 				{
 					Debug.Log(string.Concat(new object[]
 					{
@@ -201,54 +201,54 @@ public class UpgradeAgentsScreen : MonoBehaviour
 						"lvl. ",
 						nextLevelAgentTemplate.Level
 					}));
-					list.Add(nextLevelAgentTemplate);
+					unlockedTemplates.Add(nextLevelAgentTemplate);
 				}
 				else
 				{
-					list2.Add(nextLevelAgentTemplate);
+					lockedTemplates.Add(nextLevelAgentTemplate);
 				}
 				Debug.Log("Agent " + nextLevelAgentTemplate.Name + " upgrade to " + nextLevelAgentTemplate.Level);
 				GameObject agentPortraitPrefab = PrefabDB.ActiveInstance.GetAgentPortraitPrefab(nextLevelAgentTemplate.TypeID, nextLevelAgentTemplate.Level);
 				// Portrait lists are filled in step with the template lists, so the index used
-				// later in list3/list4 matches each template.
-				if (flag)
+				// later in unlockedPortraits/lockedPortraits matches each template.
+				if (unlocked)
 				{
-					list3.Add(agentPortraitPrefab);
+					unlockedPortraits.Add(agentPortraitPrefab);
 				}
 				else
 				{
-					list4.Add(agentPortraitPrefab);
+					lockedPortraits.Add(agentPortraitPrefab);
 				}
 				// The first in-progress upgrade found becomes the initially selected one.
-				if (agentUpgrade == null && current.Status == 4)
+				if (agentUpgrade == null && upgrade.Status == 4)
 				{
-					agentUpgrade = current;
+					agentUpgrade = upgrade;
 					agentTemplate = nextLevelAgentTemplate;
-					gameObject = agentPortraitPrefab;
+					agentPortrait = agentPortraitPrefab;
 				}
 			}
 		}
-		float num = 0f;
-		int num2 = 0;
+		float offset = 0f;
+		int index = 0;
 		// Unlocked cards are laid out first and locked ones continue from the same offset; e.g.
 		// three cards of width 2 sit at 0, 2 and 4 with content length 6.
-		foreach (AgentTemplate current2 in list)
+		foreach (AgentTemplate unlockedTemplate in unlockedTemplates)
 		{
-			this.AddCard(playerState.GetAgentUpgrade(current2.TypeID), current2, list3[num2], num, false);
-			num += this.cardWidth;
-			num2++;
+			this.AddCard(playerState.GetAgentUpgrade(unlockedTemplate.TypeID), unlockedTemplate, unlockedPortraits[index], offset, false);
+			offset += this.cardWidth;
+			index++;
 		}
-		num2 = 0;
-		foreach (AgentTemplate current3 in list2)
+		index = 0;
+		foreach (AgentTemplate lockedTemplate in lockedTemplates)
 		{
-			this.AddCard(playerState.GetAgentUpgrade(current3.TypeID), current3, list4[num2], num, true);
-			num += this.cardWidth;
-			num2++;
+			this.AddCard(playerState.GetAgentUpgrade(lockedTemplate.TypeID), lockedTemplate, lockedPortraits[index], offset, true);
+			offset += this.cardWidth;
+			index++;
 		}
-		this.scrollableArea.ContentLength = num;
+		this.scrollableArea.ContentLength = offset;
 		if (agentUpgrade != null)
 		{
-			this.UpdateAgentInfos(agentUpgrade, agentTemplate, gameObject, false);
+			this.UpdateAgentInfos(agentUpgrade, agentTemplate, agentPortrait, false);
 			this.timer = BuildingActivityTimer.GetAgentUpgradeTimer();
 			// The instant button takes the upgrade button's place while an upgrade is running.
 			this.instantUpgradeButton.transform.localPosition = new Vector3(this.upgradeButton.transform.localPosition.x, this.upgradeButton.transform.localPosition.y, this.upgradeButton.transform.localPosition.z);
@@ -258,13 +258,13 @@ public class UpgradeAgentsScreen : MonoBehaviour
 
 	private void AddCard(AgentUpgrade upgrade, AgentTemplate nextLevelTemplate, GameObject portPrefab, float offset, bool locked)
 	{
-		tk2dUILayout tk2dUILayout = UnityEngine.Object.Instantiate(this.cardPrefab) as tk2dUILayout;
-		tk2dUILayout.transform.parent = this.scrollableArea.contentContainer.transform;
-		tk2dUILayout.transform.localPosition = new Vector3(offset, this.cardPrefab.transform.localPosition.y, 0f);
-		tk2dUILayout.gameObject.SetActive(true);
-		AgentUpgradeCard component = tk2dUILayout.GetComponent<AgentUpgradeCard>();
-		component.SetUp(upgrade, nextLevelTemplate, portPrefab, locked, this);
-		this.cards.Add(tk2dUILayout.gameObject);
+		tk2dUILayout layout = UnityEngine.Object.Instantiate(this.cardPrefab) as tk2dUILayout;
+		layout.transform.parent = this.scrollableArea.contentContainer.transform;
+		layout.transform.localPosition = new Vector3(offset, this.cardPrefab.transform.localPosition.y, 0f);
+		layout.gameObject.SetActive(true);
+		AgentUpgradeCard upgradeCard = layout.GetComponent<AgentUpgradeCard>();
+		upgradeCard.SetUp(upgrade, nextLevelTemplate, portPrefab, locked, this);
+		this.cards.Add(layout.gameObject);
 	}
 
 	public void Close()
