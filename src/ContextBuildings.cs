@@ -166,15 +166,15 @@ public class ContextBuildings : MonoBehaviour
 			BuildingActivityTimer buildingConstructionTimer = BuildingActivityTimer.GetBuildingConstructionTimer(targetBuildingState);
 			if (buildingConstructionTimer != null)
 			{
-				int num = Currencies.ConvertSecondsToJewels(buildingConstructionTimer.RemainingSeconds);
+				int cost = Currencies.ConvertSecondsToJewels(buildingConstructionTimer.RemainingSeconds);
 				if (targetBuildingState.HasUpgradeBonus)
 				{
 					// With the upgrade bonus the jewel price is divided by the bonus time factor
 					// and rounded, e.g. 30 jewels with a factor of 2 becomes 15, before the
 					// discount is applied.
-					num = Mathf.RoundToInt(num / GameConfiguration.BonusBaumeisterTimefactor);
+					cost = Mathf.RoundToInt(cost / GameConfiguration.BonusBaumeisterTimefactor);
 				}
-				ForceFinishCost.text = Currencies.GetDiscountedJewels(num).ToString();
+				ForceFinishCost.text = Currencies.GetDiscountedJewels(cost).ToString();
 			}
 			else
 			{
@@ -296,10 +296,10 @@ public class ContextBuildings : MonoBehaviour
 		if (NeedsButton(requestedButtonsMask, 8))
 		{
 			activeButtons.Add(ButtonHireAgent);
-			AgentButtonSwitcher component = ButtonHireAgent.GetComponent<AgentButtonSwitcher>();
-			if ((bool)component)
+			AgentButtonSwitcher buttonSwitcher = ButtonHireAgent.GetComponent<AgentButtonSwitcher>();
+			if (buttonSwitcher)
 			{
-				component.setIcon(targetBuildingState.Template.TypeID);
+				buttonSwitcher.setIcon(targetBuildingState.Template.TypeID);
 			}
 			ButtonHireAgent.OnClick += OnHireBtnClicked;
 			ButtonHireAgent.gameObject.SetActive(true);
@@ -331,12 +331,11 @@ public class ContextBuildings : MonoBehaviour
 		}
 		// Centres the row on the menu origin, e.g. three buttons with a spacing of 1 sit at -1, 0
 		// and 1.
-		float num = (float)(activeButtons.Count - 1) * buttonSpacing * -0.5f;
-		float num2 = num;
+		float buttonX = (activeButtons.Count - 1) * buttonSpacing * -0.5f;
 		foreach (tk2dUIItem activeButton in activeButtons)
 		{
-			activeButton.transform.localPosition = new Vector3(num2, 0f, 0f);
-			num2 += buttonSpacing;
+			activeButton.transform.localPosition = new Vector3(buttonX, 0f, 0f);
+			buttonX += buttonSpacing;
 		}
 		// Exactly one background matches counts 1 to 4; with none or more than four buttons, no
 		// background is shown.
@@ -379,59 +378,59 @@ public class ContextBuildings : MonoBehaviour
 
 	private void OnAllianceBtnClicked()
 	{
-		AllianceScreen component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.AllianceWindowPrefab)).GetComponent<AllianceScreen>();
-		component.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		AllianceScreen allianceScreen = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.AllianceWindowPrefab)).GetComponent<AllianceScreen>();
+		allianceScreen.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
 		// Copies the world position taken from the prefab into the local position after
 		// reparenting under the GUI parent; the same step follows every window instantiation
 		// below.
-		component.transform.localPosition = component.transform.position;
-		component.SetUpWindow(targetBuildingState);
+		allianceScreen.transform.localPosition = allianceScreen.transform.position;
+		allianceScreen.SetUpWindow(targetBuildingState);
 	}
 
 	private void OnHireBtnClicked()
 	{
 		SpriteHelper.SetBuildingSpriteFrom(spriteTemplate, targetBuildingState.BuildingObject, targetBuildingState.Template);
-		HireScreen component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.HireWindowPrefab)).GetComponent<HireScreen>();
-		component.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
-		component.SetUpTroops(targetBuildingState, spriteTemplate);
-		WindowPopper component2 = component.GetComponent<WindowPopper>();
-		if (component2 != null)
+		HireScreen hireScreen = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.HireWindowPrefab)).GetComponent<HireScreen>();
+		hireScreen.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		hireScreen.transform.localPosition = hireScreen.transform.position;
+		hireScreen.SetUpTroops(targetBuildingState, spriteTemplate);
+		WindowPopper windowPopper = hireScreen.GetComponent<WindowPopper>();
+		if (windowPopper != null)
 		{
-			component2.PopWindow(component.gameObject);
+			windowPopper.PopWindow(hireScreen.gameObject);
 		}
 	}
 
 	private void OnHireWorkerBtnClicked()
 	{
-		GameObject gameObject = (GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.HireWorkerWindowPrefab);
-		gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		gameObject.transform.localPosition = gameObject.transform.position;
-		WindowHireWorker component = gameObject.GetComponent<WindowHireWorker>();
+		GameObject windowObject = (GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.HireWorkerWindowPrefab);
+		windowObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		windowObject.transform.localPosition = windowObject.transform.position;
+		WindowHireWorker hireWorkerWindow = windowObject.GetComponent<WindowHireWorker>();
 		SpriteHelper.SetBuildingSpriteFrom(spriteTemplate, targetBuildingState.BuildingObject, targetBuildingState.Template);
-		component.SetUpWindow(targetBuildingState, spriteTemplate);
+		hireWorkerWindow.SetUpWindow(targetBuildingState, spriteTemplate);
 	}
 
 	private void OnUpgradeAgentBtnClicked()
 	{
-		UpgradeAgentsScreen component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.UpgradeAgentsWindowPrefab)).GetComponent<UpgradeAgentsScreen>();
-		component.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
-		component.SetUpCards();
-		WindowPopper component2 = component.gameObject.GetComponent<WindowPopper>();
-		if (component2 != null)
+		UpgradeAgentsScreen upgradeAgentsScreen = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.UpgradeAgentsWindowPrefab)).GetComponent<UpgradeAgentsScreen>();
+		upgradeAgentsScreen.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		upgradeAgentsScreen.transform.localPosition = upgradeAgentsScreen.transform.position;
+		upgradeAgentsScreen.SetUpCards();
+		WindowPopper windowPopper = upgradeAgentsScreen.gameObject.GetComponent<WindowPopper>();
+		if (windowPopper != null)
 		{
-			component2.PopWindow(component.gameObject);
+			windowPopper.PopWindow(upgradeAgentsScreen.gameObject);
 		}
 	}
 
 	private void OnUpgradeBuildingBtnClicked()
 	{
-		List<int> list = new List<int>();
+		List<int> unlocks = new List<int>();
 		// Both flags come from the same call with the same list, so the list may be filled twice
 		// before it is handed to the window.
-		bool unlocksWorker = TemplateDB.GetNextLevelBuildingUnlocks(list, targetBuildingState.Template);
-		bool nextLevelBuildingUnlocks = TemplateDB.GetNextLevelBuildingUnlocks(list, targetBuildingState.Template);
+		bool unlocksWorker = TemplateDB.GetNextLevelBuildingUnlocks(unlocks, targetBuildingState.Template);
+		bool nextLevelBuildingUnlocks = TemplateDB.GetNextLevelBuildingUnlocks(unlocks, targetBuildingState.Template);
 		UpgradeBuildingScreen upgradeBuildingScreen;
 		if (unlocksWorker || nextLevelBuildingUnlocks)
 		{
@@ -447,36 +446,36 @@ public class ContextBuildings : MonoBehaviour
 		// Upgrade, rush and cancel show the sprite of the next-level template, so they need
 		// nextLevelTemplate, which SetUp sets and which can be null at the top level.
 		SpriteHelper.SetBuildingSpriteFrom(spriteTemplate, PrefabDB.ActiveInstance.GetBuildingPrefab(nextLevelTemplate.TypeID, nextLevelTemplate.Level), nextLevelTemplate);
-		upgradeBuildingScreen.SetUpWindow(targetBuildingState, nextLevelTemplate, spriteTemplate, list);
+		upgradeBuildingScreen.SetUpWindow(targetBuildingState, nextLevelTemplate, spriteTemplate, unlocks);
 	}
 
 	private void OnForceFinishBtnClicked()
 	{
 		Debug.Log("Instantiating force confirmation (context menu)");
-		ForceConfirmScreen component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.ForceConfirmWindowPrefab)).GetComponent<ForceConfirmScreen>();
-		component.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
+		ForceConfirmScreen forceConfirmScreen = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.ForceConfirmWindowPrefab)).GetComponent<ForceConfirmScreen>();
+		forceConfirmScreen.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		forceConfirmScreen.transform.localPosition = forceConfirmScreen.transform.position;
 		SpriteHelper.SetBuildingSpriteFrom(spriteTemplate, PrefabDB.ActiveInstance.GetBuildingPrefab(nextLevelTemplate.TypeID, nextLevelTemplate.Level), nextLevelTemplate);
-		component.SetUpBuildingConstructionWindow(targetBuildingState, spriteTemplate, nextLevelTemplate.BuildDuration, false);
+		forceConfirmScreen.SetUpBuildingConstructionWindow(targetBuildingState, spriteTemplate, nextLevelTemplate.BuildDuration, false);
 	}
 
 	private void OnCancelBtnClicked()
 	{
-		AbortConfirmScreen component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.AbortConfirmWindowPrefab)).GetComponent<AbortConfirmScreen>();
-		component.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
+		AbortConfirmScreen abortConfirmScreen = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.AbortConfirmWindowPrefab)).GetComponent<AbortConfirmScreen>();
+		abortConfirmScreen.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		abortConfirmScreen.transform.localPosition = abortConfirmScreen.transform.position;
 		SpriteHelper.SetBuildingSpriteFrom(spriteTemplate, PrefabDB.ActiveInstance.GetBuildingPrefab(nextLevelTemplate.TypeID, nextLevelTemplate.Level), nextLevelTemplate);
-		component.SetUpBuildingWindow(targetBuildingState, spriteTemplate);
+		abortConfirmScreen.SetUpBuildingWindow(targetBuildingState, spriteTemplate);
 	}
 
 	private void OnInfoBtnClicked()
 	{
-		GameObject gameObject = (GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.InfoWindowPrefab);
-		gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		gameObject.transform.localPosition = gameObject.transform.position;
-		InfoScreen component = gameObject.GetComponent<InfoScreen>();
+		GameObject windowObject = (GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.InfoWindowPrefab);
+		windowObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		windowObject.transform.localPosition = windowObject.transform.position;
+		InfoScreen infoScreen = windowObject.GetComponent<InfoScreen>();
 		SpriteHelper.SetBuildingSpriteFrom(spriteTemplate, targetBuildingState.BuildingObject, targetBuildingState.Template);
-		component.SetUpWindow(targetBuildingState.Template, spriteTemplate, targetBuildingState);
+		infoScreen.SetUpWindow(targetBuildingState.Template, spriteTemplate, targetBuildingState);
 	}
 
 	private void OnConfirmBuildBtnClicked()
@@ -555,12 +554,11 @@ public class ContextBuildings : MonoBehaviour
 				ButtonScout.gameObject.SetActive(true);
 			}
 		}
-		float num = (float)(activeButtons.Count - 1) * buttonSpacing * -0.5f;
-		float num2 = num;
+		float buttonX = (activeButtons.Count - 1) * buttonSpacing * -0.5f;
 		foreach (tk2dUIItem activeButton in activeButtons)
 		{
-			activeButton.transform.localPosition = new Vector3(num2, 0f, 0f);
-			num2 += buttonSpacing;
+			activeButton.transform.localPosition = new Vector3(buttonX, 0f, 0f);
+			buttonX += buttonSpacing;
 		}
 		bgOne.SetActive(activeButtons.Count == 1);
 		bgTwo.SetActive(activeButtons.Count == 2);
@@ -571,19 +569,19 @@ public class ContextBuildings : MonoBehaviour
 	private void OnIslandInfoBtnClicked()
 	{
 		Debug.Log("OnIslandInfoBtnClicked");
-		InfoIslandScreen component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.IslandInfoWindow)).GetComponent<InfoIslandScreen>();
-		component.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
-		component.SetUpWindow(islandWorldMap, selectedIslandStatus);
+		InfoIslandScreen infoIslandScreen = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.IslandInfoWindow)).GetComponent<InfoIslandScreen>();
+		infoIslandScreen.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		infoIslandScreen.transform.localPosition = infoIslandScreen.transform.position;
+		infoIslandScreen.SetUpWindow(islandWorldMap, selectedIslandStatus);
 	}
 
 	private void OnObstacleBtnClicked()
 	{
 		Debug.Log("OnObstacleBtnClicked");
-		InfoScreenEnv component = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.ObstacleWindow)).GetComponent<InfoScreenEnv>();
-		component.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
-		component.SetUpWindow(targetBuildingState);
+		InfoScreenEnv infoScreenEnv = ((GameObject)Object.Instantiate(PrefabLibrary.ActiveInstance.ObstacleWindow)).GetComponent<InfoScreenEnv>();
+		infoScreenEnv.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		infoScreenEnv.transform.localPosition = infoScreenEnv.transform.position;
+		infoScreenEnv.SetUpWindow(targetBuildingState);
 	}
 
 	private void OnChangeEnemyBtnClicked()
