@@ -18,13 +18,13 @@ public class IslandOwnerMarker : MonoBehaviour
         Level.text = level.ToString();
         maxBounds = bgSlice.GetMaxBounds();
 
-        Bounds b1 = Name.GetEstimatedMeshBoundsForString(Name.text);
+        Bounds nameBounds = Name.GetEstimatedMeshBoundsForString(Name.text);
         // The background is never narrower than the width of this fixed sample string, so short
         // names still get a full-size label.
-        Bounds b2 = Name.GetEstimatedMeshBoundsForString("wonderboy");
+        Bounds sampleBounds = Name.GetEstimatedMeshBoundsForString("wonderboy");
 
         // The 0.05 adds a margin on the right, past the wider of the two text widths.
-        maxBounds.x = Mathf.Max(b1.max.x, b2.max.x) + 0.05f;
+        maxBounds.x = Mathf.Max(nameBounds.max.x, sampleBounds.max.x) + 0.05f;
 
         bgSlice.SetBounds(bgSlice.GetMinBounds(), maxBounds);
 

@@ -75,59 +75,59 @@ namespace UnityBSONClient
             {
                 while (enumerator.MoveNext())
                 {
-                    BuildingDamageDAO current = enumerator.Current;
-                    bSONObject ["damagedBuildings"].Add(current.encode());
+                    BuildingDamageDAO damagedBuilding = enumerator.Current;
+                    bSONObject ["damagedBuildings"].Add(damagedBuilding.encode());
                 }
             }
             bSONObject ["killedUnitIds"] = new BSONArray();
-            using (IEnumerator<int> enumerator2 = this.killedUnitIds.GetEnumerator())
+            using (IEnumerator<int> enumerator = this.killedUnitIds.GetEnumerator())
             {
-                while (enumerator2.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    int current2 = enumerator2.Current;
-                    bSONObject ["killedUnitIds"].Add(current2);
+                    int killedUnitId = enumerator.Current;
+                    bSONObject ["killedUnitIds"].Add(killedUnitId);
                 }
             }
             // The four replay tables each get their own fresh array, so their contents never mix.
             BSONArray bSONArray = new BSONArray();
-			using (IEnumerator<int> enumerator3 = this.replayBuildingTable.GetEnumerator())
+			using (IEnumerator<int> enumerator = this.replayBuildingTable.GetEnumerator())
 			{
-				while (enumerator3.MoveNext())
+				while (enumerator.MoveNext())
 				{
-					int current3 = enumerator3.Current;
+					int entry = enumerator.Current;
 					// Each int is wrapped in a BSONValue explicitly here, whereas killedUnitIds
 					// adds the ints directly.
-					bSONArray.Add(new BSONValue(current3));
+					bSONArray.Add(new BSONValue(entry));
 				}
 			}
             bSONObject ["replayBuildingTable"] = bSONArray;
             bSONArray = new BSONArray();
-            using (IEnumerator<int> enumerator4 = this.replayBuildingStatusTable.GetEnumerator())
+            using (IEnumerator<int> enumerator = this.replayBuildingStatusTable.GetEnumerator())
             {
-                while (enumerator4.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    int current4 = enumerator4.Current;
-                    bSONArray.Add(new BSONValue(current4));
+                    int entry = enumerator.Current;
+                    bSONArray.Add(new BSONValue(entry));
                 }
             }
             bSONObject ["replayBuildingStatusTable"] = bSONArray;
             bSONArray = new BSONArray();
-            using (IEnumerator<int> enumerator5 = this.replayOffensiveUnitTable.GetEnumerator())
+            using (IEnumerator<int> enumerator = this.replayOffensiveUnitTable.GetEnumerator())
             {
-                while (enumerator5.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    int current5 = enumerator5.Current;
-                    bSONArray.Add(new BSONValue(current5));
+                    int entry = enumerator.Current;
+                    bSONArray.Add(new BSONValue(entry));
                 }
             }
             bSONObject ["replayOffensiveUnitTable"] = bSONArray;
             bSONArray = new BSONArray();
-            using (IEnumerator<int> enumerator6 = this.replayDefensiveUnitTable.GetEnumerator())
+            using (IEnumerator<int> enumerator = this.replayDefensiveUnitTable.GetEnumerator())
             {
-                while (enumerator6.MoveNext())
+                while (enumerator.MoveNext())
                 {
-                    int current6 = enumerator6.Current;
-                    bSONArray.Add(new BSONValue(current6));
+                    int entry = enumerator.Current;
+                    bSONArray.Add(new BSONValue(entry));
                 }
             }
             bSONObject ["replayDefensiveUnitTable"] = bSONArray;
