@@ -31,8 +31,8 @@ public class TutorialCharacterBubble : MonoBehaviour
 	{
 		// Operator precedence makes this PingPong/5 + 0.8*baseScale, so the pulse amplitude of 0.2
 		// is not scaled by baseScale; with baseScale 1 the marker swings between 0.8 and 1.0.
-		float num = Mathf.PingPong(Time.time * this.pulseSpeed, 1f) / 5f + 0.8f * this.baseScale;
-		this.currentScale.y = (this.currentScale.x = num);
+		float scale = Mathf.PingPong(Time.time * this.pulseSpeed, 1f) / 5f + 0.8f * this.baseScale;
+		this.currentScale.y = (this.currentScale.x = scale);
 		this.continueMarker.scale = this.currentScale;
 	}
 
@@ -41,18 +41,18 @@ public class TutorialCharacterBubble : MonoBehaviour
 		this.messageTextMesh.text = tex;
 		Bounds estimatedMeshBoundsForString = this.messageTextMesh.GetEstimatedMeshBoundsForString(tex);
 		// Text height plus a small margin becomes the new collider height.
-		float num = estimatedMeshBoundsForString.max.y - estimatedMeshBoundsForString.min.y + 0.08f;
-		BoxCollider component = base.gameObject.GetComponent<BoxCollider>();
-		Vector3 size = component.size;
+		float height = estimatedMeshBoundsForString.max.y - estimatedMeshBoundsForString.min.y + 0.08f;
+		BoxCollider boxCollider = base.gameObject.GetComponent<BoxCollider>();
+		Vector3 size = boxCollider.size;
 		// Ratio is read before the collider is resized so the background keeps its proportion to
 		// the collider; e.g. bg 2.0 over collider 1.0 gives 2, so a new height of 0.5 makes the bg
 		// 1.0.
-		float num2 = this.messageBg.dimensions.y / component.size.y;
-		size.y = num;
-		component.size = size;
-		Vector3 center = component.center;
+		float backgroundRatio = this.messageBg.dimensions.y / boxCollider.size.y;
+		size.y = height;
+		boxCollider.size = size;
+		Vector3 center = boxCollider.center;
 		Vector2 dimensions = this.messageBg.dimensions;
-		dimensions.y = component.size.y * num2;
+		dimensions.y = boxCollider.size.y * backgroundRatio;
 		this.messageBg.dimensions = dimensions;
 		// Scale is reset to zero before tweening, so each show replays the pop-in; isReady is set
 		// only by the tween's OnComplete.

@@ -60,8 +60,8 @@ public class TutorialMouseHand : MonoBehaviour
 	private void Update()
 	{
 		// As in the bubble, the 0.2 amplitude is added unscaled to 0.9*baseScale.
-		float num = Mathf.PingPong(Time.time * this.pulseSpeed, 1f) / 5f + 0.9f * this.baseScale;
-		this.currentScale.x = (this.currentScale.y = num);
+		float scale = Mathf.PingPong(Time.time * this.pulseSpeed, 1f) / 5f + 0.9f * this.baseScale;
+		this.currentScale.x = (this.currentScale.y = scale);
 		this.HandSprite.scale = this.currentScale;
 		// Offset is added each frame, not assigned, so the text drifts; the PingPong term centred
 		// on zero keeps the accumulated drift bounded.
@@ -101,18 +101,18 @@ public class TutorialMouseHand : MonoBehaviour
 		// previous target's drift.
 		this.descriptionFinalPos = this.description.transform.localPosition;
 		this.targetItem = target;
-		BoxCollider component = target.GetComponent<BoxCollider>();
-		BoxCollider component2 = this.replacementButton.GetComponent<BoxCollider>();
+		BoxCollider targetCollider = target.GetComponent<BoxCollider>();
+		BoxCollider replacementCollider = this.replacementButton.GetComponent<BoxCollider>();
 		// Replacement collider copies the target's x/y footprint but keeps its own depth, so it
 		// catches clicks exactly over the target.
-		component2.center = new Vector3(component.center.x, component.center.y, component2.center.z);
-		component2.size = new Vector3(component.size.x, component.size.y, component2.size.z);
+		replacementCollider.center = new Vector3(targetCollider.center.x, targetCollider.center.y, replacementCollider.center.z);
+		replacementCollider.size = new Vector3(targetCollider.size.x, targetCollider.size.y, replacementCollider.size.z);
 	}
 
 	public void fullscreenCollider()
 	{
-		BoxCollider component = this.replacementButton.GetComponent<BoxCollider>();
-		component.size = new Vector3(10f, 10f, 0.1f);
+		BoxCollider replacementCollider = this.replacementButton.GetComponent<BoxCollider>();
+		replacementCollider.size = new Vector3(10f, 10f, 0.1f);
 	}
 
 	public void pointAt3DObject(GameObject target, float offsetX, float offsetY, string tex = "", float textXoffset = 0f, bool onWorldmap = false)

@@ -40,8 +40,8 @@ public class UnlockCard : MonoBehaviour
 			this.titleText.text = "+" + amount;
 		}
 		this.template = template;
-		GameObject gameObject = SpriteHelper.FindSprite(prefab, "BuildingSprite");
-		if (gameObject == null)
+		GameObject spriteObject = SpriteHelper.FindSprite(prefab, "BuildingSprite");
+		if (spriteObject == null)
 		{
 			Debug.LogError("There was no sprite object in a building prefab!");
 			return;
@@ -50,25 +50,25 @@ public class UnlockCard : MonoBehaviour
 		// taken from that child.
 		if (template.Filter.Contains(BuildingFilter.SHOOTER_BIT))
 		{
-			gameObject = SpriteHelper.FindSprite(gameObject, "BuildingSpriteAnim");
-			tk2dSprite component = gameObject.GetComponent<tk2dSprite>();
-			this.iconSprite.SetSprite(component.Collection, component.GetCurrentSpriteDef().name);
+			spriteObject = SpriteHelper.FindSprite(spriteObject, "BuildingSpriteAnim");
+			tk2dSprite sprite = spriteObject.GetComponent<tk2dSprite>();
+			this.iconSprite.SetSprite(sprite.Collection, sprite.GetCurrentSpriteDef().name);
 		}
 		else
 		{
-			tk2dSprite component2 = gameObject.GetComponent<tk2dSprite>();
-			this.iconSprite.SetSprite(component2.Collection, component2.GetCurrentSpriteDef().name);
+			tk2dSprite sprite = spriteObject.GetComponent<tk2dSprite>();
+			this.iconSprite.SetSprite(sprite.Collection, sprite.GetCurrentSpriteDef().name);
 		}
 	}
 
 	private void OnInfoBtnClicked()
 	{
-		GameObject gameObject = UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.InfoWindowPrefab) as GameObject;
-		gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		GameObject windowObject = UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.InfoWindowPrefab) as GameObject;
+		windowObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
 		// World position is copied into local position after reparenting, keeping the window's
 		// prefab placement relative to the GUI root.
-		gameObject.transform.localPosition = gameObject.transform.position;
-		InfoScreen component = gameObject.GetComponent<InfoScreen>();
-		component.SetUpWindow(this.template, this.iconSprite, null);
+		windowObject.transform.localPosition = windowObject.transform.position;
+		InfoScreen infoScreen = windowObject.GetComponent<InfoScreen>();
+		infoScreen.SetUpWindow(this.template, this.iconSprite, null);
 	}
 }
