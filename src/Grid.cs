@@ -315,16 +315,16 @@ public class Grid : MonoBehaviour
 		
 		tagAssigned = GameObject.FindGameObjectsWithTag("Debris");
 		
-		foreach (GameObject gameObject in tagAssigned)
+		foreach (GameObject debris in tagAssigned)
 		{
-			Destroy(gameObject);
+			Destroy(debris);
 		}
 		
 		tagAssigned = GameObject.FindGameObjectsWithTag("Agent");
 		
-		foreach (GameObject gameObject in tagAssigned)
+		foreach (GameObject agent in tagAssigned)
 		{
-			Destroy(gameObject);
+			Destroy(agent);
 		}
 	}
 	

@@ -280,10 +280,10 @@ public class UpgradeAgentsScreen : MonoBehaviour
 
 	private void OnInstantBtnClicked()
 	{
-		ForceConfirmScreen component = ((GameObject)UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.ForceConfirmWindowPrefab)).GetComponent<ForceConfirmScreen>();
-		component.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
-		component.SetUpAgentUpgradeWindow(this.activeUpgrade, this.iconSprite, this.currentInstantJewels);
+		ForceConfirmScreen forceConfirmScreen = ((GameObject)UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.ForceConfirmWindowPrefab)).GetComponent<ForceConfirmScreen>();
+		forceConfirmScreen.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		forceConfirmScreen.transform.localPosition = forceConfirmScreen.transform.position;
+		forceConfirmScreen.SetUpAgentUpgradeWindow(this.activeUpgrade, this.iconSprite, this.currentInstantJewels);
 		// The screen closes itself after handing the upgrade and current jewel price to the
 		// confirm window.
 		this.OnExitBtnClicked();
@@ -306,10 +306,10 @@ public class UpgradeAgentsScreen : MonoBehaviour
 
 	private void OnCancelButtonClicked()
 	{
-		AbortConfirmScreen component = ((GameObject)UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.AbortConfirmWindowPrefab)).GetComponent<AbortConfirmScreen>();
-		component.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
-		component.transform.localPosition = component.transform.position;
-		component.SetUpAgentUpgradeWindow(this.activeUpgrade, this.iconSprite);
+		AbortConfirmScreen abortConfirmScreen = ((GameObject)UnityEngine.Object.Instantiate(PrefabLibrary.ActiveInstance.AbortConfirmWindowPrefab)).GetComponent<AbortConfirmScreen>();
+		abortConfirmScreen.gameObject.transform.parent = PrefabLibrary.ActiveInstance.GuiParent;
+		abortConfirmScreen.transform.localPosition = abortConfirmScreen.transform.position;
+		abortConfirmScreen.SetUpAgentUpgradeWindow(this.activeUpgrade, this.iconSprite);
 		this.OnExitBtnClicked();
 	}
 
@@ -364,7 +364,7 @@ public class UpgradeAgentsScreen : MonoBehaviour
 		int health = template.Health;
 		// Damage per second from damage over an interval in milliseconds; e.g. damage 50 every
 		// 1000 ms gives 50.
-		int num = Mathf.CeilToInt(1000f * (float)template.DamageAmount / template.AttackInterval);
+		int damagePerSecond = Mathf.CeilToInt(1000f * template.DamageAmount / template.AttackInterval);
 		int trainingCost = template.TrainingCost;
 		this.hpTextValue.text = health.ToString();
 		this.CostTextValue.text = trainingCost.ToString();
@@ -372,26 +372,26 @@ public class UpgradeAgentsScreen : MonoBehaviour
 		this.CostTextDiff.text = "+" + (nextLevelTemplate.TrainingCost - trainingCost);
 		// A non-positive value is shown negated under a different label, with the difference
 		// negated to match.
-		if (num > 0)
+		if (damagePerSecond > 0)
 		{
-			this.DPSTextValue.text = num.ToString();
-			this.DPSTextDiff.text = "+" + (Mathf.CeilToInt(1000f * (float)nextLevelTemplate.DamageAmount / nextLevelTemplate.AttackInterval) - num);
+			this.DPSTextValue.text = damagePerSecond.ToString();
+			this.DPSTextDiff.text = "+" + (Mathf.CeilToInt(1000f * nextLevelTemplate.DamageAmount / nextLevelTemplate.AttackInterval) - damagePerSecond);
 			this.DPSTextLoca.text = LocalizationDB.GetStringForID(11);
 		}
 		else
 		{
-			this.DPSTextValue.text = (-num).ToString();
-			this.DPSTextDiff.text = "+" + -(Mathf.CeilToInt(1000f * (float)nextLevelTemplate.DamageAmount / nextLevelTemplate.AttackInterval) - num);
+			this.DPSTextValue.text = (-damagePerSecond).ToString();
+			this.DPSTextDiff.text = "+" + -(Mathf.CeilToInt(1000f * nextLevelTemplate.DamageAmount / nextLevelTemplate.AttackInterval) - damagePerSecond);
 			this.DPSTextLoca.text = LocalizationDB.GetStringForID(208);
 		}
 		// Health is hidden when the next level has health of 1 or less.
 		this.hpTextValue.gameObject.SetActive(nextLevelTemplate.Health > 1);
 		this.hpTextDiff.gameObject.SetActive(nextLevelTemplate.Health > 1);
 		this.hpTextLoca.gameObject.SetActive(nextLevelTemplate.Health > 1);
-		string text = LocalizationDB.GetStringForID(46);
-		text = text.Replace("[UNITNAME]", nextLevelTemplate.Name);
-		text = text.Replace("[LEVEL]", nextLevelTemplate.Level + string.Empty);
-		this.DescText.text = text;
+		string description = LocalizationDB.GetStringForID(46);
+		description = description.Replace("[UNITNAME]", nextLevelTemplate.Name);
+		description = description.Replace("[LEVEL]", nextLevelTemplate.Level + string.Empty);
+		this.DescText.text = description;
 		this.upgradeAmountText.text = nextLevelTemplate.UpgradeCost.ToString();
 		// Instant price covers both the upgrade cost and the full duration, converted to jewels
 		// before the discount.

@@ -47,8 +47,8 @@ namespace UnityBSONClient
 			{
 				while (enumerator.MoveNext())
 				{
-                    int current = enumerator.Current;
-                    bSONObject ["islandUserRefs"].Add(current);
+                    int islandUserRef = enumerator.Current;
+                    bSONObject ["islandUserRefs"].Add(islandUserRef);
 				}
 			}
 			return bSONObject;
