@@ -543,7 +543,7 @@ public class BattleManager : MonoBehaviour
 		Queue<AgentState> typedAgentStates;
 		foreach (AgentState agentState in agentStates)
 		{
-			if (agentState.Status != (int)AgentStatus.Ready)
+			if (agentState.Status != AgentStatus.Ready)
 			{
 				continue;
 			}
@@ -647,7 +647,7 @@ public class BattleManager : MonoBehaviour
 		{
 			// Buildings with status 1 and ships never enter the battle lists. They add nothing to
 			// max destruction or expected loot and cannot be destroyed for score here.
-			if (buildingState.Status == 1 || buildingState.Template.Filter.Contains(BuildingFilter.SHIP_BIT))
+			if (buildingState.Status == BuildingStatus.CONSTRUCTION || buildingState.Template.Filter.Contains(BuildingFilter.SHIP_BIT))
 			{
 				continue;
 			}

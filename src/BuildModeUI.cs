@@ -130,7 +130,7 @@ public class BuildModeUI : MonoBehaviour
         // it and the real ID arrives in BuildingConstructionCallback.
         buildingState.InstanceID = -1;
         buildingState.CellIndex = 0;
-        buildingState.Status = 1; // Is acquired as soon as the server processes it
+        buildingState.Status = BuildingStatus.CONSTRUCTION; // Is acquired as soon as the server processes it
         buildingState.Workers = 0;
         buildingState.ResourceAmount = 0;
         buildingState.ResourceCollectionCooldown = 0;
@@ -190,7 +190,7 @@ public class BuildModeUI : MonoBehaviour
             GameState.PlayerState.AllocateBuilder(buildingState);
         }
 
-        buildingState.Status = 2; // Signals the server to start the process
+        buildingState.Status = BuildingStatus.UPGRADING; // Signals the server to start the process
         CommandQueue.PushToServer(new ServerCmdBuildingUpgrade(buildingState.InstanceID, instant));
     }
 
@@ -205,7 +205,7 @@ public class BuildModeUI : MonoBehaviour
     /// <param name="buildingState">The building to finish its activity.</param>
     public void InstantCompleteBuildingActivity(BuildingState buildingState)
     {
-        if (buildingState.Status == 0)
+        if (buildingState.Status == BuildingStatus.IDLE)
         {
             Debug.LogWarning(
                 "Trying to instantly complete an activity on building " + buildingState.InstanceID
@@ -419,7 +419,7 @@ public class BuildModeUI : MonoBehaviour
     /// <param name="agentState">The agent state of the agent to be created instantly.</param>
     public void InstantCompleteConstructAgent(AgentState agentState)
     {
-        if (agentState.Status == 0)
+        if (agentState.Status == AgentStatus.Ready)
         {
             Debug.LogWarning("Trying to instantly complete construction on agent "
                              + BuildingFactory.GetDescriptiveAgentName(agentState)
@@ -449,7 +449,7 @@ public class BuildModeUI : MonoBehaviour
                 continue;
             }
 
-            if (state.Status == 0)
+            if (state.Status == AgentStatus.Ready)
             {
                 Debug.LogWarning("Trying to instantly complete construction of agent "
                                  + BuildingFactory.GetDescriptiveAgentName(state)
@@ -507,7 +507,7 @@ public class BuildModeUI : MonoBehaviour
             return;
         }
 
-        upgrade.Status = 4;
+        upgrade.Status = AgentStatus.UPGRADE_QUEUED;
         AgentTemplate upgradedTemplate = TemplateDB.GetNextLevelAgentTemplate(upgrade.Template);
         CommandQueue.PushToServer(new ServerCmdUnitUpgrade(
             upgradedTemplate.ID, campState.InstanceID, instant));
@@ -519,7 +519,7 @@ public class BuildModeUI : MonoBehaviour
     /// <param name="upgrade">The upgrade to be finished instantly.</param>
     public void InstantCompleteUpgradeAgentType(AgentUpgrade upgrade)
     {
-        if (upgrade.Status == 0)
+        if (upgrade.Status == AgentStatus.Ready)
         {
             Debug.LogWarning("Trying to instantly complete an upgrade of agent type " + upgrade.Template.Name + " ("
                              + upgrade.Template.TypeID + "), but there is nothing to do! Ignoring.");
@@ -688,7 +688,7 @@ public class BuildModeUI : MonoBehaviour
             BuildingTemplate template;
             // Status 2 means an upgrade is running, so the window shows the next level's template
             // and duration.
-            if (buildingState.Status == 2)
+            if (buildingState.Status == BuildingStatus.UPGRADING)
             {
                 template = TemplateDB.GetNextLevelBuildingTemplate(buildingState.Template);
             }
@@ -890,11 +890,11 @@ public class BuildModeUI : MonoBehaviour
 
         // Status 1 (construction) and 2 (upgrade) both show the bits 2 and 4; only an idle
         // building (0) below its type's maximum level shows the upgrade bit 32.
-        if (state == 1 || state == 2)
+        if (state == BuildingStatus.CONSTRUCTION || state == BuildingStatus.UPGRADING)
         {
             buttonFlags = BitMaskOps.Set(buttonFlags, BitMaskOps.Set(2, 4));
         }
-        else if (state == 0)
+        else if (state == BuildingStatus.IDLE)
         {
             if (TemplateDB.GetMaxLevelForBuildingType(typeID) > buildingState.Template.Level)
             {
@@ -1170,7 +1170,7 @@ public class BuildModeUI : MonoBehaviour
             // click, move or hold. Buildings still under construction (status 1) are excluded, and
             // so are presses inside the building's hint icon.
             if (buildingState.ResourceAmount > 0 &&
-                buildingState.Status != 1
+                buildingState.Status != BuildingStatus.CONSTRUCTION
                 && buildingState.Template.ResourceGenerationPerHour > 0
                 && buildingState.Template.Filter.Contains(BuildingFilter.RESOURCE_BIT)
                 && !InteractionHint.IsPointerInsideBuildingHint(mode.lastMousePosition, buildingState))
@@ -1523,7 +1523,7 @@ public class BuildModeUI : MonoBehaviour
                     GameState.PlayerState.FreeBuilder(buildingState);
                 }
 
-                buildingState.Status = 0;
+                buildingState.Status = BuildingStatus.IDLE;
             }
 
             if (activeInstance.selection == buildingState)
@@ -1662,19 +1662,19 @@ public class BuildModeUI : MonoBehaviour
         {
             // A denial resets the status set in UpgradeBuilding so the building is no longer shown
             // as upgrading. The builder reserved there is released after these branches.
-            buildingState.Status = 0;
+            buildingState.Status = BuildingStatus.IDLE;
             Debug.Log("Server has denied the upgrade of building " + building.id +
                       " due to insufficient resources.");
         }
         else if (response.errorCode == 1)
         {
-            buildingState.Status = 0;
+            buildingState.Status = BuildingStatus.IDLE;
             Debug.Log("Server has denied the upgrade of building " + building.id +
                       " due to a missing dependency.");
         }
         else if (response.errorCode == 2)
         {
-            buildingState.Status = 0;
+            buildingState.Status = BuildingStatus.IDLE;
             Debug.Log("Server has denied the upgrade of building " + building.id +
                       " due to insufficient builders.");
         }
@@ -1682,7 +1682,7 @@ public class BuildModeUI : MonoBehaviour
         {
             if (buildingState != null)
             {
-                buildingState.Status = 0;
+                buildingState.Status = BuildingStatus.IDLE;
             }
             Debug.Log("Server has denied the upgrade of building " + building.id +
                       ": Unexpected error code " + response.errorCode + ".");
@@ -1745,7 +1745,7 @@ public class BuildModeUI : MonoBehaviour
 
         // A cancelled first construction (status 1) removes the building entirely; a cancelled
         // upgrade keeps it at its old level.
-        if (buildingState.Status == 1)
+        if (buildingState.Status == BuildingStatus.CONSTRUCTION)
         {
             Grid.ActiveInstance.DestroyBuilding(buildingState);
             Grid.ActiveInstance.UpdatePerimeter();
@@ -1753,7 +1753,7 @@ public class BuildModeUI : MonoBehaviour
         }
         else
         {
-            buildingState.Status = 0;
+            buildingState.Status = BuildingStatus.IDLE;
             if (buildingState.Workers >= 1 && GameState.ActiveMode == 1)
             {
                 buildingState.BuildingObject.GetComponent<WorkersHandler>().SetUpWorkers();
@@ -1788,18 +1788,18 @@ public class BuildModeUI : MonoBehaviour
             buildingState.WaitSeconds = leftTime;
             BuildingTemplate template = buildingState.Template;
 
-            if (buildingState.Status == 2)
+            if (buildingState.Status == BuildingStatus.UPGRADING)
             {
                 template = TemplateDB.GetNextLevelBuildingTemplate(template);
             }
             BuildingActivityTimer.StartBuildingConstructionTimer(buildingState, template.BuildDuration);
         }
-        else if (buildingState.Status == 2)
+        else if (buildingState.Status == BuildingStatus.UPGRADING)
         {
             Debug.Log("Server has accepted the upgrade completion of building " + building.id +
                       " at position " + building.position);
 
-            buildingState.Status = 0;
+            buildingState.Status = BuildingStatus.IDLE;
             // The new template comes from the server's building reference instead of being derived
             // locally.
             buildingState.Template = TemplateDB.GetBuildingTemplateByID(building.buildingRef);
@@ -1847,7 +1847,7 @@ public class BuildModeUI : MonoBehaviour
             Debug.Log("Server has accepted the acquisition completion of building " + building.id +
                       " at position " + building.position);
             
-            buildingState.Status = 0;
+            buildingState.Status = BuildingStatus.IDLE;
 
             if (buildingState.Template.BuildDuration > 1)
             {
@@ -1874,7 +1874,7 @@ public class BuildModeUI : MonoBehaviour
         UpdateBuildingUpgradeMarkers();
 
         // The menu is rebuilt only once the building is idle, since its buttons depend on status.
-        if (buildingState == activeInstance.selection && buildingState.Status == 0)
+        if (buildingState == activeInstance.selection && buildingState.Status == BuildingStatus.IDLE)
         {
             activeInstance.HideActiveContextMenu();
             activeInstance.ShowSelectionContextMenu();
@@ -2138,7 +2138,7 @@ public class BuildModeUI : MonoBehaviour
             agentState.WaitSeconds = unitDAO.createTimer;
             expectedAgentStates.RemoveAt(removeIndex);
 
-            if (agentState.Status != 0)
+            if (agentState.Status != AgentStatus.Ready)
             {
                 buildingState.HireQueue.RenewItem(agentState);
             }
@@ -2253,13 +2253,13 @@ public class BuildModeUI : MonoBehaviour
 
         // Status 0 means training is finished; status 1 still has time left, so its queue entry is
         // refreshed with the new timer.
-        if (agentState.Status != 0)
+        if (agentState.Status != AgentStatus.Ready)
         {
             Debug.Log("Server has denied the acquisition completion of agent "
                       + BuildingFactory.GetDescriptiveAgentName(agentState)
                       + " with duration " + unitDAO.createTimer + " and status " + unitDAO.status);
 
-            if (agentState.Status == 1)
+            if (agentState.Status == AgentStatus.Hire)
             {
                 buildingState.HireQueue.RenewItem(agentState);
             }
@@ -2589,7 +2589,7 @@ public class BuildModeUI : MonoBehaviour
             }
         }
 
-        agentUpgrade.Status = 0;
+        agentUpgrade.Status = AgentStatus.Ready;
 
         BuildingState campState = GameState.PlayerState.CampState;
         if (campState != null && campState.BuildingObject != null)
@@ -2634,7 +2634,7 @@ public class BuildModeUI : MonoBehaviour
         }
         else
         {
-            agentUpgrade.Status = 0;
+            agentUpgrade.Status = AgentStatus.Ready;
             agentUpgrade.Template = TemplateDB.GetAgentTemplateByID(unitUpgradeDAO.unitId);
             OnscreenMessages.ActiveInstance.Enqueue(
                 LocalizationDB.GetStringForID(101).Replace("[AGENT]", agentUpgrade.Template.Name)

@@ -63,7 +63,7 @@ public class Building : MonoBehaviour {
 		// scaffolding
 		if(this.scaffolding != null) {
 			// Status values 1 and 2 show the scaffolding.
-			this.scaffolding.SetActive(this._state.Status == 2 || this._state.Status == 1);
+			this.scaffolding.SetActive(this._state.Status == BuildingStatus.UPGRADING || this._state.Status == BuildingStatus.CONSTRUCTION);
 		}
 		this.updateTrainMarker();
 		

@@ -87,7 +87,7 @@ public class ForceConfirmScreen : MonoBehaviour
 		// Set Title Text
 		string title = LocalizationDB.GetStringForID(39);
 		// If the building is active and not at max level, the player will be prompted to 'upgrade' the building.
-		if(state.Status == 2 && TemplateDB.GetMaxLevelForBuildingType(state.Template.TypeID) > state.Template.Level) {
+		if(state.Status == BuildingStatus.UPGRADING && TemplateDB.GetMaxLevelForBuildingType(state.Template.TypeID) > state.Template.Level) {
 			title = title.Replace("[ACTION]", LocalizationDB.GetStringForID(36));
 		} else {
 			title = title.Replace("[ACTION]", LocalizationDB.GetStringForID(37));

@@ -1088,7 +1088,7 @@ public class IngameUi : MonoBehaviour {
 			Debug.Log("A gorilla is present on the island.");
 			AgentState gorilla = new AgentState();
 			gorilla.InstanceID = -1;
-			gorilla.Status = 0;
+			gorilla.Status = AgentStatus.Ready;
 			gorilla.BuildingInstanceID = opponentState.HomeBaseState.InstanceID;
 			gorilla.WaitSeconds = 0;
 			gorilla.IsDefensive = true;

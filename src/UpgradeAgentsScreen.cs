@@ -118,7 +118,7 @@ public class UpgradeAgentsScreen : MonoBehaviour
 	{
 		// Status 4 marks an upgrade in progress; only then are the instant cost and timer
 		// refreshed each frame.
-		if (this.activeUpgrade == null || this.activeUpgrade.Status != 4)
+		if (this.activeUpgrade == null || this.activeUpgrade.Status != AgentStatus.UPGRADE_QUEUED)
 		{
 			return;
 		}
@@ -220,7 +220,7 @@ public class UpgradeAgentsScreen : MonoBehaviour
 					lockedPortraits.Add(agentPortraitPrefab);
 				}
 				// The first in-progress upgrade found becomes the initially selected one.
-				if (agentUpgrade == null && upgrade.Status == 4)
+				if (agentUpgrade == null && upgrade.Status == AgentStatus.UPGRADE_QUEUED)
 				{
 					agentUpgrade = upgrade;
 					agentTemplate = nextLevelAgentTemplate;
@@ -349,7 +349,7 @@ public class UpgradeAgentsScreen : MonoBehaviour
 			return;
 		}
 		// Checks the previously active upgrade, so while one runs no other type can be selected.
-		if (this.activeUpgrade != null && this.activeUpgrade.Status == 4)
+		if (this.activeUpgrade != null && this.activeUpgrade.Status == AgentStatus.UPGRADE_QUEUED)
 		{
 			this.SayBusy();
 			return;

@@ -13,7 +13,7 @@ public class WorkersHandler : MonoBehaviour {
          buildingState = GetComponent<Building>().State;
       }
 
-      if (WorkerSlots.Length > 0 && buildingState.Status != (int)BuildingStatus.CONSTRUCTION) {
+      if (WorkerSlots.Length > 0 && buildingState.Status != BuildingStatus.CONSTRUCTION) {
          // No more workers are placed than there are slots, however high the worker count is.
          for (int i = 0; i < Mathf.Min(buildingState.Workers, WorkerSlots.Length); i++) {
             GameObject worker = (GameObject)Instantiate(PrefabLibrary.ActiveInstance.WorkerPrefab, WorkerSlots[i].transform.position, Quaternion.identity);
