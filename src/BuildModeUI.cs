@@ -599,7 +599,7 @@ public class BuildModeUI : MonoBehaviour
             RaiseCancelUpdate(this);
         }
 
-        if (GameState.ActiveMode != 1)
+        if (GameState.ActiveMode != GameState.BUILDMODE)
         {
             // Leaving build mode drops agents still waiting to be emitted and resets their delays,
             // so nothing is spawned later from stale queues.
@@ -783,7 +783,7 @@ public class BuildModeUI : MonoBehaviour
     {
         while (activeInstance != null)
         {
-            if (GameState.ActiveMode == 1)
+            if (GameState.ActiveMode == GameState.BUILDMODE)
             {
                 foreach (ShipAgentQueue queue in enqueuedShipAgents.Values)
                 {
@@ -1648,7 +1648,7 @@ public class BuildModeUI : MonoBehaviour
                 activeInstance.CompleteBuildingActivity(buildingState);
             }
 
-            if (buildingState.Workers >= 1 && GameState.ActiveMode == 1)
+            if (buildingState.Workers >= 1 && GameState.ActiveMode == GameState.BUILDMODE)
             {
                 buildingState.BuildingObject.GetComponent<WorkersHandler>().SetUpWorkers();
             }
@@ -1754,7 +1754,7 @@ public class BuildModeUI : MonoBehaviour
         else
         {
             buildingState.Status = BuildingStatus.IDLE;
-            if (buildingState.Workers >= 1 && GameState.ActiveMode == 1)
+            if (buildingState.Workers >= 1 && GameState.ActiveMode == GameState.BUILDMODE)
             {
                 buildingState.BuildingObject.GetComponent<WorkersHandler>().SetUpWorkers();
             }
@@ -1805,7 +1805,7 @@ public class BuildModeUI : MonoBehaviour
             buildingState.Template = TemplateDB.GetBuildingTemplateByID(building.buildingRef);
             buildingState.HasUpgradeBonus = building.bonus;
 
-            if (GameState.ActiveMode == 1)
+            if (GameState.ActiveMode == GameState.BUILDMODE)
             {
                 if (buildingState.Template.Filter.Equals((int)BuildingFilter.SHIP))
                 {
@@ -1829,7 +1829,7 @@ public class BuildModeUI : MonoBehaviour
             if (buildingState.Workers >= 1)
             {
                 buildingState.Workers = building.workers;
-                if (GameState.ActiveMode == 1)
+                if (GameState.ActiveMode == GameState.BUILDMODE)
                 {
                     buildingState.BuildingObject.GetComponent<WorkersHandler>().SetUpWorkers();
                 }
@@ -1856,7 +1856,7 @@ public class BuildModeUI : MonoBehaviour
 
             if (buildingState.Workers >= 1)
             {
-                if (GameState.ActiveMode == 1)
+                if (GameState.ActiveMode == GameState.BUILDMODE)
                 {
                     buildingState.BuildingObject.GetComponent<WorkersHandler>().SetUpWorkers();
                 }
@@ -2396,7 +2396,7 @@ public class BuildModeUI : MonoBehaviour
 
         if (agentState != null)
         {
-            if (GameState.ActiveMode == 1)
+            if (GameState.ActiveMode == GameState.BUILDMODE)
             {
                 ShipAgentQueue queue;
                 // One emission queue per building instance, so agents from different hire sites
@@ -2463,7 +2463,7 @@ public class BuildModeUI : MonoBehaviour
             {
                 buildingState.HireQueue.RemoveItem(agentState);
                 userState.RemoveQueuedAgentState(agentState);
-                if (GameState.ActiveMode == 1)
+                if (GameState.ActiveMode == GameState.BUILDMODE)
                 {
                     userState.AddBattleAgentState(agentState);
                 }

@@ -492,7 +492,7 @@ public class ContextBuildings : MonoBehaviour
 	{
 		// Outside active mode 1, every button but Info (mask 1) is suppressed, whatever the caller
 		// requested.
-		if (GameState.ActiveMode != 1 && buttonMask > 1)
+		if (GameState.ActiveMode != GameState.BUILDMODE && buttonMask > 1)
 		{
 			return false;
 		}

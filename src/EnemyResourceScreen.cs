@@ -32,7 +32,7 @@ public class EnemyResourceScreen: MonoBehaviour
 	private void OnEnable()
 	{
 		// Mode 10 hides the lower stats row.
-		lowerStats.SetActive(GameState.ActiveMode != 10);
+		lowerStats.SetActive(GameState.ActiveMode != GameState.REPLAYMODE);
 
         UserState user = GameState.OpponentState;
 

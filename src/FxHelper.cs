@@ -158,7 +158,7 @@ public class FxHelper : MonoBehaviour
 		float yOffset = 1.7f;
 
 		// Mode 2 uses the world-map flame, raised higher (2.5 instead of 1.7).
-		if(GameState.ActiveMode == 2)
+		if(GameState.ActiveMode == GameState.EXPLOREMODE)
 		{
 			prefab = FxLibrary.ActiveInstance.RoasterFlameWorldmap;
 			yOffset = 2.5f;

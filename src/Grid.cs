@@ -135,7 +135,7 @@ public class Grid : MonoBehaviour
 		
 		// In mode 4 only obstacles free their cells; other buildings keep theirs marked and stay
 		// in the placed list.
-		if (GameState.ActiveMode == 4)
+		if (GameState.ActiveMode == GameState.BATTLEMODE)
 		{
 			if (buildingState.Template.Filter.Contains(BuildingFilter.OBSTACLE_BIT))
 			{
@@ -175,7 +175,7 @@ public class Grid : MonoBehaviour
 		foreach (BuildingState state in buildingStates)
 		{
 			// Unbuilt buildings appear only in mode 1.
-			if (GameState.ActiveMode != 1 && state.Status == BuildingStatus.CONSTRUCTION)
+			if (GameState.ActiveMode != GameState.BUILDMODE && state.Status == BuildingStatus.CONSTRUCTION)
 			{
 				continue;
 			}
@@ -204,7 +204,7 @@ public class Grid : MonoBehaviour
 			TileObjectPosition(buildingObject);
 			FillCells(state);
 			
-			if (GameState.ActiveMode == 1 && state.Workers >= 1 && state.Workers < state.Template.Slots)
+			if (GameState.ActiveMode == GameState.BUILDMODE && state.Workers >= 1 && state.Workers < state.Template.Slots)
 			{
 				InteractionHint.SetHireWorkerForBuilding(state);
 			}
@@ -214,7 +214,7 @@ public class Grid : MonoBehaviour
 				state.BuildingObject.GetComponent<WorkersHandler>().SetUpWorkers();
 			}
 			
-			if (GameState.ActiveMode == 1 && state.WaitSeconds > 0)
+			if (GameState.ActiveMode == GameState.BUILDMODE && state.WaitSeconds > 0)
 			{
 				BuildingTemplate template = state.Template;
 				
@@ -243,7 +243,7 @@ public class Grid : MonoBehaviour
 			
 			// The wait check reads the stored ship, not the override, so it is skipped when no
 			// stored ship exists.
-			if (GameState.ActiveMode == 1 && shipState != null && shipState.WaitSeconds > 0)
+			if (GameState.ActiveMode == GameState.BUILDMODE && shipState != null && shipState.WaitSeconds > 0)
 			{
 				BuildingTemplate template = usedShipState.Template;
 				
@@ -822,7 +822,7 @@ public class Grid : MonoBehaviour
 	{
 		// Rebuilt from the cells, so it must run after any change to them.
 		perimeter.ConstructFrom(cells);
-		perimeter.MakeVisible(GameState.ActiveMode == 1);
+		perimeter.MakeVisible(GameState.ActiveMode == GameState.BUILDMODE);
 	}
 	
 	public bool CanSpawnAt(Vector3 position)

@@ -131,7 +131,7 @@ public class HireQueue
 			currentAgentState = SelectItem();
 		}
 		
-		if (currentAgentState != null && GameState.ActiveMode == 1)
+		if (currentAgentState != null && GameState.ActiveMode == GameState.BUILDMODE)
 		{
 			timer = BuildingActivityTimer.StartAgentTrainingTimer(currentAgentState, currentAgentState.WaitSeconds);
 		}

@@ -178,7 +178,7 @@ public class InfoScreen : MonoBehaviour
 		
 		if(buildingState != null && buildingState.BuildingObject != null){
 			// in Building mode and some building exists: so maybe upgradable states
-			levelupBtn.gameObject.SetActive (GameState.ActiveMode == 1);
+			levelupBtn.gameObject.SetActive (GameState.ActiveMode == GameState.BUILDMODE);
 			upgradeInactGfx.gameObject.SetActive(!buildingState.BuildingObject.GetComponent<Building>().isUpgradeable());
 		}else{
 			levelupBtn.gameObject.SetActive(false);

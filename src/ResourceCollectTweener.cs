@@ -87,7 +87,7 @@ public class ResourceCollectTweener : MonoBehaviour {
 		icon.renderer.sortingLayerName = "Particles";
 
 		icon.transform.forward = Camera.main.transform.forward; // IMPORTANT!! Reset rotation, because when we remove 1st person mode it might be messed up
-		if (GameState.ActiveMode == 2)
+		if (GameState.ActiveMode == GameState.EXPLOREMODE)
 		{
 			icon.scale = new Vector3 (7, 7, 7);
 		}

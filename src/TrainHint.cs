@@ -16,7 +16,7 @@ public class TrainHint : MonoBehaviour {
 		
 				
 		// Hidden outside mode 1 and while the building has status 1.
-		if(GameState.ActiveMode != 1 || state.Status == BuildingStatus.CONSTRUCTION)
+		if(GameState.ActiveMode != GameState.BUILDMODE || state.Status == BuildingStatus.CONSTRUCTION)
 		{
 			gameObject.SetActive (false);			
 			return;

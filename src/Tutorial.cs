@@ -818,7 +818,7 @@ public class Tutorial : MonoBehaviour
 	}
 	private void tutorialWorldmapB1(){
 		//wait for worldmap to load
-		if (GameState.ActiveMode != 2 || ExploreModeUI.selectionBlocked) {
+		if (GameState.ActiveMode != GameState.EXPLOREMODE || ExploreModeUI.selectionBlocked) {
 			Invoke ("tutorialWorldmapB1", 0.5f);
 			return;
 		}

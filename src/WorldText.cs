@@ -66,7 +66,7 @@ public class WorldText : MonoBehaviour
 		}
 
 		// In mode 2 text is drawn at two thirds the prefab scale.
-		if (GameState.ActiveMode == 2) GetComponent<Follow3dObject>().scaleFactor /= 1.5f;
+		if (GameState.ActiveMode == GameState.EXPLOREMODE) GetComponent<Follow3dObject>().scaleFactor /= 1.5f;
 
 	
 		// Damage text is three times larger, rises 4 to 7 times faster and spins, with gravity at
