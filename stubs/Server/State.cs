@@ -367,15 +367,7 @@ namespace Server
 		/// </summary>
 		public static User FindByDevice(string deviceId)
 		{
-			User found = null;
-			foreach (User user in Users.Values)
-			{
-				if (deviceId.Length > 0 && user.DeviceId == deviceId)
-				{
-					found = user;
-				}
-			}
-			return found;
+			return FindLast(deviceId, user => user.DeviceId);
 		}
 
 		/// <summary>
@@ -383,10 +375,18 @@ namespace Server
 		/// </summary>
 		public static User FindByToken(string token)
 		{
+			return FindLast(token, user => user.PortalToken);
+		}
+
+		/// <summary>
+		/// The last user whose key (device id or portal token) is the one given; none for an empty key.
+		/// </summary>
+		static User FindLast(string key, Func<User, string> keyOf)
+		{
 			User found = null;
 			foreach (User user in Users.Values)
 			{
-				if (token.Length > 0 && user.PortalToken == token)
+				if (key.Length > 0 && keyOf(user) == key)
 				{
 					found = user;
 				}
