@@ -15,7 +15,6 @@ public class OnscreenMessages : MonoBehaviour {
     TweenParms fadeInParms = new TweenParms().Prop("alpha", 1f);
 	TweenParms fadeOutParms;
 	
-    OnscreenMessage killMessage;
     Queue<OnscreenMessage> fadingMessages = new Queue<OnscreenMessage>();
 	float totalCardHeight = -0.08f;
 
@@ -40,7 +39,7 @@ public class OnscreenMessages : MonoBehaviour {
         // Only the head can expire per frame, so messages leave in order one frame apart at most.
         if (messages.Count > 0 && messages.Peek().KillTime < Time.time)
         {
-            killMessage = messages.Dequeue();
+            OnscreenMessage killMessage = messages.Dequeue();
 			Vector3 target;
 			foreach (OnscreenMessage msg in this.messages) {
 				// Remaining messages slide up by the removed message's height.
