@@ -77,8 +77,8 @@ public class MasterTimer : MonoBehaviour {
             nextTick = passed % interval;
             passed -= nextTick;
             nextTick = interval - nextTick;
-            // A zero remainder means the overshoot landed exactly on an interval boundary, so the
-            // full interval is scheduled instead of zero.
+            // A zero remainder already gives a full interval; only an interval below 1 can leave
+            // nextTick at zero or below, and then the full interval is scheduled.
             if (nextTick <= 0) {
                nextTick = interval;
             }
