@@ -153,11 +153,10 @@ public class ShopCard : MonoBehaviour {
         // A type with a maximum of 0 at this home base level is always at its maximum.
         atMaximumAmount = (ourConstructionAmount >= maxConstructionAmount);
         
-        bool meetsUnlockConditions = false;
+        bool meetsUnlockConditions = true;
         BuildingTemplate requiredBuildingTemplate = null;
-        // Unlock requires a positive UnlockedByID and a required building whose level is no higher
-        // than the home base level; with no unlocker, meetsUnlockConditions stays false and the
-        // card is unavailable.
+        // A positive UnlockedByID requires a building whose level is no higher than the home base
+        // level; a type with no unlocker is unlocked, as in ShopUi.getBuyablesCount.
         if(template.UnlockedByID > 0) {
             requiredBuildingTemplate = TemplateDB.GetBuildingTemplateByID(template.UnlockedByID);
             meetsUnlockConditions = requiredBuildingTemplate.Level <= homeBaseLevel;

@@ -396,9 +396,7 @@ public class Tutorial : MonoBehaviour
 		PrefabLibrary.ActiveInstance.ContextBuilding.GetComponent<ContextBuildings>().setMuted(false);
 		Debug.Log ("tutorialBuildFoundry2...");
 		List<GameObject> cards = IngameUi.ActiveInstance.shopWindowLayout.GetComponent<ShopUi>().Cards;
-		if (cards.Count > 0) {
-			// Reads card index 3 after checking only that the list is non-empty. A shop with fewer
-			// than four cards would throw here.
+		if (cards.Count > 3) {
 			ShopCard card = cards [3].GetComponent<ShopCard> ();
 			tk2dUIItem btn = card.buyBtn;
 			Hand.pointAt (btn, 0.2207947f, 0 - 0.0561409f, LocalizationDB.GetStringForID(223),  0 - 0.2f, 0f);
@@ -631,11 +629,12 @@ public class Tutorial : MonoBehaviour
 		Debug.Log ("tutorialHireGrunts5...");
 		Hand.pointAt (HireScreen.ActiveInstance.instantButton, 0.4443755f, 0.1624156f, string.Empty, 0f, 0f);
 		Hand.ExecuteConfirmCallback = new TutorialMouseHand.ConfirmCallback (tutorialHireGrunts6);
-		// Schedules the forced click two seconds before the queued grunt's training would end.
-		// This assumes QueuedAgentStates is non-empty here, which the count check above does not
-		// guarantee, and that TrainingDuration is in seconds. For example, a duration of 10 fires
-		// at 8 seconds.
-		Invoke ("autoForceGrunt", GameState.PlayerState.QueuedAgentStates[0].Template.TrainingDuration-2);
+		// Schedules the forced click two seconds before the queued grunt's training would end,
+		// taking TrainingDuration in seconds: a duration of 10 fires at 8 seconds. With no grunt
+		// queued there is nothing to force.
+		if (GameState.PlayerState.QueuedAgentStates.Count > 0) {
+			Invoke ("autoForceGrunt", GameState.PlayerState.QueuedAgentStates[0].Template.TrainingDuration-2);
+		}
 	}
 	private void autoForceGrunt(){
 		// Stops if three battle agents already exist, meaning the grunt finished without the

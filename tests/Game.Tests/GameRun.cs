@@ -79,11 +79,7 @@ public sealed class GameRun : IDisposable
 	/// <summary>Starts the server stand-in in its own process and waits until it listens.</summary>
 	public void StartServer()
 	{
-		string root = AppContext.BaseDirectory;
-		while (!File.Exists(Path.Combine(root, "Game.sln")))
-		{
-			root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
-		}
+		string root = Root();
 		ProcessStartInfo start = new ProcessStartInfo("dotnet");
 		start.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, "Server.dll"));
 		foreach (string arg in new[] { "--port", port.ToString(), "--http-port", httpPort.ToString(), "--data", Path.Combine(root, "data"), "--keepalive", "1" }.Concat(serverArgs))
@@ -99,6 +95,17 @@ public sealed class GameRun : IDisposable
 		server.BeginOutputReadLine();
 		server.BeginErrorReadLine();
 		WaitForPort(port);
+	}
+
+	/// <summary>The folder of Game.sln, above the tests' build output.</summary>
+	public static string Root()
+	{
+		string root = AppContext.BaseDirectory;
+		while (!File.Exists(Path.Combine(root, "Game.sln")))
+		{
+			root = Path.GetDirectoryName(root.TrimEnd(Path.DirectorySeparatorChar));
+		}
+		return root;
 	}
 
 	/// <summary>Stops the server stand-in, as a lost server would.</summary>

@@ -56,6 +56,29 @@ public class VillageTests
 	}
 
 	[Fact]
+	public void ShopSellsATypeThatNoBuildingUnlocks()
+	{
+		// The server's data without the gold mine's unlocking building: it is bought at once.
+		string data = System.IO.Directory.CreateTempSubdirectory().FullName;
+		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(GameRun.Root(), "data")))
+		{
+			System.IO.File.Copy(file, System.IO.Path.Combine(data, System.IO.Path.GetFileName(file)));
+		}
+		string statics = System.IO.Path.Combine(data, "statics.json");
+		System.IO.File.WriteAllText(statics, System.IO.File.ReadAllText(statics)
+			.Replace("{\"id\": 1, \"parent_building_id_ref\": 11, \"child_building_id_ref\": 21},", ""));
+		using (GameRun run = new GameRun("--data", data))
+		{
+			run.CloseNews();
+			BuildingState mine = run.PlaceFromShop(GoldMineType, FreeCellX, FreeCellZ);
+			Assert.Equal(0, TemplateDB.GetBuildingTemplateByType(GoldMineType, 1).UnlockedByID);
+			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
+			Assert.Empty(EngineHost.Errors);
+		}
+		System.IO.Directory.Delete(data, true);
+	}
+
+	[Fact]
 	public void PlacingOnATakenCellIsRefused()
 	{
 		using (GameRun run = Start())
