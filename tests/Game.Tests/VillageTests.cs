@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -59,13 +60,13 @@ public class VillageTests
 	public void ShopSellsATypeThatNoBuildingUnlocks()
 	{
 		// The server's data without the gold mine's unlocking building: it is bought at once.
-		string data = System.IO.Directory.CreateTempSubdirectory().FullName;
-		foreach (string file in System.IO.Directory.GetFiles(System.IO.Path.Combine(GameRun.Root(), "data")))
+		string data = Directory.CreateTempSubdirectory().FullName;
+		foreach (string file in Directory.GetFiles(Path.Combine(GameRun.Root(), "data")))
 		{
-			System.IO.File.Copy(file, System.IO.Path.Combine(data, System.IO.Path.GetFileName(file)));
+			File.Copy(file, Path.Combine(data, Path.GetFileName(file)));
 		}
-		string statics = System.IO.Path.Combine(data, "statics.json");
-		System.IO.File.WriteAllText(statics, System.IO.File.ReadAllText(statics)
+		string statics = Path.Combine(data, "statics.json");
+		File.WriteAllText(statics, File.ReadAllText(statics)
 			.Replace("{\"id\": 1, \"parent_building_id_ref\": 11, \"child_building_id_ref\": 21},", ""));
 		using (GameRun run = new GameRun("--data", data))
 		{
@@ -75,7 +76,7 @@ public class VillageTests
 			Assert.True(run.StepUntil(() => mine.InstanceID > 0));
 			Assert.Empty(EngineHost.Errors);
 		}
-		System.IO.Directory.Delete(data, true);
+		Directory.Delete(data, true);
 	}
 
 	[Fact]
